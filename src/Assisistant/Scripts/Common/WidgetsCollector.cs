@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+
+public class WidgetsCollector : MonoBehaviour {
+	public UnityEngine.Object[] collects;
+}

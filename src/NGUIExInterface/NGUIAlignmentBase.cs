@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NGUIAlignmentBase : MonoBehaviour, NGUIExInterface.INGUIAlignmentEx {
+	public virtual void Reposition() {}
+	public virtual bool RepositionNow { set { } }
+}
