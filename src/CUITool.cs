@@ -90,6 +90,11 @@ public class CUITool : CDaemon<CUITool>
 		return true;
 	}
 	
+	public GameObject OpenWindow(string assetName, GameObject parent, WindowType type = WindowType.WT_WINODW)
+	{
+		return OpenWindow(assetName, parent, type, Vector2.zero, Vector3.one);
+	}
+	
 	public GameObject OpenWindow(string assetName, GameObject parent, WindowType type, Vector2 v2Position, Vector3 v3Scale)
 	{
 		if(m_assetList.Contains(assetName))
@@ -198,6 +203,12 @@ public class CUITool : CDaemon<CUITool>
 	public GameObject GetUIAsset(string assetName)
 	{
 		return Resources.Load(assetName) as GameObject;
+	}
+	
+	public GameObject GetUIAsset(string assetName, bool bInstantiate)
+	{
+		GameObject asset = GetUIAsset(assetName);
+		return (bInstantiate && asset) ? (GameObject)GameObject.Instantiate(asset) : asset;
 	}
 	
 	public void OnRelease(string assetName)

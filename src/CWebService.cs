@@ -10,7 +10,8 @@ namespace WebService
         public enum eEvent
         {
             AuthFail,
-            VersionRequired
+            VersionRequired,
+            Maintenance
         }
         public delegate void EventHandler(eEvent e, object o);
         public static event EventHandler eventHandler;
@@ -96,7 +97,7 @@ namespace WebService
             }
         }
 
-        public static void Request(string sAction, Dictionary<string, string> post, Action<CWebServiceResult> fnCallback, params object[] userData)
+        public static void Request(string sAction, Dictionary<string, string> post, Action<CWebServiceResult> fnCallback = null, params object[] userData)
         {
             Request(sAction, MiniJSON.Json.Serialize(post), fnCallback, userData);
         }
@@ -141,7 +142,7 @@ namespace WebService
 
         public static void RequestWithConnectUI(
             string sAction, string postJson, bool bConnect,     // action info
-            Action<CWebServiceResult> fnCallback, params object[] userData)    // chain info
+            Action<CWebServiceResult> fnCallback = null, params object[] userData)    // chain info
         {
             RequestWithConnectUI(sAction, postJson, bConnect, true, fnCallback, userData);
         }
@@ -206,6 +207,11 @@ namespace WebService
             // AuthFail
             if (result.jsonValue.Get<bool>("AuthFail")  &&  eventHandler != null) {
                 eventHandler.Invoke(eEvent.AuthFail, "AuthFail");
+            }
+
+            // Maintenance
+            if (result.jsonValue.Get<bool>("Maintenance")  &&  eventHandler != null) {
+                eventHandler.Invoke(eEvent.Maintenance, "Maintenance");
             }
 
             // VersionRequired

@@ -5,6 +5,16 @@ using System.Collections.Generic;
 using MiniJSON;
 using WebService;
 
+// player/getplayer 的结果: 等待回应, 已有角色, 尚未建立角色
+public enum CREATE_PLAYER_STATE
+{
+    eWaitReply,
+    eExist,
+    eNonePlayer,
+
+    eWait = eWaitReply,
+}
+
 public class CAccount : CDaemon<CAccount>
 {
     public bool m_bLogin;
@@ -22,6 +32,7 @@ public class CAccount : CDaemon<CAccount>
     {
         loggedIn,
         loggedOut,
+        switch_account_succeed,
     }
     public static event Action<events, object> eventHandler;
 
@@ -211,7 +222,8 @@ public class CAccount : CDaemon<CAccount>
             {
                 accountID = result.jsonValue.Get<int>("account_id");
                 CheckPlayer(1);
-                eventHandler(events.loggedIn, accountID);
+                if (eventHandler != null)
+                    eventHandler(events.loggedIn, accountID);
             }
             else
             {
@@ -301,7 +313,8 @@ public class CAccount : CDaemon<CAccount>
             {
                 accountID = result.jsonValue.Get<int>("account_id");
                 CheckPlayer(1);
-                eventHandler(events.loggedIn, accountID);
+                if (eventHandler != null)
+                    eventHandler(events.loggedIn, accountID);
             }
         });
 
@@ -353,7 +366,8 @@ public class CAccount : CDaemon<CAccount>
     {
         m_bLogin = false;
         accountID = 0;
-        eventHandler(events.loggedOut, null);
+        if (eventHandler != null)
+            eventHandler(events.loggedOut, null);
 
         CWebService.Request("login/logout", "{}", (result) => {
             if (Application.isWebPlayer)

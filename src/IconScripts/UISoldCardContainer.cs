@@ -1,5 +1,13 @@
 using UnityEngine;
 
+/// <summary>
+/// カードの状態 (UISoldCardContainer.CardCondition).
+/// </summary>
+public enum CardColor
+{
+	CardColor_Sold = 1,
+}
+
 public class UISoldCardContainer : UICardContainer
 {
 	/// <summary>
@@ -40,8 +48,8 @@ public class UISoldCardContainer : UICardContainer
 		else
 		{
 			_GetCardImage();
-			mDragByte = (int)DragCardType.CardType_One;
-			mDropByte = (int)DropCardType.CardType_All;
+			mDragByte = (byte)ContainerType.Drag;
+			mDropByte = (byte)ContainerType.Drop;
 		}
 	}
 	private void OnDestroy()
@@ -199,7 +207,7 @@ public class UISoldCardContainer : UICardContainer
 	{
 		set
 		{
-			if (value == (int)CardColor.CardColor_Sold)
+			if (value == (int)global::CardColor.CardColor_Sold)
 			{
 				//  売却用カードの表示用に変更(回転)
 				if (m_SoldTextField)

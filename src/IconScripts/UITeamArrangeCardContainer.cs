@@ -67,8 +67,8 @@ public class UITeamArrangeCardContainer : UICardContainer
 		else
 		{
 			_GetCardImage();
-			mDragByte = (int)DragCardType.CardType_One;
-			mDropByte = (int)DropCardType.CardType_All;
+			mDragByte = (byte)ContainerType.Drag;
+			mDropByte = (byte)ContainerType.Drop;
 		}
 	}
 	private void OnDestroy()

@@ -1,4 +1,19 @@
 using System.Collections.Generic;
+
+// 合成材料種類
+public enum MaterialType
+{
+    MT_CARD = 1,                // 角色卡
+    MT_ITEM = 2,                // 物品
+}
+
+// 合成所需的一項材料
+public struct CompositeMaterial
+{
+    public int m_iMaterialType;     // MaterialType
+    public int m_iMaterialID;       // 角色ID或物品ID
+}
+
 /////////////////////////////////////////////////////////////////////
 // Entry
 /////////////////////////////////////////////////////////////////////

@@ -1,6 +1,31 @@
 using System;
 using System.Collections.Generic;
 
+/// <summary> 物品種類 (0 為一般材料) </summary>
+public enum EItemCategory
+{
+    CONVERTIBLE = 1,                                          //可兌換
+    USE = 2,                                                  //可使用
+    GIFT = 3,                                                 //禮包 (present_table 全部給予)
+    LUCKY_BAG = 4,                                            //福袋 (present_table 取其一)
+}
+
+/// <summary> 物品品質 (角色卡的品質為此值 + 1) </summary>
+public enum EItemQuality
+{
+    WHITE = 0,
+    GREEN = 1,
+    BLUE = 2,
+    PURPLE = 3,
+    ORANGE = 4,
+}
+
+/// <summary> 物品使用效果 (None 為無效果) </summary>
+public enum EItemEffect
+{
+    None = 0,
+}
+
 public class ItemTableEntry : GUtTableEntry
 {
     public int ID;                                               //Item ID

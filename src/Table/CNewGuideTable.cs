@@ -25,6 +25,51 @@ public class CGoto
   public int m_iIndex;
 }
 
+
+//步驟種類 (第 2 欄)
+public enum NewGuideFunction
+{
+  NGF_PLAYAVG = 1,          //對話 (第 3 欄)
+  NGF_ENABLE = 2,           //部份開放UI (第 4 欄)
+  NGF_FORCECLICK = 3,       //強迫UI必須點擊 (第 5 欄)
+  NGF_DELAY = 4,            //延遲 (第 6 欄)
+  NGF_SETUPLEVEL = 5,       //帶到關卡 (第 7 欄)
+  NGF_WAITMSG = 6,          //等待訊息傳遞 (第 8 欄)
+  NGF_GOTO = 7,             //指定新手導引上的Index (第 9 欄)
+  NGF_ENDNEWGUIDE = 8,      //結束新手導引
+  NGF_WRITEGUIDEID = 9,     //寫入新手導引的ID
+  NGF_UNLIMITGOTO = 10,     //指定新手導引上的Index(不受時間限制) (第 10 欄)
+  NGF_PREFAB = 11,          //新手遮罩 (第 11 欄)
+}
+
+
+//收到 m_triggerMsg 時跳到 (m_iGuideID, m_iIndex), 做完後回到 (m_iEndGuideID, m_iEndIndex)
+public struct Condition
+{
+  public NewGuideMessage m_triggerMsg;
+  public int m_iGuideID;
+  public int m_iIndex;
+  public int m_iEndGuideID;
+  public int m_iEndIndex;
+}
+
+
+//一個步驟: 只有一種有效 (其餘為 -1 / null / NGM_NULL / 空)
+public struct Func
+{
+  public int m_iPlayAVGID;
+  public int m_iEnableUIID;
+  public int m_iForceClickID;
+  public CDelay m_delay;
+  public CSetupLevel m_level;
+  public NewGuideMessage m_waitMsg;
+  public List<Condition> m_goto;
+  public bool m_bEndNewGuide;
+  public bool m_bWriteGuideID;
+  public CGoto m_unlimiteGoto;
+  public int m_iPrefabID;
+}
+
 public class CNewGuideEntry : GUtTableEntry
 {
   public int m_iGuideID;        //Key

@@ -22,7 +22,7 @@ public class CCharacter : MonoBehaviour
 	public bool m_bSystemDead = false;
 
 	private bool m_bWeapon = true;
-	public int m_iMode = (int)ConfigData.EChara.EHuman;
+	public int m_iMode = (int)CHARACTERTYPE.CT_HUMAN;
 	public int m_iRobotID = 0;
 	public int m_iHumanID = 0;
 	public int m_iPoseID = 0;
@@ -169,12 +169,12 @@ public class CCharacter : MonoBehaviour
 			return;
 		}
 		
-		if (iMode == (int)ConfigData.EChara.EHuman)
+		if (iMode == (int)CHARACTERTYPE.CT_HUMAN)
 		{
 			_SwitchModel(iMode);
 			m_eChangeState = EChangeState.eComplete;
 		}
-		else if (iMode == (int)ConfigData.EChara.ERobot)
+		else if (iMode == (int)CHARACTERTYPE.CT_ROBOT)
 		{
 			if (m_CharAnim)
 			{
@@ -196,12 +196,12 @@ public class CCharacter : MonoBehaviour
 			return false;
 		}
 
-		if(iMode == (int)ConfigData.EChara.ERobot && iRobotID == 0)
+		if(iMode == (int)CHARACTERTYPE.CT_ROBOT && iRobotID == 0)
 		{
 			return false;
 		}
 
-		if(iMode == (int)ConfigData.EChara.EHuman && iHumanID == 0)
+		if(iMode == (int)CHARACTERTYPE.CT_HUMAN && iHumanID == 0)
 		{
 			return false;
 		}
@@ -212,7 +212,7 @@ public class CCharacter : MonoBehaviour
 		m_ePoseType = eType;
 		m_eFightingType = eFightingType;
 
-		if (m_iMode == (int)ConfigData.EChara.ERobot)
+		if (m_iMode == (int)CHARACTERTYPE.CT_ROBOT)
 		{
 			m_eChangeState = EChangeState.eComplete;
 		}
@@ -246,11 +246,11 @@ public class CCharacter : MonoBehaviour
 		m_iMode = iMode;
 
 
-		if (m_iMode == (int)ConfigData.EChara.ERobot)
+		if (m_iMode == (int)CHARACTERTYPE.CT_ROBOT)
 		{
 			result = _CreateModel(m_iRobotID);
 		}
-		else if (m_iMode == (int)ConfigData.EChara.EHuman)
+		else if (m_iMode == (int)CHARACTERTYPE.CT_HUMAN)
 		{
 			result = _CreateModel(m_iHumanID);
 		}
@@ -587,7 +587,7 @@ public class CCharacter : MonoBehaviour
 		case EChangeState.eChange:
 			if(m_CharAnim && (m_CharAnim.m_curAnimation == null))
 			{
-				_SwitchModel( (int)ConfigData.EChara.ERobot );
+				_SwitchModel( (int)CHARACTERTYPE.CT_ROBOT );
 				m_CharAnim.OnChange();
 				m_eChangeState = EChangeState.eWaitChange;
 			}

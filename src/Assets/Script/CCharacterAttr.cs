@@ -5,6 +5,8 @@ using UnityEngine;
 
 public class CCharacterAttr : MonoBehaviour
 {
+	public static class AttrType { public const int eHitPoint = 1; public const int eMaxHP = 2; }
+
 	private int[] m_Attr = new int[3];
 
 	public static string[]	m_AttrString = new string[]

@@ -175,6 +175,10 @@ public class CharController : MonoBehaviour
 		}
 		if( m_sCutInAttackPose.Length == 0 )
 		{
+			if( fnOnAttackEnd != null )
+			{
+				fnOnAttackEnd( false );
+			}
 			return false;
 		}
 		return _SkillAttack( skillID, weaponType, targets, move_pos, fnOnAttackEnd );
@@ -414,8 +418,8 @@ public class CharController : MonoBehaviour
 	{
 		if( m_CharAttr && !m_CharAttr.IsDead () )
 		{
-			m_CharAttr.SetAttr( CCharacterAttr.EAttrType.EAT_WORLD_MaxHP, dmg.m_iMaxHP );
-			m_CharAttr.SetAttr( CCharacterAttr.EAttrType.EAT_WORLD_HP, dmg.m_iHP );
+			m_CharAttr.SetAttr( CCharacterAttr.AttrType.eMaxHP, dmg.m_iMaxHP );
+			m_CharAttr.SetAttr( CCharacterAttr.AttrType.eHitPoint, dmg.m_iHP );
 			if( dmg.m_iHP == 0 )
 			{
 				OnDead();

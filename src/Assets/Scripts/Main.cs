@@ -2226,7 +2226,7 @@ public class MainController : MonoBehaviour {
     void DoCombat()
     {
         CCharacter character = GetCharacterByID(m_curBattleMessage.m_Combat.m_iCharacterIndex);
-        _Attack(character, m_curBattleMessage.m_iSkillID, false, m_curBattleMessage.m_Combat.m_Damage, _OnCombatEnd);
+        _Attack(character, m_curBattleMessage.m_Combat.m_iSkillID, false, m_curBattleMessage.m_Combat.m_Damage, _OnCombatEnd);
 
 		if (character != null && !character.IsDead())
         {

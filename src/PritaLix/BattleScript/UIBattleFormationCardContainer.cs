@@ -88,8 +88,8 @@ public class UIBattleFormationCardContainer : UICardContainer
         CheckStateText();
         _GetCardImage();
 
-        mDragByte = (int)DragAndDrog.Drag;
-        mDropByte = (int)DragAndDrog.Drop;
+        mDragByte = (byte)ContainerType.Drag;
+        mDropByte = (byte)ContainerType.Drop;
     }
 
     void OnDestroy()

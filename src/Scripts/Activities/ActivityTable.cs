@@ -10,7 +10,8 @@ public enum ActivityType
 	CoinDropLuck = 4,
 	MaterialLuck = 5,
 	SkillUpLuck = 6,
-	WorldOpen = 7
+	WorldOpen = 7,
+	GachaOpen = 8
 }
 
 public class ActivityEntry : GUtTableEntry

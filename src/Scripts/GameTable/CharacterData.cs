@@ -2,6 +2,11 @@ using UnityEngine;
 
 public class CCharacterDataEntry : GUtTableEntry
 {
+    public enum ElementType
+    {
+        Element_Darkness = 4,
+    }
+
     //////////////////////////////////////////////////////////////////////////
     public int m_iID;
     public int m_iMainElement;

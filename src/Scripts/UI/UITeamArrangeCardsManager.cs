@@ -1523,7 +1523,7 @@ public class UITeamArrangeCardsManager : MonoBehaviour
 		
 		target.PageRange = new Vector2( -800, 800 );
 		
-		target.CardPerPage = SORT_SEA;
+		target.CardPerPage = 12;
 		target.InitManager();
 		
 		ManagerRoot.transform.localPosition = HumanModePosition;

@@ -30,7 +30,7 @@ public class TimerManager : MonoBehaviour {
         var dead = new List<int>();
         foreach (var timer in timers.Values) {
             // 如果Timer周期为NaN（已结束或被销毁），则将其移除
-            if (float.IsNaN(timer.Period))
+            if (float.IsNaN(timer.timeout))
                 dead.Add(timer.id);
             // 更新Timer
             else
@@ -57,7 +57,7 @@ public class Timer : IDisposable {
     // 定时处理
     public Action onTimer;
 
-    float timeout;
+    internal float timeout;
 
     public Timer(float start, Action onTimer) : this(start, float.NaN, onTimer) { }
 

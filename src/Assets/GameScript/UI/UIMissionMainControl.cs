@@ -11,6 +11,13 @@ public class UIMissionMainControl : NGUIVisibleControlExBase, INewGuideListener
     private const int ModalColliderZOrder = -20;
 
 	public delegate void DelegateEvent(UIMissionMainControl sender, object parameter);
+
+	// TriggerSyncing: 等待任务同步; SYNCING_REWARD 于同步后显示任务奖励
+	public enum eSyncingMode
+	{
+		SYNCING_ALL = 1,
+		SYNCING_REWARD = 2,
+	}
 	public DelegateEvent OnUIControlClose = null;
 
 	private static UIMissionMainControl 	m_Inst = null;
@@ -399,9 +406,9 @@ public class UIMissionMainControl : NGUIVisibleControlExBase, INewGuideListener
 		_EnableUI(enable);
 	}
 	
-	public void TriggerSyncing(int type, int missionID)
+	public void TriggerSyncing(eSyncingMode type, int missionID)
 	{
-		if (type == 2) // MissionCompleted
+		if (type == eSyncingMode.SYNCING_REWARD) // MissionCompleted
 		{
 			StartCoroutine(_WaitingSyncingPresent(missionID));
 		}

@@ -286,7 +286,7 @@ public static class StageData
 	/// <param name="stageID">章节编号。</param>
 	/// <param name="notFound">没有找到时的默认值。</param>
 	/// <returns>指定章节的结束事件。没找到返回0。</returns>
-	public static int GetEndEvent(int stageID, int notFound)
+	public static int GetEndEvent(int stageID, int notFound = 0)
 	{
 		if (!CDaemon<CommonData>.isQuitting && CDaemon<CommonData>.Instance.Stage.Entries.ContainsKey(stageID))
 		{

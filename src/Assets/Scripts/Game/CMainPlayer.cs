@@ -388,7 +388,7 @@ public class CMainPlayer : CPlayer
     //////////////////////////////////////////////////////////////////////////
 
     //基础数据请求
-    public void UpdateData(System.Action<CPlayer> onUpdated)
+    public void UpdateData(System.Action<CPlayer> onUpdated = null)
     {
         var dict = new Dictionary<string, string>();
         dict.Add("detail", "0");
@@ -504,7 +504,7 @@ public class CMainPlayer : CPlayer
         });
     }
 
-    public void LoadCardAlbum(System.Action<CPlayer> onLoaded)
+    public void LoadCardAlbum(System.Action<CPlayer> onLoaded = null)
     {
         CWebService.RequestWithConnectUI("player/getcardalbum", "{}", false, onLoaded != null, delegate(CWebServiceResult result)
         {

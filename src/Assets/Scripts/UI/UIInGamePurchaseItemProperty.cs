@@ -1,5 +1,12 @@
 using UnityEngine;
 
+// 价格的币种: 1 ~ MONEY_TYPE_CONSUM 为游戏币 (图示 m_MoneyTypeIconNameList[value - 1]), MONEY_TYPE_REAL_DOLLAR 为真实货币
+public enum ENMoneyType
+{
+    MONEY_TYPE_CONSUM = 3,
+    MONEY_TYPE_REAL_DOLLAR = 4,
+}
+
 public class UIInGamePurchaseItemProperty : MonoBehaviour
 {
     #region Delegation

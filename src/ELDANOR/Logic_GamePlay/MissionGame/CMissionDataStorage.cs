@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using GLib;
-using Game.ResourceDefines;
 using UnityEngine;
 using WebService;
-using UI;
-using Game.UISystem;
+using Game.UtilityExtension;
 
 namespace Game.MissionDefines
 {
@@ -532,7 +530,7 @@ namespace Game.MissionDefines
             m_bIsSyncing = true;
 
             if (UIMissionMainControl.Instance != null)
-                UIMissionMainControl.Instance.TriggerSyncing(CMissionMainUIController.eSyncingMode.SYNCING_ALL, -1);
+                UIMissionMainControl.Instance.TriggerSyncing(UIMissionMainControl.eSyncingMode.SYNCING_ALL, -1);
 
             JSONObject raw = new JSONObject();
             if (m_bForceSync)
@@ -854,7 +852,7 @@ namespace Game.MissionDefines
 
             m_bIsSyncing = true;
             if (UIMissionMainControl.Instance != null)
-                UIMissionMainControl.Instance.TriggerSyncing(CMissionMainUIController.eSyncingMode.SYNCING_REWARD, missionInfo.MissionID);
+                UIMissionMainControl.Instance.TriggerSyncing(UIMissionMainControl.eSyncingMode.SYNCING_REWARD, missionInfo.MissionID);
 
             this._EnableMissionUI(false);
             Debug.LogWarning("to implement: CMissionDataStorage._FinishMission");

@@ -57,7 +57,7 @@ public class CommandLine
 
 					if (gameObject != null)
 					{
-						gameObject.SendMessage(command[2], command.Skip(3));
+						gameObject.SendMessage(command[2], command.Skip(3).FirstOrDefault());
 					}
 					else
 					{

@@ -80,7 +80,7 @@ public class MutiLanguage
 		{
 			return string.Empty;
 		}
-		return language;
+		return s_FontNameList[language];
 	}
 	
 	public static string GetCurFontName()

@@ -6,6 +6,10 @@ public class CUIMessageBox : MonoBehaviour, INewGuideListener
 	public const int IDOK = 1;
 	public const int IDCANCEL = 2;
 	public const int IDCLOSE = 4;
+
+	public enum MessageBoxButton { MBB_OK = IDOK }
+	public enum MessageBoxStyle { MBS_OK = IDOK }
+	public static class Style { public const int UMBS_ALERT = IDOK; }
 	
     private const int ModalColliderZOrder = -10;
 	

@@ -222,7 +222,7 @@ public class UIMissionCategoryControl :
             if (!CMissionDataStorage.Instance.MissionRecords.TryGetValue(missionID, out missionRecord))
             {
                 UIEntry.MissionState = -1;
-                return;
+                continue;
             }
             UIEntry.MissionState = (int)missionRecord.CurrentState;
             if (UIEntry.MissionState > maxState)

@@ -144,7 +144,7 @@ public class GachaAnimation : MonoBehaviour, INewGuideListener {
 			"type_s",
 		};
 		if (typeSFXNames[index] != string.Empty && gachaList.Count == 1) {
-			typeSFX = Instantiate(Assets.Load(typeSFXNames[index])) as GameObject;
+			typeSFX = Instantiate(Assets.Load("SFX/" + typeSFXNames[index])) as GameObject;
 			typeSFX.transform.parent = actor.transform;
 			typeSFX.transform.localPosition = new Vector3(0, 0.09f, 0.3f);
 			typeSFX.SetActive(false);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using WebService;
-using MyGame;
 
 public class ITapjoyAD : MonoBehaviour {
 

@@ -1,5 +1,14 @@
 using System.Collections.Generic;
 
+// 禮包內的一項 (m_iDropType 為 PresentType, 0 為空)
+public struct PresentItem
+{
+    public int m_iDropType;
+    public int m_iItemID;
+    public int m_iDropValue;
+    public int m_iPercent;
+}
+
 public class CPresentEntry : GUtTableEntry
 {
     public int m_iPresentID;

@@ -624,14 +624,14 @@ public class CUIRobotRoomMainController : MonoBehaviour, INewGuideListener
 			DestroyModalCollider();
 		}
 
-		if (m_tfUICombinePrab == null)
+		if (m_tfUIEvolutionPrab == null)
 		{
 			GameObject obj = CDaemon<CUITool>.Instance.OpenWindow("ScenePageData/UIMechLevelUp/UIMechLevelUpController", m_UIPanelEvolution.gameObject);
 			if (obj == null)
 			{
 				return;
 			}
-			m_tfUICombinePrab = obj.transform;
+			m_tfUIEvolutionPrab = obj.transform;
 
 			CUIMechLevelUpController uiCombine = obj.GetComponent<CUIMechLevelUpController>();
 			if (uiCombine != null)

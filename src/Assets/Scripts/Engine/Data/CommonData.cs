@@ -160,6 +160,11 @@ public class CommonData : CDaemon<CommonData>
         }
     }
 
+    public void GetCharacterAssetList(int iCardID, ref List<string> assetList)
+    {
+        GetCharacterAssetList(iCardID, ref assetList, EPoseType.eAll);
+    }
+
     public void GetCharacterAssetList(int iCardID, ref List<string> assetList, EPoseType eType)
     {
         GetCharacterAssetList(iCardID, ref assetList, eType, true, true);
@@ -576,8 +581,8 @@ public class CommonData : CDaemon<CommonData>
             if (m_pCharacterAttributeTable.m_mapEntry.ContainsKey(iAttrID))
             {
                 CCharacterAttributeEntry attrEntry = m_pCharacterAttributeTable.m_mapEntry[iAttrID];
-                float fAttack = attrEntry.m_iAttack * (attrEntry.m_iCritical / 10000) * (attrEntry.m_iCriticalDamage / 10000) + attrEntry.m_iAttack * (1 - attrEntry.m_iCritical / 10000) * (attrEntry.m_iHitRate / 10000);
-                float fDefence = (attrEntry.m_iHP / (1 - attrEntry.m_iDefence / 10000) + attrEntry.m_iHP / (1 - attrEntry.m_iMagicDefence / 10000)) * 0.5f / (1 - attrEntry.m_iDodgeRate / 10000);
+                float fAttack = attrEntry.m_iAttack * (attrEntry.m_iCritical / 10000f) * (attrEntry.m_iCriticalDamage / 10000f) + attrEntry.m_iAttack * (1 - attrEntry.m_iCritical / 10000f) * (attrEntry.m_iHitRate / 10000f);
+                float fDefence = (attrEntry.m_iHP / (1 - attrEntry.m_iDefence / 10000f) + attrEntry.m_iHP / (1 - attrEntry.m_iMagicDefence / 10000f)) * 0.5f / (1 - attrEntry.m_iDodgeRate / 10000f);
                 return (int)(fAttack + fDefence + iSkillLevel * 100 + attrEntry.m_iInitiative * 100);
             }
         }

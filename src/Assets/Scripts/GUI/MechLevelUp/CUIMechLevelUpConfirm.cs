@@ -161,7 +161,7 @@ public class CUIMechLevelUpConfirm : MonoBehaviour, INewGuideListener
                 card.clickEventHandler = new CUIMechLevelUpBigCard.ClickEventHandler(this.OnShowCharAttr);
             }
 
-            if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[m_selectCard.m_iCardID].m_iCharacterType == (int)CharacterType.CT_ROBOT)
+            if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[m_selectCard.m_iCardID].m_iCharacterType == (int)CHARACTERTYPE.CT_ROBOT)
             {
                 m_tfOldCardLV.gameObject.SetActive(true);
                 m_lblOldCardLVLabel.text = CDaemon<CommonData>.Instance.UIContent(5016);
@@ -216,7 +216,7 @@ public class CUIMechLevelUpConfirm : MonoBehaviour, INewGuideListener
                 card.clickEventHandler = new CUIMechLevelUpBigCard.ClickEventHandler(this.OnShowCharAttr);
             }
 
-            if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[iNewCardID].m_iCharacterType == (int)CharacterType.CT_ROBOT)
+            if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[iNewCardID].m_iCharacterType == (int)CHARACTERTYPE.CT_ROBOT)
             {
                 m_tfNewCardLV.gameObject.SetActive(true);
                 m_lblNewCardLVLabel.text = CDaemon<CommonData>.Instance.UIContent(5016);
@@ -340,7 +340,7 @@ public class CUIMechLevelUpConfirm : MonoBehaviour, INewGuideListener
                                     bool bInFightGroup = false;
                                     foreach (var iterPairRobot in mainPlayer.m_CardPairGroup)
                                     {
-                                        if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[iterCard.Value.infoID].m_iCharacterType == (int)CharacterType.CT_ROBOT)
+                                        if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[iterCard.Value.infoID].m_iCharacterType == (int)CHARACTERTYPE.CT_ROBOT)
                                         {
                                             if (iterPairRobot.Value.robotCard == iterCard.Value.uuid)
                                             {
@@ -348,7 +348,7 @@ public class CUIMechLevelUpConfirm : MonoBehaviour, INewGuideListener
                                                 break;
                                             }
                                         }
-                                        else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[iterCard.Value.infoID].m_iCharacterType == (int)CharacterType.CT_HUMAN)
+                                        else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[iterCard.Value.infoID].m_iCharacterType == (int)CHARACTERTYPE.CT_HUMAN)
                                         {
                                             if (iterPairRobot.Value.pilotCard == iterCard.Value.uuid)
                                             {
@@ -551,11 +551,11 @@ public class CUIMechLevelUpConfirm : MonoBehaviour, INewGuideListener
         UICharacterAttr charAttr = go.GetComponent<UICharacterAttr>();
         if (charAttr != null)
         {
-            if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[cardData.m_iCardID].m_iCharacterType == (int)CharacterType.CT_ROBOT)
+            if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[cardData.m_iCardID].m_iCharacterType == (int)CHARACTERTYPE.CT_ROBOT)
             {
                 charAttr.ShowRobot(cardData.m_iCardID, cardData.m_iLV, cardData.m_iSkillLV, cardData.m_iExp);
             }
-            else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[cardData.m_iCardID].m_iCharacterType == (int)CharacterType.CT_HUMAN)
+            else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[cardData.m_iCardID].m_iCharacterType == (int)CHARACTERTYPE.CT_HUMAN)
             {
                 charAttr.ShowHuman(cardData.m_iCardID);
             }
@@ -579,11 +579,11 @@ public class CUIMechLevelUpConfirm : MonoBehaviour, INewGuideListener
                 UICharacterAttr charAttr = go.GetComponent<UICharacterAttr>();
                 if (charAttr != null)
                 {
-                    if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[materialCard.CardID].m_iCharacterType == (int)CharacterType.CT_ROBOT)
+                    if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[materialCard.CardID].m_iCharacterType == (int)CHARACTERTYPE.CT_ROBOT)
                     {
                         charAttr.ShowRobot(materialCard.CardID, materialCard.LV, materialCard.SkillLV, materialCard.Exp);
                     }
-                    else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[materialCard.CardID].m_iCharacterType == (int)CharacterType.CT_HUMAN)
+                    else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[materialCard.CardID].m_iCharacterType == (int)CHARACTERTYPE.CT_HUMAN)
                     {
                         charAttr.ShowHuman(materialCard.CardID);
                     }

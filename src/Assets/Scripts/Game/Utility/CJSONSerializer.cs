@@ -25,7 +25,7 @@ namespace Game.UtilityExtension
     /// </summary>
     public class CJSONSerializerReader : CJSONSerializer
     {
-        private CJSONSerializerReader(JSONObject json)
+        protected CJSONSerializerReader(JSONObject json)
         {
             this.m_data = json;
         }

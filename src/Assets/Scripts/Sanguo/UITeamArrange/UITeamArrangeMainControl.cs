@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using WebService;
-using ImageBlending;
 
 public class UITeamArrangeMainControl : NGUIControlExBase, INewGuideListener
 {
@@ -12,6 +11,12 @@ public class UITeamArrangeMainControl : NGUIControlExBase, INewGuideListener
          None = 0
         ,Arrange
         ,Sale
+    }
+    // RemoveMode: 0 清空整组, 1 退回选中的卡
+    public enum RemoveModeType
+    {
+         Delete = 0
+        ,Back = 1
     }
     private enum ErrorMessageEnum
     {
@@ -954,7 +959,7 @@ public class UITeamArrangeMainControl : NGUIControlExBase, INewGuideListener
         }
 		
 
-        GameObject _UIAsset=(GameObject)Instantiate(CDaemon<CUITool>.Instance.GetUIAsset("ScenePageData/UITeamArrange/UIConfirmSold"));
+        GameObject _UIAsset=CDaemon<CUITool>.Instance.GetUIAsset("ScenePageData/UITeamArrange/UIConfirmSold");
 
         GameObject _uiObject= NGUITools.AddChild(gameObject, _UIAsset);
         UIConfirmSoldControl _uiScript = _uiObject.GetComponent<UIConfirmSoldControl>();

@@ -760,7 +760,7 @@ public class CUIBackpack : MonoBehaviour, INewGuideListener
             s.AppendFormat(CDaemon<CommonData>.Instance.UIContent(11026), CDaemon<CommonData>.Instance.m_pItemNameTable.m_mapEntry[itemData.m_iItemID].m_sName);
             ShowMessageBox(s.ToString(), 3, itemData, "OnUseItemResult");
         }
-        else if (CDaemon<CommonData>.Instance.ItemTable.Entries[itemData.m_iItemID].Effect != CommonData.ItemEffectType.None)
+        else if (CDaemon<CommonData>.Instance.ItemTable.Entries[itemData.m_iItemID].Effect != EItemEffect.None)
         {
             System.Text.StringBuilder s = new System.Text.StringBuilder();
             s.AppendFormat(CDaemon<CommonData>.Instance.UIContent(11026), CDaemon<CommonData>.Instance.m_pItemNameTable.m_mapEntry[itemData.m_iItemID].m_sName);
@@ -853,24 +853,24 @@ public class CUIBackpack : MonoBehaviour, INewGuideListener
 
                                     switch (presentItem.m_iDropType)
                                     {
-                                        case (int)GiftType.CARD:
+                                        case (int)PresentType.CARD:
                                             p.m_eType = EPresentType.eCard;
                                             break;
-                                        case (int)GiftType.ITEM:
-                                        case (int)GiftType.GACHA_CARD:
-                                        case (int)GiftType.OLD_ITEM:
+                                        case (int)PresentType.ITEM:
+                                        case (int)PresentType.GACHA_CARD:
+                                        case (int)PresentType.OLD_ITEM:
                                             p.m_eType = EPresentType.eItem;
                                             break;
-                                        case (int)GiftType.EXP:
+                                        case (int)PresentType.EXP:
                                             p.m_eType = EPresentType.eEXP;
                                             break;
-                                        case (int)GiftType.SILVER:
+                                        case (int)PresentType.SILVER:
                                             p.m_eType = EPresentType.eSilver;
                                             break;
-                                        case (int)GiftType.FRIEND_POINT:
+                                        case (int)PresentType.FRIEND_POINT:
                                             p.m_eType = EPresentType.eFriendPoint;
                                             break;
-                                        case (int)GiftType.GOLD:
+                                        case (int)PresentType.GOLD:
                                             p.m_eType = EPresentType.eGold;
                                             break;
                                     }

@@ -328,12 +328,12 @@ public class UICharacterAttr : MonoBehaviour, INewGuideListener
             string Source = "";
             int SourceID = CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[RobotID].m_iSourceID;
             bool bComma = false;
-            if (SourceID > 100) // X00
+            if (SourceID >= 100) // X00
             {
                 Source += CDaemon<CommonData>.Instance.UIContent(6200 + SourceID / 100);
                 bComma = true;
             }
-            if (SourceID > 10) // XX0
+            if (SourceID >= 10) // XX0
             {
                 if (bComma == true)
                     Source += "、";
@@ -452,12 +452,12 @@ public class UICharacterAttr : MonoBehaviour, INewGuideListener
             string Source = "";
             int SourceID = CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[HumanID].m_iSourceID;
             bool bComma = false;
-            if (SourceID > 100) // X00
+            if (SourceID >= 100) // X00
             {
                 Source += CDaemon<CommonData>.Instance.UIContent(6200 + SourceID / 100);
                 bComma = true;
             }
-            if (SourceID > 10) // XX0
+            if (SourceID >= 10) // XX0
             {
                 if (bComma == true)
                     Source += "、";

@@ -21,6 +21,9 @@ public class CUISort : MonoBehaviour
 		SK_LAND,
 		SK_SEA,
 		SK_SKY,
+
+		SK_DEFAULT = SK_ALL,
+		SK_None = SK_ALL,
 	}
 
     private GameObject      m_parent;

@@ -329,7 +329,7 @@ public class GameApp : CDaemon<GameApp>
     }
 
 	//檢查玩家角色卡牌倉位與道具倉位狀態
-	public bool CheckPlayerState(Transform parent, bool bCheckCard, bool bCheckItem)
+	public bool CheckPlayerState(Transform parent, bool bCheckCard = true, bool bCheckItem = true)
 	{
 		return ShowPlayerStateDialog(parent, bCheckCard && m_PC.IsCardFull(), bCheckItem && m_PC.IsItemFull());
 	}
@@ -465,7 +465,7 @@ public class GameApp : CDaemon<GameApp>
 	}
 
 	//產生UI對話項目
-	public CUIMessageBox UIMessage(Transform parent, string text, GameObject goEventReceiver, string callWhenClose)
+	public CUIMessageBox UIMessage(Transform parent, string text, GameObject goEventReceiver = null, string callWhenClose = "")
 	{
 		return UIMessage(parent, text, string.Empty, goEventReceiver, callWhenClose);
 	}

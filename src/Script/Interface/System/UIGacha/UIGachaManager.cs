@@ -3,6 +3,14 @@ using MiniJSON;
 using WebService;
 using UnityEngine;
 
+// 扭蛋种类 (card/getGacha 的 gachatype)
+public enum EGachaType
+{
+	GOLD = 1,
+	FRIEND = 2,
+	ACTIVITY = 3,
+}
+
 public class UIGachaManager : MonoBehaviour, INewGuideListener
 {
 	#region properties

@@ -214,7 +214,7 @@ public class UICardContainer : MonoBehaviour
 	private bool mCardGrayScaled;
 	public virtual bool CardGrayScaled
 	{
-		get{ return false; }
+		get{ return mCardGrayScaled; }
 		set{
 			if( mCardGrayScaled == value )
 				return;

@@ -124,6 +124,22 @@ public class ErrorLog
 }
 
 /// <summary>
+/// 数据类型 (bsc 文件中的类型字符串)
+/// </summary>
+public enum BscDataType
+{
+    None,
+    Hit,            // hit
+    Sound,          // sound
+    SFX,            // SFX
+    FlySFX,         // FlySFX
+    CameraShake,    // camera_shake
+    Hold,           // hold
+    HoldEnd,        // hold_end
+    Take,           // take
+}
+
+/// <summary>
 /// 一组数据
 /// </summary>
 public class BscData
@@ -592,7 +608,7 @@ public class BscDataParser
             bool bIsDataLine = false;
             for (int i = nStartIndex; i < dataEdIndex; ++i)
             {
-                if (text[i] != '\n' && text[i] != '}' && text[i] != '\r' && text[i] != '\n')
+                if (text[i] != '\n' && text[i] != '}' && text[i] != '\r' && text[i] != ' ')
                 {
                     bIsDataLine = true;
                     break;
@@ -624,7 +640,7 @@ public class BscDataParser
         bool haveData = false;
         while (index < text.Length)
         {
-            if (text[index] != '\n' && text[index] != '\n' && text[index] != 0 && text[index] != '\r' && text[index] != '\t')
+            if (text[index] != '\n' && text[index] != ' ' && text[index] != 0 && text[index] != '\r' && text[index] != '\t')
             {
                 haveData = true;
             }

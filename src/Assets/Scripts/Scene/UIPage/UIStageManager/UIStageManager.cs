@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
-using Core.ObjExt;
 using UnityEngine;
 using WebService;
 using Game.MissionDefines;

@@ -100,18 +100,18 @@ public class CUIMechLevelUp3D : MonoBehaviour
 			}
 			
 			// 显示新机甲模型
-			if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[value].m_iCharacterType == (int)EMECHTYPE.M_WARGENITOR) 
+			if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[value].m_iCharacterType == (int)CHARACTERTYPE.CT_ROBOT) 
 			{
-				m_chRobot = CDaemon<GameApp>.Instance.CreateCharacter(value, 0, (int)EMECHTYPE.M_WARGENITOR, EPoseType.eCombine);
+				m_chRobot = CDaemon<GameApp>.Instance.CreateCharacter(value, 0, (int)CHARACTERTYPE.CT_ROBOT, EPoseType.eCombine);
 				if (m_chRobot != null)
 				{
 					m_chRobot.SetTransform(new Vector3(20f, 0f, 1f), new Vector3(0f, 180f, 0f), Vector3.one);
                     m_chRobot.SetParent(m_tfMechModel.gameObject);
 				}
 			}
-			else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[value].m_iCharacterType == (int)EMECHTYPE.M_AIRCRAFT) 
+			else if (CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[value].m_iCharacterType == (int)CHARACTERTYPE.CT_HUMAN) 
 			{
-				m_chRobot = CDaemon<GameApp>.Instance.CreateCharacter(0, value, (int)EMECHTYPE.M_AIRCRAFT, EPoseType.eCombine);
+				m_chRobot = CDaemon<GameApp>.Instance.CreateCharacter(0, value, (int)CHARACTERTYPE.CT_HUMAN, EPoseType.eCombine);
 				if (m_chRobot != null)
 				{
 					m_chRobot.SetTransform(new Vector3(20f, 0f, 1f), new Vector3(0f, 180f, 0f), new Vector3(2.5f, 2.5f, 2.5f));

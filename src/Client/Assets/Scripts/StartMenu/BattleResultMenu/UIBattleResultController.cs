@@ -173,7 +173,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
         if (CDaemon<CommonData>.Instance.m_pPlayerLevelDataTable.m_mapEntry.ContainsKey(this.m_iPlayerLevel + 1))
         {
             this.m_AniNextLevelEntry = CDaemon<CommonData>.Instance.m_pPlayerLevelDataTable.m_mapEntry[this.m_iPlayerLevel + 1];
-            long maxExp = this.m_AniNextLevelEntry.m_lMaxExp;
+            long maxExp = this.m_AniCurLevelEntry.m_lMaxExp;
             long curExp = (long) this.m_iPlayerExp;
             this._InitLevelUpInformation(this.m_iPlayerLevel, (float) curExp / (float) maxExp);
         }

@@ -267,11 +267,11 @@ public class UIInGamePurchaseCardManager : MonoBehaviour
                 break;
             }
             CShopEntry shopEntry = CDaemon<CommonData>.Instance.m_pShopTable.m_mapEntry[backpackID];
-            if (!CDaemon<CommonData>.Instance.ItemTable.Entries.ContainsKey(backpackID))
+            if (!CDaemon<CommonData>.Instance.ItemTable.Entries.ContainsKey(shopEntry.m_iItemID))
             {
                 continue;
             }
-            if (!CDaemon<CommonData>.Instance.m_pItemNameTable.m_mapEntry.ContainsKey(backpackID))
+            if (!CDaemon<CommonData>.Instance.m_pItemNameTable.m_mapEntry.ContainsKey(shopEntry.m_iItemID))
             {
                 continue;
             }

@@ -168,7 +168,7 @@ public class CUIMechLevelUpCardItem : CUICardItem
 									}
 									if( bMaterialPairing == true )
 									{
-										break;
+										continue;
 									}
 
 									//avoid identity cards occur when same cards:

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AssetBundles;
 using UnityEngine;
 
 public class UIBattleFormationControl : NGUIControlExBase, INewGuideListener {

@@ -1,6 +1,5 @@
 using System.Text;
 using UnityEngine;
-using GameDefine;
 
 public class CUIMechLevelUpBigCard : MonoBehaviour
 {

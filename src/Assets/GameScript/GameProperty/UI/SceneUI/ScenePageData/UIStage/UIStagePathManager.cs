@@ -400,7 +400,7 @@ public static class WorldMapData
 /// <param name="worldID"> World ID. </param>
 /// <param name="notFound"> Result to return if stage not found. </param>
 /// <returns> Previous world ID. </returns>
-    public static int GetPreviousWorldID(int worldID, int notFound)
+    public static int GetPreviousWorldID(int worldID, int notFound = 0)
     {
 
         if (CDaemon<CommonData>.isQuitting)
@@ -438,7 +438,7 @@ public static class WorldMapData
     /// <param name="worldID"> World ID. </param>
     /// <param name="notFound"> Result to return if stage not found. </param>
     /// <returns> Last stage ID for the world. </returns>
-    public static int GetLastStageID(int worldID, int notFound)
+    public static int GetLastStageID(int worldID, int notFound = -1)
     {
         Initialize();
         if (m_mapLastStages.ContainsKey(worldID))

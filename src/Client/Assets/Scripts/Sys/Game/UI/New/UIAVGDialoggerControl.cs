@@ -148,7 +148,7 @@ public class UIAVGDialoggerControl : NGUIVisibleControlExBase
         }
 
         m_UIProperty.MainPanel.enabled = false;
-        foreach (UI2DAnchor anchor in m_UIProperty.UI2DAnchors)
+        foreach (UIAnchor anchor in m_UIProperty.UI2DAnchors)
         {
             if (anchor == null) continue;
             anchor.enabled = false;
@@ -215,7 +215,7 @@ public class UIAVGDialoggerControl : NGUIVisibleControlExBase
     {
         base._OnControlStart();
 
-        foreach (UI2DAnchor anchor in m_UIProperty.UI2DAnchors)
+        foreach (UIAnchor anchor in m_UIProperty.UI2DAnchors)
         {
             if (anchor == null) continue;
             anchor.enabled = true;

@@ -21,7 +21,7 @@ public class UIAVGDialoggerProperty : MonoBehaviour
     [SerializeField]
     private GameObject[] m_Backgrounds;
     [SerializeField]
-    private UI2DAnchor[] m_UI2DAnchors;
+    private UIAnchor[] m_UI2DAnchors;
     [SerializeField]
     private UIPanel m_MainPanel;
 
@@ -74,7 +74,7 @@ public class UIAVGDialoggerProperty : MonoBehaviour
     /// 0(Background), 1(Left Shadow), 2(Right Shadow)
     /// </summary>
     public GameObject[] Backgrounds { get { return m_Backgrounds; } }
-    public UI2DAnchor[] UI2DAnchors { get { return m_UI2DAnchors; } }
+    public UIAnchor[] UI2DAnchors { get { return m_UI2DAnchors; } }
     public UIPanel MainPanel { get { return m_MainPanel; } }
     #endregion
 }

@@ -257,6 +257,7 @@ public class UIPresent: MonoBehaviour, INewGuideListener
                 {
                     var p = new Present();
                     p.m_iID = kvp.Key.RewardID;
+                    p.m_iAmount = kvp.Value;
 
                     switch(kvp.Key.RewardType)
                     {

@@ -1,0 +1,6 @@
+namespace NGUIExInterface {
+	public interface INGUIAlignmentEx {
+		void Reposition();
+		bool RepositionNow { set; }
+	}
+}

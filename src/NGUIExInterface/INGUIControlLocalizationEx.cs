@@ -1,0 +1,5 @@
+namespace NGUIExInterface {
+	public interface INGUIControlLocalizationEx {
+		string CurrentLanguage { get; }
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace NGUIExInterface {
+	public interface INGUIMenuPropertyEx {
+		INGUIMenuControlEx UIControl { get; set; }
+		GameObject[] MenuItems { get; set; }
+	}
+}

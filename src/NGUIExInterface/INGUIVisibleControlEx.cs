@@ -1,0 +1,7 @@
+namespace NGUIExInterface {
+	public interface INGUIVisibleControlEx {
+		void Show();
+		void Hide();
+		bool IsVisible { get; }
+	}
+}

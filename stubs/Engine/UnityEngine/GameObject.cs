@@ -1,0 +1,185 @@
+// Stand-in for UnityEngine.GameObject: activity, components, Find, messages, placeholders.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal bool m_bActiveSelf = true;
+        internal bool m_bKeepOnLoad;
+        // A placeholder stands for missing art, a prefab or a scene object: its missing
+        // children and components are made when asked for.
+        internal bool m_bPlaceholder;
+        // An asset (a loaded prefab) is not in the scene: only its clones are.
+        internal bool m_bAsset;
+        Transform m_Transform;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, new Type[0]) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            m_Transform = new Transform();
+            Attach(m_Transform);
+            Runtime.Register(this);
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        internal void Attach(Component c)
+        {
+            c.m_GameObject = this;
+            c.name = name;
+            m_Components.Add(c);
+            if (c is Transform t) m_Transform = t;
+        }
+
+        public override string name
+        {
+            get { return base.name; }
+            set { base.name = value; if (m_Components != null) foreach (Component c in m_Components) c.name = value; }
+        }
+        public Transform transform { get { return m_Transform; } }
+        public GameObject gameObject { get { return this; } }
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public bool CompareTag(string t) { return tag == t; }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+        public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
+
+        public bool activeSelf { get { return m_bActiveSelf; } }
+        public bool activeInHierarchy
+        {
+            get { return m_bActiveSelf && !m_bDestroyed && (m_Transform.parent == null ? !m_bAsset : m_Transform.parent.gameObject.activeInHierarchy); }
+        }
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public void SetActiveRecursively(bool state)
+        {
+            foreach (Transform t in m_Transform.m_Children.ToArray()) t.gameObject.SetActiveRecursively(state);
+            SetActive(state);
+        }
+        public void SetActive(bool value)
+        {
+            if (m_bActiveSelf == value) return;
+            bool bWas = activeInHierarchy;
+            m_bActiveSelf = value;
+            bool bNow = activeInHierarchy;
+            if (bWas != bNow) Runtime.OnHierarchyActiveChanged(this, bNow);
+        }
+
+        public Component AddComponent(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            Attach(c);
+            if (m_bPlaceholder) Placeholders.FillFields(c);
+            if (activeInHierarchy) Runtime.Awaken(c);
+            return c;
+        }
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(string className) { return AddComponent(Runtime.FindType(className)); }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
+            if (m_bPlaceholder && Placeholders.CanMake(type)) return AddComponent(type);
+            return null;
+        }
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_Components) if (c.GetType().Name == type) return c;
+            return null;
+        }
+        public Component[] GetComponents(Type type) { return m_Components.Where(type.IsInstanceOfType).ToArray(); }
+        public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            if (!activeInHierarchy) return null;
+            foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
+            foreach (Transform child in m_Transform.m_Children)
+            {
+                Component found = child.gameObject.GetComponentInChildren(type);
+                if (found != null) return found;
+            }
+            return null;
+        }
+        public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var found = new List<Component>();
+            CollectInChildren(type, includeInactive, found);
+            return found.ToArray();
+        }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            found.AddRange(m_Components.Where(type.IsInstanceOfType));
+            foreach (Transform child in m_Transform.m_Children) child.gameObject.CollectInChildren(type, includeInactive, found);
+        }
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = m_Transform; t != null; t = t.parent)
+                foreach (Component c in t.gameObject.m_Components) if (c is T found) return found;
+            return default(T);
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            if (!activeInHierarchy) return;
+            bool bReceived = false;
+            foreach (Component c in m_Components.ToArray())
+                if (c is MonoBehaviour mb && Runtime.CallMessage(mb, methodName, value, true)) bReceived = true;
+            if (!bReceived && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
+        }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+        }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            for (Transform t = m_Transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+        }
+
+        // By name among active objects, or by path from a root ("Root/Child/Leaf").
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            string path = name.TrimStart('/');
+            int slash = path.IndexOf('/');
+            if (slash >= 0)
+            {
+                string rootName = path.Substring(0, slash);
+                foreach (GameObject root in Runtime.Roots())
+                    if (root.name == rootName && root.activeInHierarchy)
+                    {
+                        Transform t = root.transform.Find(path.Substring(slash + 1));
+                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                    }
+                return null;
+            }
+            return Runtime.AllGameObjects().FirstOrDefault(go => go.name == path && go.activeInHierarchy);
+        }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return Runtime.AllGameObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
+        }
+    }
+}

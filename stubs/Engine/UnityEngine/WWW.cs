@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine.WWW and WWWForm: real HTTP requests (and file:// reads) that finish
+// in the background while frames run.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        readonly List<string> m_Fields = new List<string>();
+        public Dictionary<string, string> headers { get; } = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
+        public void AddField(string fieldName, string value) { m_Fields.Add(WWW.EscapeURL(fieldName) + "=" + WWW.EscapeURL(value ?? "")); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+        public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Encoding.UTF8.GetString(contents ?? new byte[0])); }
+        public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields)); } }
+    }
+
+    public class WWW : IDisposable
+    {
+        static readonly HttpClient s_Client = new HttpClient();
+        static readonly List<Task> s_InFlight = new List<Task>();
+        readonly Task m_Task;
+        byte[] m_Bytes = new byte[0];
+        Texture2D m_Texture;
+        volatile bool m_bDone;
+
+        public string url { get; private set; }
+        public string error { get; private set; }
+        public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
+
+        public WWW(string url) : this(url, null, null) { }
+        public WWW(string url, WWWForm form) : this(url, form.data, new Hashtable(form.headers)) { }
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
+        public WWW(string url, byte[] postData, Hashtable headers)
+        {
+            this.url = url;
+            m_Task = Task.Run(() => Fetch(postData, headers));
+            lock (s_InFlight) s_InFlight.Add(m_Task);
+        }
+        // For the player: lets the requests in flight finish (up to a time-out) before the next frame.
+        public static void WaitForRequests(int milliseconds)
+        {
+            Task[] tasks;
+            lock (s_InFlight) { s_InFlight.RemoveAll(t => t.IsCompleted); tasks = s_InFlight.ToArray(); }
+            if (tasks.Length > 0) Task.WaitAll(tasks, milliseconds);
+        }
+        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+
+        void Fetch(byte[] postData, Hashtable headers)
+        {
+            try
+            {
+                if (url.StartsWith("file://"))
+                {
+                    m_Bytes = File.ReadAllBytes(new Uri(url).LocalPath);
+                    return;
+                }
+                var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                if (postData != null) request.Content = new ByteArrayContent(postData);
+                if (headers != null)
+                    foreach (DictionaryEntry h in headers)
+                    {
+                        string key = h.Key.ToString(), value = h.Value?.ToString() ?? "";
+                        if (request.Content != null && key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
+                            request.Content.Headers.TryAddWithoutValidation(key, value);
+                        else request.Headers.TryAddWithoutValidation(key, value);
+                    }
+                if (postData != null && request.Content.Headers.ContentType == null)
+                    request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+                using (HttpResponseMessage response = s_Client.Send(request))
+                {
+                    var heads = new Dictionary<string, string> { { "STATUS", "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase } };
+                    foreach (var h in response.Headers.Concat(response.Content.Headers)) heads[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                    responseHeaders = heads;
+                    m_Bytes = response.Content.ReadAsByteArrayAsync().Result;
+                    if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                }
+            }
+            catch (Exception e) { error = (e.InnerException ?? e).Message; }
+            finally { m_bDone = true; }
+        }
+
+        public bool isDone { get { return m_bDone; } }
+        public float progress { get { return m_bDone ? 1f : 0f; } }
+        public byte[] bytes { get { return m_Bytes; } }
+        public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
+        public Texture2D texture { get { return m_Texture ?? (m_Texture = new Texture2D(2, 2)); } }
+        public AssetBundle assetBundle { get { return null; } }
+        public void Dispose() { }
+
+        public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
+        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }
+    }
+}

@@ -1,0 +1,87 @@
+// Stand-in for the Unity player: starts the game server stand-in on localhost, loads the first
+// scene of the scene list and runs frames; each input line goes to the game's own console
+// (CommandLine.Execute), except the player's own words: wait N, press <caption>, screen.
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var server = new GameServer.Server("http://localhost:8080/");
+            server.Start();
+            try
+            {
+                Start();
+                var lines = new BlockingCollection<string>();
+                new Thread(() => { string l; while ((l = Console.In.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+                bool bInteractive = !Console.IsInputRedirected;
+                while (!Application.quitRequested)
+                {
+                    if (lines.TryTake(out string line, bInteractive ? (int)(Runtime.FrameTime * 1000) : Timeout.Infinite)) Console.Write(Command(line));
+                    else if (lines.IsCompleted) break;
+                    else if (bInteractive) Runtime.Step();
+                }
+            }
+            finally { server.Stop(); }
+            return 0;
+        }
+
+        public static void Start()
+        {
+            Application.LoadLevel(Runtime.FirstScene);
+            Runtime.Step();
+        }
+
+        // Runs one input line and returns what it prints besides the game's own log.
+        public static string Command(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2);
+            switch (words[0].ToLowerInvariant())
+            {
+                case "": return "";
+                case "wait":
+                    int frames = words.Length > 1 && int.TryParse(words[1], out int n) ? n : 1;
+                    for (int i = 0; i < frames && !Application.quitRequested; i++) { WWW.WaitForRequests(5000); Runtime.Step(); }
+                    return "";
+                case "press":
+                    IMGUIState.Press(words.Length > 1 ? words[1] : "");
+                    Runtime.Step();
+                    return "";
+                case "screen": return Screen();
+                default:
+                    CommandLine.Execute(line);
+                    Runtime.Step();
+                    return "";
+            }
+        }
+
+        // The text stand-in for a look at the screen: the active objects under each root with what they show.
+        public static string Screen()
+        {
+            var sb = new StringBuilder("== scene " + Application.loadedLevelName + "\n");
+            foreach (GameObject root in Runtime.Roots().Where(r => r.activeInHierarchy)) Describe(root.transform, 0, sb);
+            sb.Append("== IMGUI\n");
+            foreach (string item in IMGUIState.LastPass) sb.Append("  ").Append(item).Append('\n');
+            return sb.ToString();
+        }
+        static void Describe(Transform t, int depth, StringBuilder sb)
+        {
+            var shown = new StringBuilder();
+            UILabel label = t.gameObject.GetComponents<UILabel>().FirstOrDefault();
+            if (label != null && !string.IsNullOrEmpty(label.text)) shown.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+            UISprite sprite = t.gameObject.GetComponents<UISprite>().FirstOrDefault();
+            if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) shown.Append(" [sprite ").Append(sprite.spriteName).Append(']');
+            UIInput input = t.gameObject.GetComponents<UIInput>().FirstOrDefault();
+            if (input != null) shown.Append(" [input ").Append(input.text).Append(']');
+            sb.Append(' ', 2 * depth).Append(t.name).Append(shown).Append('\n');
+            foreach (Transform child in t) if (child.gameObject.activeSelf) Describe(child, depth + 1, sb);
+        }
+    }
+}
