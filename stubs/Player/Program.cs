@@ -12,9 +12,13 @@ namespace Player
 {
     public static class Program
     {
+        // The stand-in server's address; the player points the game's web service at it before the
+        // first scene, so no run ever calls the remote addresses the game names.
+        public const string ServerURL = "http://localhost:8080/";
+
         public static int Main(string[] args)
         {
-            var server = new GameServer.Server("http://localhost:8080/");
+            var server = new GameServer.Server(ServerURL);
             server.Start();
             try
             {
@@ -35,9 +39,17 @@ namespace Player
 
         public static void Start()
         {
+            WebService.CWebService.CommandHandler(new[] { "setweburl", ServerURL });
             Application.LoadLevel(Runtime.FirstScene);
             Runtime.Step();
         }
+
+        // Typing reaches the game once its console (DebugMain, made by InitialPage) is up.
+        static void WaitForConsole()
+        {
+            for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<DebugMain>() == null && !Application.quitRequested; i++) Frame();
+        }
+        static void Frame() { WWW.WaitForRequests(5000); Runtime.Step(); }
 
         // Runs one input line and returns what it prints besides the game's own log.
         public static string Command(string line)
@@ -48,16 +60,17 @@ namespace Player
                 case "": return "";
                 case "wait":
                     int frames = words.Length > 1 && int.TryParse(words[1], out int n) ? n : 1;
-                    for (int i = 0; i < frames && !Application.quitRequested; i++) { WWW.WaitForRequests(5000); Runtime.Step(); }
+                    for (int i = 0; i < frames && !Application.quitRequested; i++) Frame();
                     return "";
                 case "press":
                     IMGUIState.Press(words.Length > 1 ? words[1] : "");
-                    Runtime.Step();
+                    Frame();
                     return "";
                 case "screen": return Screen();
                 default:
+                    WaitForConsole();
                     CommandLine.Execute(line);
-                    Runtime.Step();
+                    Frame();
                     return "";
             }
         }

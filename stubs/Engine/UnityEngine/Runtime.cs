@@ -33,6 +33,8 @@ namespace UnityEngine
         internal static Type FindType(string name)
         {
             if (s_Types.TryGetValue(name, out Type cached)) return cached;
+            // The game's scripts are Unity's Assembly-CSharp, loaded before any scene is.
+            try { Assembly.Load("Assembly-CSharp"); } catch (IOException) { }
             Type found = AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes)
                 .FirstOrDefault(t => (t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t));
             return s_Types[name] = found;
@@ -377,7 +379,7 @@ namespace UnityEngine
         // Drops every object and pending work: a fresh player.
         public static void Reset()
         {
-            foreach (GameObject go in s_Objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+            foreach (GameObject go in s_Objects) { go.m_bDestroyed = true; foreach (Component c in go.m_Components) c.m_bDestroyed = true; }
             s_Objects.Clear(); s_Coroutines.Clear(); s_Destroys.Clear(); s_Invokes.Clear();
             s_sPendingScene = null; s_Scenes = null;
             Time.Reset();
