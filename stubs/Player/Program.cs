@@ -81,7 +81,11 @@ namespace Player
             var sb = new StringBuilder("== scene " + Application.loadedLevelName + "\n");
             foreach (GameObject root in Runtime.Roots().Where(r => r.activeInHierarchy)) Describe(root.transform, 0, sb);
             sb.Append("== IMGUI\n");
-            foreach (string item in IMGUIState.LastPass) sb.Append("  ").Append(item).Append('\n');
+            foreach (string item in IMGUIState.LastPass)
+            {
+                string[] lines = item.Split('\n');   // a long text area shows its last lines
+                sb.Append("  ").Append(lines.Length > 6 ? "..." + string.Join("\n", lines.Skip(lines.Length - 6)) : item).Append('\n');
+            }
             return sb.ToString();
         }
         static void Describe(Transform t, int depth, StringBuilder sb)

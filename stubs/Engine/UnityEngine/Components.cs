@@ -319,7 +319,12 @@ namespace UnityEngine
         readonly List<string> m_ClipNames = new List<string>();
         readonly List<AnimationClip> m_Clips = new List<AnimationClip>();
 
-        public AnimationClip clip { get; set; }
+        AnimationClip m_Clip;
+        public AnimationClip clip
+        {
+            get { return m_Clip ?? (gameObject != null && gameObject.m_bPlaceholder ? m_Clip = new AnimationClip { name = "clip" } : null); }
+            set { m_Clip = value; }
+        }
         public WrapMode wrapMode { get; set; }
         public AnimationCullingType cullingType { get; set; }
 
@@ -331,7 +336,20 @@ namespace UnityEngine
             }
         }
 
-        public AnimationState this[string name] { get { return States.FirstOrDefault(s => s.name == name); } }
+        // A placeholder's art is missing: it answers any clip name with a blank clip.
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationState state = States.FirstOrDefault(s => s.name == name);
+                if (state == null && gameObject != null && gameObject.m_bPlaceholder && name != null)
+                {
+                    AddClip(new AnimationClip { name = name }, name);
+                    state = States.FirstOrDefault(s => s.name == name);
+                }
+                return state;
+            }
+        }
 
         public IEnumerator GetEnumerator() { return States.ToList().GetEnumerator(); }
 
@@ -340,7 +358,7 @@ namespace UnityEngine
         public void AddClip(AnimationClip clip, string newName)
         {
             if (clip == null) return;
-            AnimationState old = this[newName];
+            AnimationState old = States.FirstOrDefault(s => s.name == newName);
             if (old != null) Remove(old);
             int i = m_ClipNames.IndexOf(newName);
             if (i >= 0)
