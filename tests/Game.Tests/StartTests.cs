@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace Game.Tests
@@ -17,6 +19,20 @@ namespace Game.Tests
             Assert.Contains("4Lv \"LV:" + player.Level + "\"", screen);
             Assert.Contains("8SilverCoin\n        1Text \"" + player.Silver + "\"", screen);
             Assert.Contains("9GoldCoin\n        1Text \"" + player.Gold + "\"", screen);
+        }
+
+        [Fact]
+        public void AServerThatNeverAnswersBringsTheReconnectBox()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                WebService.CWebService.CommandHandler(new[] { "setweburl", "http://localhost:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/" });
+                Type("wait 1200");
+                Assert.Contains("2Message \"Connection lost. Tap to reconnect.\"", Type("screen"));
+            }
+            finally { silent.Stop(); }
         }
     }
 }

@@ -23,9 +23,11 @@ namespace UnityEngine
 
     public class WWW : IDisposable
     {
-        static readonly HttpClient s_Client = new HttpClient();
-        static readonly List<Task> s_InFlight = new List<Task>();
+        static readonly HttpClient s_Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+        static readonly List<WWW> s_InFlight = new List<WWW>();
         readonly Task m_Task;
+        readonly System.Threading.CancellationTokenSource m_Cancel = new System.Threading.CancellationTokenSource();
+        readonly DateTime m_Started = DateTime.UtcNow;
         byte[] m_Bytes = new byte[0];
         Texture2D m_Texture;
         volatile bool m_bDone;
@@ -41,14 +43,19 @@ namespace UnityEngine
         {
             this.url = url;
             m_Task = Task.Run(() => Fetch(postData, headers));
-            lock (s_InFlight) s_InFlight.Add(m_Task);
+            lock (s_InFlight) s_InFlight.Add(this);
         }
-        // For the player: lets the requests in flight finish (up to a time-out) before the next frame.
+        // For the player: lets each request in flight finish before the next frame, waiting for one
+        // at most the given time in all; a request that hangs longer is left to the game's time-out.
         public static void WaitForRequests(int milliseconds)
         {
-            Task[] tasks;
-            lock (s_InFlight) { s_InFlight.RemoveAll(t => t.IsCompleted); tasks = s_InFlight.ToArray(); }
-            if (tasks.Length > 0) Task.WaitAll(tasks, milliseconds);
+            WWW[] requests;
+            lock (s_InFlight) { s_InFlight.RemoveAll(w => w.m_bDone); requests = s_InFlight.ToArray(); }
+            foreach (WWW w in requests)
+            {
+                double left = milliseconds - (DateTime.UtcNow - w.m_Started).TotalMilliseconds;
+                if (left > 0) w.m_Task.Wait((int)left);
+            }
         }
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
@@ -73,7 +80,7 @@ namespace UnityEngine
                     }
                 if (postData != null && request.Content.Headers.ContentType == null)
                     request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-                using (HttpResponseMessage response = s_Client.Send(request))
+                using (HttpResponseMessage response = s_Client.Send(request, m_Cancel.Token))
                 {
                     var heads = new Dictionary<string, string> { { "STATUS", "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase } };
                     foreach (var h in response.Headers.Concat(response.Content.Headers)) heads[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
@@ -82,7 +89,7 @@ namespace UnityEngine
                     if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
-            catch (Exception e) { error = (e.InnerException ?? e).Message; }
+            catch (Exception e) { if (error == null) error = (e.InnerException ?? e).Message; }
             finally { m_bDone = true; }
         }
 
@@ -92,7 +99,8 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
         public Texture2D texture { get { return m_Texture ?? (m_Texture = new Texture2D(2, 2)); } }
         public AssetBundle assetBundle { get { return null; } }
-        public void Dispose() { }
+        // Aborts the request: it is done, with an error.
+        public void Dispose() { if (!m_bDone) { m_Cancel.Cancel(); error = "aborted"; m_bDone = true; } }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
         public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }

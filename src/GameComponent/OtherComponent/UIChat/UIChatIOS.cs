@@ -30,7 +30,7 @@ public class UIChatIOS : MonoBehaviour
 	public GameObject SystemChatBoxObj;
 	
 	public UIScrollBar ChatBoxScrollBar;
-	public ChannelButtonListIOS ChannelList;
+	public ChannelButtonList ChannelList;
 	public UILabel NameInput;
 	
 	private CMainPlayer m_PC;
