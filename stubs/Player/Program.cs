@@ -16,7 +16,7 @@ namespace Player
         // first scene, so no run ever calls the remote addresses the game names.
         public const string ServerURL = "http://localhost:8080/";
 
-        public static int Main(string[] args)
+        public static int Main()
         {
             var server = new GameServer.Server(ServerURL);
             server.Start();

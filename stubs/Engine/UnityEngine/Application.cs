@@ -6,7 +6,6 @@ namespace UnityEngine
         internal bool m_bDone;
         public bool isDone { get { return m_bDone; } }
         public float progress { get { return m_bDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Application
@@ -18,17 +17,13 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
         public static bool isWebPlayer { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        // What the player reads: a quit request, and the last URL the game asked to open.
+        // What the player reads: a quit request.
         public static bool quitRequested { get; private set; }
-        public static string lastOpenedURL { get; private set; }
 
         public static string loadedLevelName { get { return s_sLoadedLevelName; } }
-        public static int loadedLevel { get { return new System.Collections.Generic.List<string>(Runtime.Scenes.Keys).IndexOf(s_sLoadedLevelName); } }
         public static bool CanStreamedLevelBeLoaded(string levelName) { return Runtime.Scenes.ContainsKey(levelName); }
         public static void LoadLevel(string name) { Runtime.RequestScene(name); }
-        public static void LoadLevel(int index) { LoadLevel(new System.Collections.Generic.List<string>(Runtime.Scenes.Keys)[index]); }
         public static AsyncOperation LoadLevelAsync(string name)
         {
             var op = new AsyncOperation();
@@ -38,7 +33,7 @@ namespace UnityEngine
 
         public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; }
         public static void ExternalEval(string script) { Debug.Log("ExternalEval: " + script); }
-        public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
+        public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { quitRequested = true; }
     }
 }

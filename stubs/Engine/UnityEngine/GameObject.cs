@@ -47,7 +47,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) { return tag == t; }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
@@ -59,12 +58,6 @@ namespace UnityEngine
         public bool activeInHierarchy
         {
             get { return m_bActiveSelf && !m_bDestroyed && (m_Transform.parent == null ? !m_bAsset : m_Transform.parent.gameObject.activeInHierarchy); }
-        }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform t in m_Transform.m_Children.ToArray()) t.gameObject.SetActiveRecursively(state);
-            SetActive(state);
         }
         public void SetActive(bool value)
         {
@@ -93,11 +86,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components) if (c.GetType().Name == type) return c;
-            return null;
-        }
         public Component[] GetComponents(Type type) { return m_Components.Where(type.IsInstanceOfType).ToArray(); }
         public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
 
@@ -127,16 +115,9 @@ namespace UnityEngine
             found.AddRange(m_Components.Where(type.IsInstanceOfType));
             foreach (Transform child in m_Transform.m_Children) child.gameObject.CollectInChildren(type, includeInactive, found);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.parent)
-                foreach (Component c in t.gameObject.m_Components) if (c is T found) return found;
-            return default(T);
-        }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!activeInHierarchy) return;
@@ -145,15 +126,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && Runtime.CallMessage(mb, methodName, value, true)) bReceived = true;
             if (!bReceived && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = m_Transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         // By name among active objects, or by path from a root ("Root/Child/Leaf").
@@ -175,11 +147,9 @@ namespace UnityEngine
             }
             return Runtime.AllGameObjects().FirstOrDefault(go => go.name == path && go.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
+        public static GameObject FindGameObjectWithTag(string tag)
         {
-            return Runtime.AllGameObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
+            return Runtime.AllGameObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for what Unity's scenes and prefabs would hold: blank objects that make their
 // missing children and components when asked, and serialized fields as deserialization leaves them.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 

@@ -45,7 +45,6 @@ namespace UnityEngine
         }
 
         public static Object Load(string path) { return Load(path, null); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
             string key = path + "|" + type;

@@ -21,7 +21,7 @@ namespace UnityEngine
         static string s_sPendingScene;
         internal static AsyncOperation s_PendingLoad;
 
-        class Invocation { public MonoBehaviour m_Owner; public string m_sMethod; public float m_fTime, m_fRepeat; }
+        class Invocation { public MonoBehaviour m_Owner; public string m_sMethod; public float m_fTime; }
 
         public const float FrameTime = 1f / 30f;
 
@@ -65,7 +65,7 @@ namespace UnityEngine
             MethodInfo m = FindMethod(mb.GetType(), name, bWithValue && value != null);
             if (m == null) return false;
             object result = Call(mb, m, value);
-            if (result is IEnumerator routine) StartCoroutine(mb, routine, name);
+            if (result is IEnumerator routine) StartCoroutine(mb, routine);
             return true;
         }
         internal static object Invoke(MonoBehaviour mb, string name, object value)
@@ -101,7 +101,7 @@ namespace UnityEngine
                     else if (mb.m_bAwoken)
                     {
                         if (mb.enabled) CallMessage(mb, "OnDisable", null, false);
-                        StopCoroutines(mb, c => true);
+                        StopCoroutines(mb);
                     }
                 }
         }
@@ -113,15 +113,15 @@ namespace UnityEngine
         }
 
         // ---- coroutines and Invoke ---------------------------------------------------------------
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_sMethod = method };
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
             if (Advance(co)) s_Coroutines.Add(co);
             return co;
         }
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine co in s_Coroutines.Where(c => c.m_Owner == (object)owner && which(c)).ToArray()) { co.m_bDone = true; s_Coroutines.Remove(co); }
+            foreach (Coroutine co in s_Coroutines.Where(c => c.m_Owner == (object)owner).ToArray()) { co.m_bDone = true; s_Coroutines.Remove(co); }
         }
         // Runs a coroutine up to its next yield; false once it has ended.
         static bool Advance(Coroutine co)
@@ -132,48 +132,38 @@ namespace UnityEngine
             if (!bMore) { co.m_bDone = true; return false; }
             object y = co.m_Routine.Current;
             if (y is WaitForSeconds w) y = Time.time + w.m_fSeconds;
-            else if (y is IEnumerator nested) y = StartCoroutine(co.m_Owner, nested, null);
+            else if (y is IEnumerator nested) y = StartCoroutine(co.m_Owner, nested);
             co.m_Waiting = y;
             return true;
         }
-        static bool Ready(Coroutine co, bool bEndOfFrame)
+        static bool Ready(Coroutine co)
         {
             object y = co.m_Waiting;
-            if (y is WaitForEndOfFrame) return bEndOfFrame;
-            if (bEndOfFrame) return false;
             if (y is float until) return Time.time >= until;
             if (y is Coroutine other) return other.m_bDone;
             if (y is WWW www) return www.isDone;
             if (y is AsyncOperation op) return op.isDone;
             return true;
         }
-        static void RunCoroutines(bool bEndOfFrame)
+        static void RunCoroutines()
         {
             foreach (Coroutine co in s_Coroutines.ToArray())
             {
-                if (co.m_bDone || !Ready(co, bEndOfFrame)) continue;
+                if (co.m_bDone || !Ready(co)) continue;
                 if (co.m_Owner.m_bDestroyed) { co.m_bDone = true; s_Coroutines.Remove(co); continue; }
                 if (!Advance(co)) s_Coroutines.Remove(co);
             }
         }
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            s_Invokes.Add(new Invocation { m_Owner = owner, m_sMethod = method, m_fTime = Time.time + delay, m_fRepeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(i => i.m_Owner == (object)owner && (method == null || i.m_sMethod == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Any(i => i.m_Owner == (object)owner && (method == null || i.m_sMethod == method));
+            s_Invokes.Add(new Invocation { m_Owner = owner, m_sMethod = method, m_fTime = Time.time + delay });
         }
         static void RunInvokes()
         {
             foreach (Invocation inv in s_Invokes.ToArray())
             {
                 if (Time.time < inv.m_fTime || !s_Invokes.Contains(inv)) continue;
-                if (inv.m_fRepeat < 0f || inv.m_Owner.m_bDestroyed) s_Invokes.Remove(inv); else inv.m_fTime += Math.Max(inv.m_fRepeat, 0.0001f);
+                s_Invokes.Remove(inv);
                 if (!inv.m_Owner.m_bDestroyed && inv.m_Owner.isActiveAndEnabled) Invoke(inv.m_Owner, inv.m_sMethod, null);
             }
         }
@@ -199,13 +189,12 @@ namespace UnityEngine
                 if (!mb.m_bStarted && !mb.m_bDestroyed && mb.enabled && mb.gameObject.activeInHierarchy) { mb.m_bStarted = true; CallMessage(mb, "Start", null, false); }
             Each(live, "Update");
             RunInvokes();
-            RunCoroutines(false);
+            RunCoroutines();
             Animation.AdvanceAll(Time.deltaTime);
             Each(LiveBehaviours(), "LateUpdate");
             IMGUIState.BeginPass();
             Each(LiveBehaviours(), "OnGUI");
             IMGUIState.EndPass();
-            RunCoroutines(true);
             foreach (KeyValuePair<Object, float> d in s_Destroys.ToArray())
                 if (Time.time >= d.Value) { s_Destroys.Remove(d); DestroyNow(d.Key); }
         }
@@ -234,8 +223,8 @@ namespace UnityEngine
             {
                 if (bActive && mb.enabled) CallMessage(mb, "OnDisable", null, false);
                 CallMessage(mb, "OnDestroy", null, false);
-                StopCoroutines(mb, co => true);
-                CancelInvoke(mb, null);
+                StopCoroutines(mb);
+                s_Invokes.RemoveAll(i => i.m_Owner == (object)mb);
             }
             c.m_bDestroyed = true;
         }
@@ -373,7 +362,7 @@ namespace UnityEngine
             Application.s_sLoadedLevelName = scene;
             foreach (GameObject root in made) root.SetActive(true);
             if (s_PendingLoad != null) { s_PendingLoad.m_bDone = true; s_PendingLoad = null; }
-            foreach (MonoBehaviour mb in LiveBehaviours()) CallMessage(mb, "OnLevelWasLoaded", Application.loadedLevel, true);
+            foreach (MonoBehaviour mb in LiveBehaviours()) CallMessage(mb, "OnLevelWasLoaded", null, false);
         }
 
         // Drops every object and pending work: a fresh player.

@@ -7,15 +7,13 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float step)
         {
-            frameCount++;
             realtimeSinceStartup += step;
             deltaTime = step * timeScale;
             time += deltaTime;
         }
-        internal static void Reset() { deltaTime = time = realtimeSinceStartup = 0f; timeScale = 1f; frameCount = 0; }
+        internal static void Reset() { deltaTime = time = realtimeSinceStartup = 0f; timeScale = 1f; }
     }
 }

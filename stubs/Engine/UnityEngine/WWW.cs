@@ -14,9 +14,7 @@ namespace UnityEngine
     public class WWWForm
     {
         readonly List<string> m_Fields = new List<string>();
-        public Dictionary<string, string> headers { get; } = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
         public void AddField(string fieldName, string value) { m_Fields.Add(WWW.EscapeURL(fieldName) + "=" + WWW.EscapeURL(value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
         public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Encoding.UTF8.GetString(contents ?? new byte[0])); }
         public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields)); } }
     }
@@ -32,13 +30,11 @@ namespace UnityEngine
         Texture2D m_Texture;
         volatile bool m_bDone;
 
-        public string url { get; private set; }
+        readonly string url;
         public string error { get; private set; }
         public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, new Hashtable(form.headers)) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Hashtable headers)
         {
             this.url = url;
