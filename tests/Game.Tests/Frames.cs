@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -19,10 +20,21 @@ namespace Game.Tests
     public abstract class GameTest : PlayerTest
     {
         protected readonly GameServer.Server m_Server = new GameServer.Server(Player.Program.ServerURL);
+        readonly TextWriter m_Console = Console.Out;
+        protected readonly StringWriter m_Log = new StringWriter();
 
-        protected GameTest() { m_Server.Start(); Player.Program.Start(); }
-        public override void Dispose() { base.Dispose(); m_Server.Stop(); }
+        protected GameTest() { Console.SetOut(m_Log); m_Server.Start(); Player.Program.Start(); }
+        public override void Dispose() { base.Dispose(); m_Server.Stop(); Console.SetOut(m_Console); }
 
         protected static string Type(string line) { return Player.Program.Command(line); }
+
+        // Runs the lines as typed at the player, and fails on an exception the game logged on the way.
+        protected string Play(params string[] lines)
+        {
+            var shown = new System.Text.StringBuilder();
+            foreach (string line in lines) shown.Append(Type(line));
+            Assert.DoesNotContain("Exception", m_Log.ToString());
+            return shown.ToString();
+        }
     }
 }

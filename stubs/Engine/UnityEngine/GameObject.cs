@@ -89,13 +89,19 @@ namespace UnityEngine
         public Component[] GetComponents(Type type) { return m_Components.Where(type.IsInstanceOfType).ToArray(); }
         public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
 
+        // On a placeholder that has none, a blank one on the object itself.
         public Component GetComponentInChildren(Type type)
+        {
+            Component found = FindInChildren(type);
+            return found == null && m_bPlaceholder && activeInHierarchy && Placeholders.CanMake(type) ? GetComponent(type) : found;
+        }
+        Component FindInChildren(Type type)
         {
             if (!activeInHierarchy) return null;
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
             foreach (Transform child in m_Transform.m_Children)
             {
-                Component found = child.gameObject.GetComponentInChildren(type);
+                Component found = child.gameObject.FindInChildren(type);
                 if (found != null) return found;
             }
             return null;

@@ -1,7 +1,9 @@
 // Stand-in for what Unity's scenes and prefabs would hold: blank objects that make their
 // missing children and components when asked, and serialized fields as deserialization leaves them.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -41,12 +43,80 @@ namespace UnityEngine
                 for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!IsSerialized(f) || f.IsInitOnly || f.GetValue(c) != null) continue;
-                        object value = Blank(c.transform, f.Name, f.FieldType);
-                        if (value != null) f.SetValue(c, value);
+                        if (!IsSerialized(f) || f.IsInitOnly) continue;
+                        if (Content(t).TryGetValue(f.Name, out string spec)) f.SetValue(c, Blank(c.transform, f.Name, f.FieldType, spec));
+                        else if (f.GetValue(c) == null)
+                        {
+                            object value = Blank(c.transform, f.Name, f.FieldType);
+                            if (value != null) f.SetValue(c, value);
+                        }
                     }
+                foreach (var entry in Content(c.GetType()))
+                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+                        AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
+        }
+
+        // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
+        // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
+        // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
+        // optionally "with Component, Component": each element or child gets one child per component;
+        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        static Dictionary<string, List<string>> s_Content;
+        static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
+        static Dictionary<string, string> Content(Type t)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Content.TryGetValue(t.Name, out List<string> lines)) return s_None;
+            var content = new Dictionary<string, string>();
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                if (colon > 0) content[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+            }
+            return content;
+        }
+        static object Blank(Transform owner, string name, Type type, string spec)
+        {
+            if (!char.IsDigit(spec[0]))
+            {
+                int slash = spec.LastIndexOf('/');
+                return Blank(slash < 0 ? owner : owner.Find(spec.Substring(0, slash)), spec.Substring(slash + 1), type);
+            }
+            string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
+            int count = int.Parse(parts[0].Trim());
+            string[] with = parts.Length > 1 ? parts[1].Split(',').Select(s => s.Trim()).ToArray() : new string[0];
+            Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
+            if (element == null)
+            {
+                object value = Blank(owner, name, type);
+                AddChildren(value is GameObject go ? go.transform : (value as Component)?.transform, spec);
+                return value;
+            }
+            var items = (IList)Activator.CreateInstance(type, type.IsArray ? new object[] { count } : new object[0]);
+            for (int i = 0; i < count; i++)
+            {
+                object item = Blank(owner, name + i, element);
+                AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
+                if (type.IsArray) items[i] = item; else items.Add(item);
+            }
+            return items;
+        }
+        static void AddChildren(Transform parent, string spec)
+        {
+            if (parent == null) return;
+            string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
+            string[] with = parts.Length > 1 ? parts[1].Split(',').Select(s => s.Trim()).ToArray() : new string[0];
+            int count = int.Parse(parts[0].Trim());
+            for (int i = parent.childCount; i < count; i++) MakeChild(parent, i.ToString());
+            for (int i = 0; i < count; i++) AddCarriers(parent.GetChild(i), with);
+        }
+        // One child per component, carrying it: what GetComponent(s)InChildren finds below an element.
+        static void AddCarriers(Transform parent, string[] components)
+        {
+            if (parent == null) return;
+            for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
         }
         static object Blank(Transform owner, string name, Type type)
         {

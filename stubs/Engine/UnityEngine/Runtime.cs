@@ -317,18 +317,22 @@ namespace UnityEngine
             get
             {
                 if (s_Scenes != null) return s_Scenes;
-                s_Scenes = new Dictionary<string, List<string>>();
-                List<string> current = null;
-                string path = Path.Combine(Resources.Root, "SceneList.txt");
-                foreach (string raw in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
-                {
-                    string line = raw.Trim();
-                    if (line.Length == 0 || line.StartsWith("#")) continue;
-                    if (line.StartsWith("[")) s_Scenes[line.Trim('[', ']')] = current = new List<string>();
-                    else current?.Add(line);
-                }
-                return s_Scenes;
+                return s_Scenes = ReadSections("SceneList.txt");
             }
+        }
+        internal static Dictionary<string, List<string>> ReadSections(string file)
+        {
+            var sections = new Dictionary<string, List<string>>();
+            List<string> current = null;
+            string path = Path.Combine(Resources.Root, file);
+            foreach (string raw in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (line.StartsWith("[")) sections[line.Trim('[', ']')] = current = new List<string>();
+                else current?.Add(line);
+            }
+            return sections;
         }
         public static string FirstScene { get { return Scenes.Keys.FirstOrDefault(); } }
         internal static bool RequestScene(string name)
