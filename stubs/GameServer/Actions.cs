@@ -195,7 +195,7 @@ namespace GameServer
             }
             if (!action.StartsWith("login/"))
             {
-                if (S.Session == null || !tokens.Contains(S.Session)) return new JsonObject { ["AuthFail"] = true };
+                if (!tokens.Any(S.Sessions.Contains)) return new JsonObject { ["AuthFail"] = true };
                 if (S.Player == null && action != "player/getplayer" && action != "player/createplayer") return Error("no player");
             }
             return handler(new Request(json));
@@ -219,12 +219,14 @@ namespace GameServer
         JsonNode Login(Request r)
         {
             S.Session = Guid.NewGuid().ToString("N");
+            S.Sessions.Add(S.Session);
             return new JsonObject { ["result"] = true, ["account_id"] = State.AccountID };
         }
 
         JsonNode Logout(Request r)
         {
             S.Session = null;
+            S.Sessions.Clear();
             return new JsonObject { ["result"] = true };
         }
 

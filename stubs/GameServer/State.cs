@@ -137,6 +137,7 @@ namespace GameServer
 
         public Player Player;             // null until the player is created
         public string Session;            // the login token; null when logged out
+        public readonly HashSet<string> Sessions = new HashSet<string>();   // every token given since the last logout
         public List<Card> Cards = new List<Card>();
         public List<Pair> Team = new List<Pair>();
         public int HelperID;               // the hired helper, 0 when none

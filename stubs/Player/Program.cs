@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: starts the game server stand-in on localhost, loads the first
 // scene of the scene list and runs frames; each input line goes to the game's own console
-// (CommandLine.Execute), except the player's own words: wait N, press <caption>, screen.
+// (CommandLine.Execute), except the player's own words: wait N, press <caption or key>, type <field> <text>,
+// screen.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -49,7 +50,9 @@ namespace Player
         {
             for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<DebugMain>() == null && !Application.quitRequested; i++) Frame();
         }
-        static void Frame() { WWW.WaitForRequests(5000); Runtime.Step(); }
+        // A frame waits for the engine's requests and gives other threads (the game's HttpWebRequest
+        // replies) the moment a real frame would give them.
+        static void Frame() { WWW.WaitForRequests(5000); Thread.Sleep(1); Runtime.Step(); }
 
         // Runs one input line and returns what it prints besides the game's own log.
         public static string Command(string line)
@@ -64,6 +67,12 @@ namespace Player
                     return "";
                 case "press":
                     IMGUIState.Press(words.Length > 1 ? words[1] : "");
+                    Frame();
+                    return "";
+                case "type":
+                    string[] field = words.Length > 1 ? words[1].Split(new[] { ' ' }, 2) : new string[0];
+                    if (field.Length == 0 || !int.TryParse(field[0], out int number)) return "Usage: type <field number> <text>\n";
+                    IMGUIState.Type(number, field.Length > 1 ? field[1] : "");
                     Frame();
                     return "";
                 case "screen": return Screen();

@@ -4,12 +4,15 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     // The player's side of the GUI: it wraps each frame's OnGUI calls in a pass, reads what the
-    // last pass showed and presses a button by its caption (the press counts in the next pass).
+    // last pass showed, presses a button by its caption or a key by its name, and types into a
+    // text field by its number in the pass (the press and the text count in the next pass).
     public static class IMGUIState
     {
         static List<string> s_Current = new List<string>();
         static List<string> s_Last = new List<string>();
         static string s_sPress;
+        static readonly Dictionary<int, string> s_Typed = new Dictionary<int, string>();
+        static int s_iField;
 
         internal static bool InPass { get; private set; }
 
@@ -18,6 +21,7 @@ namespace UnityEngine
         public static void BeginPass()
         {
             s_Current = new List<string>();
+            s_iField = 0;
             InPass = true;
         }
 
@@ -26,9 +30,20 @@ namespace UnityEngine
             s_Last = s_Current;
             InPass = false;
             s_sPress = null;
+            s_Typed.Clear();
         }
 
         public static void Press(string caption) { s_sPress = caption; }
+        public static void Type(int field, string text) { s_Typed[field] = text; }
+        internal static bool IsPressed(string caption) { return s_sPress != null && s_sPress.Trim() == caption; }
+
+        // The next field of the pass: what was typed into it, else its text.
+        internal static string Field(string kind, string text)
+        {
+            if (s_Typed.TryGetValue(++s_iField, out string typed)) text = typed;
+            Add("[" + kind + " " + s_iField + "] " + text);
+            return text;
+        }
 
         internal static void Add(string line) { s_Current.Add(line); }
 
@@ -188,18 +203,12 @@ namespace UnityEngine
             return IMGUIState.TakePress(text) ? !value : value;
         }
 
-        // Typed text reaches the game through its console, not here: fields keep their value.
-        public static string TextField(string text, params GUILayoutOption[] options)
-        {
-            IMGUIState.Add("[field] " + text);
-            return text;
-        }
+        public static string TextField(string text, params GUILayoutOption[] options) { return IMGUIState.Field("field", text); }
 
         public static string TextArea(string text, params GUILayoutOption[] options) { return TextArea(text, null, options); }
         public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            IMGUIState.Add("[area] " + text);
-            return text;
+            return IMGUIState.Field("area", text);
         }
     }
 }

@@ -25,8 +25,9 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        // A key is pressed by the player's press with its name, for one frame.
+        public static bool GetKey(KeyCode key) { return IMGUIState.IsPressed(key.ToString()); }
+        public static bool GetKeyUp(KeyCode key) { return IMGUIState.IsPressed(key.ToString()); }
     }
 
     public static class Screen
