@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: starts the game server stand-in on localhost, loads the first
 // scene of the scene list and runs frames; each input line goes to the game's own console
-// (CommandLine.Execute), except the player's own words: wait N, press <caption>, screen.
+// (CommandLine.Execute), except the player's own words: wait N, press <caption>, tap <object>, screen.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -65,6 +65,12 @@ namespace Player
                 case "press":
                     IMGUIState.Press(words.Length > 1 ? words[1] : "");
                     Frame();
+                    return "";
+                case "tap":
+                    GameObject tapped = GameObject.Find(words.Length > 1 ? words[1] : "");
+                    TouchState.Tap(tapped == null ? null : tapped.GetComponents<Collider>().FirstOrDefault());
+                    Frame();
+                    TouchState.Tap(null);
                     return "";
                 case "screen": return Screen();
                 default:

@@ -55,13 +55,18 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
-    // Nothing is simulated: no ray ever hits a collider.
+    // Nothing is simulated, and a blank scene has no shapes to aim at: a ray cast during the
+    // player's tap hits the collider tapped, while that is enabled on an active object.
     public static class Physics
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
-            return false;
+            Collider touched = TouchState.s_Touched;
+            if (touched == null || !touched.enabled || !touched.gameObject.activeInHierarchy) return false;
+            hitInfo.collider = touched;
+            hitInfo.point = touched.transform.position;
+            return true;
         }
     }
 
@@ -139,7 +144,8 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public Material material
         {
-            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
+            // A placeholder's art is missing: it has a blank material.
+            get { return m_Materials.Length > 0 ? m_Materials[0] : gameObject.m_bPlaceholder ? material = new Material((Shader)null) { name = name } : null; }
             set
             {
                 if (m_Materials.Length == 0) m_Materials = new Material[1];

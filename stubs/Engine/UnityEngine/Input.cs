@@ -14,7 +14,15 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No keyboard, mouse or touch screen here: nothing is ever held or touched.
+    // The player's finger (its word "tap <object>"): the mouse button goes down on an object's
+    // collider for one frame.
+    public static class TouchState
+    {
+        internal static Collider s_Touched;
+        public static void Tap(Collider collider) { s_Touched = collider; }
+    }
+
+    // No keyboard or touch screen here; the mouse button goes down only for the player's tap.
     public static class Input
     {
         public static int touchCount { get { return 0; } }
@@ -23,7 +31,7 @@ namespace UnityEngine
             throw new ArgumentException("Index out of bounds.");
         }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && TouchState.s_Touched != null; }
         public static bool GetMouseButtonUp(int button) { return false; }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }

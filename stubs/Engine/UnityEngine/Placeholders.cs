@@ -77,6 +77,29 @@ namespace UnityEngine
             }
             return content;
         }
+        // A prefab's own section ("[path/of/prefab]", the scene list's form): "child/path: Behaviour, ..."
+        // puts the project's behaviours on it ("." the prefab's own object), "child/path: N" N children.
+        internal static void FillPrefab(GameObject go, string path)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                string at = line.Substring(0, colon).Trim(), spec = line.Substring(colon + 1).Trim();
+                Transform t = at == "." ? go.transform : go.transform.Find(at);
+                if (char.IsDigit(spec[0])) AddChildren(t, spec);
+                else foreach (string type in spec.Split(',')) t.gameObject.AddComponent(Runtime.FindType(type.Trim()));
+            }
+        }
+        // Art the code loads without a type and casts ("[untyped Type]" sections of path beginnings).
+        internal static Type Untyped(string path)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            foreach (var section in s_Content)
+                if (section.Key.StartsWith("untyped ") && section.Value.Any(path.StartsWith)) return typeof(Placeholders).Assembly.GetType("UnityEngine." + section.Key.Substring(8));
+            return null;
+        }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
             if (!char.IsDigit(spec[0]))
@@ -125,6 +148,8 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(GameObject)) return owner.Find(name).gameObject;
             if (type == typeof(Transform)) return owner.Find(name);
+            // A field of the base type refers to an asset: a blank prefab.
+            if (type == typeof(Object)) { GameObject prefab = Make(name); prefab.m_bAsset = true; return prefab; }
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
             if (CanMake(type) && !s_Filling.Contains(type))
             {

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset: data files under src/Assets/Resources load as
-// TextAssets; anything else (prefab, texture, sound...) loads as a blank placeholder of the asked type.
+// TextAssets; anything else (prefab, texture, sound...) loads as a blank placeholder of the asked type
+// (a prefab holds what PrefabList.txt says of it; art loaded with no type is of the type named there).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,10 +56,16 @@ namespace UnityEngine
             if (file != null && (type == null || type.IsAssignableFrom(typeof(TextAsset))))
                 asset = new TextAsset { name = name, bytes = File.ReadAllBytes(file) };
             else if (type == typeof(TextAsset)) return null;
+            else if (type == null && Placeholders.Untyped(path) != null)
+            {
+                asset = (Object)Activator.CreateInstance(Placeholders.Untyped(path), true);
+                asset.name = name;
+            }
             else if (type == null || type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = Placeholders.Make(name);
                 go.m_bAsset = true;
+                Placeholders.FillPrefab(go, path);
                 asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             else
