@@ -228,7 +228,7 @@ namespace GameServer
                 Player p = state.Player;
                 p.Silver = 20000;
                 p.Gold = 500;
-                p.FriendPoint = 1000;
+                p.FriendPoint = 2000;
                 p.ActivityPoint = 100;
 
                 foreach (int id in Seeds.Cards)
