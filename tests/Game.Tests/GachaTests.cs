@@ -9,7 +9,7 @@ namespace Game.Tests
         string Draw(string gacha, string draw, params string[] after)
         {
             return Play(new[] { "switchweb Local", "wait 200", "sendmessage UI_Root(2D) OnGacha", "wait 150", "sendmessage UI_Root(2D) " + gacha, "wait 30",
-                "sendmessage UI_Root(2D) " + draw, "wait 150", "tap GachaScene(Clone)/box", "wait 45", "screen", "wait 450", "screen" }.Concat(after).ToArray());
+                "sendmessage UI_Root(2D) " + draw, "wait 150", "tap GachaScene(Clone)/box", "wait 40", "screen", "wait 450", "screen" }.Concat(after).ToArray());
         }
         static string Name(int id) { return CDaemon<CommonData>.Instance.m_pCharacterDataNameTable.m_mapEntry[id].m_sCharacterName; }
 
@@ -51,7 +51,9 @@ namespace Game.Tests
             int points = s.Player.ActivityPoint;
             string shown = Draw("_OnActivityButtonClicked", "_OnDrawButtonClicked");
             Assert.Equal(points - 100, s.Player.ActivityPoint);
-            Assert.Contains("m_CharacterName \"" + Name(s.Cards.Last().InfoID) + "\"", shown);
+            int id = s.Cards.Last().InfoID, box = CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[id].m_iBox - 1;
+            Assert.Contains("m_CharacterName \"" + Name(id) + "\"", shown);
+            Assert.Contains(box > 2 ? "box\n    gacha_goldbox(Clone)" : "box\n    gacha_silverbox(Clone)", shown);    // the event's cards shine by rank
 
             m_Server.Tables.Rows("Activity").RemoveAll(row => row[1] == "8");
             shown = Play("loadscene Gacha", "wait 150", "screen");
@@ -82,6 +84,7 @@ namespace Game.Tests
             int gold = s.Player.Gold;
             while (s.Cards.Count < 40) s.AddCard(1001, 1);     // level 1's card capacity (PlayerLevelData)
             Assert.Contains("2Message \"Your card storage is full.\"", Play(draw));
+            Assert.Equal(gold, s.Player.Gold);
 
             s.Cards.RemoveAt(0);
             s.Player.Gold = 0;
