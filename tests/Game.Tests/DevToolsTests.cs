@@ -19,7 +19,7 @@ namespace Game.Tests
         public void WebServiceTestLogsInAndShowsTheReplyToAnAction()
         {
             string screen = Play("switchweb Local", "wait 200", "loadscene DebugTools", "wait 30", "press WebServiceTest",
-                "press  HttpWebRequest", "type 3 player/getplayer", "press Submit", "wait 30", "screen");
+                "press  HttpWebRequest", "type 3 player/getplayer", "press Submit", "wait 30", "screen", "press  WWW");
 
             Assert.Contains("Account: [ 1001, \"test\" ]", screen);
             Assert.DoesNotContain("Server Time: N/A", screen);
