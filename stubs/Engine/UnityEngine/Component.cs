@@ -9,6 +9,12 @@ namespace UnityEngine
         internal GameObject m_GameObject;
 
         public GameObject gameObject { get { return m_GameObject; } }
+        // A component's name is its object's.
+        public override string name
+        {
+            get { return base.name; }
+            set { if (m_GameObject != null && m_GameObject.name != value) m_GameObject.name = value; else base.name = value; }
+        }
         public Transform transform { get { return m_GameObject?.transform; } }
         public Animation animation { get { return m_GameObject.animation; } }
         public Renderer renderer { get { return m_GameObject.renderer; } }
@@ -25,6 +31,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
     }
 

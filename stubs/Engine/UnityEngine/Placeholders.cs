@@ -58,6 +58,38 @@ namespace UnityEngine
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
         }
 
+        // The behaviours a prefab carries where no code adds them (PrefabList.txt "[path/of/prefab]" sections,
+        // "child/path: Behaviour, Behaviour" lines, "." the prefab itself), put on the loaded asset; behaviours
+        // on one object refer to each other where a field asks for the other's type.
+        internal static void AddBehaviours(GameObject prefab, string path)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            var added = new List<Component>();
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                string at = line.Substring(0, colon).Trim();
+                GameObject go = at == "." ? prefab : prefab.transform.Find(at).gameObject;
+                foreach (string typeName in line.Substring(colon + 1).Split(','))
+                {
+                    var c = (Component)Activator.CreateInstance(Runtime.FindType(typeName.Trim()), true);
+                    go.Attach(c);
+                    added.Add(c);
+                }
+            }
+            foreach (Component c in added)
+            {
+                for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        Component sibling = added.FirstOrDefault(o => o != c && o.gameObject == c.gameObject && f.FieldType.IsInstanceOfType(o));
+                        if (IsSerialized(f) && sibling != null && f.GetValue(c) == null) f.SetValue(c, sibling);
+                    }
+                FillFields(c);
+            }
+        }
+
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
@@ -97,7 +129,7 @@ namespace UnityEngine
             var items = (IList)Activator.CreateInstance(type, type.IsArray ? new object[] { count } : new object[0]);
             for (int i = 0; i < count; i++)
             {
-                object item = Blank(owner, name + i, element);
+                object item = Blank(owner, name + i, element, true);
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
@@ -118,7 +150,8 @@ namespace UnityEngine
             if (parent == null) return;
             for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
         }
-        static object Blank(Transform owner, string name, Type type)
+        // An element of a counted array is a shown part of its window (bShown), not a window of its own.
+        static object Blank(Transform owner, string name, Type type, bool bShown = false)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -131,7 +164,7 @@ namespace UnityEngine
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
                 // closed until the game shows it.
                 GameObject child = owner.Find(name).gameObject;
-                if (child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
+                if (!bShown && child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
                 return child.GetComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !type.IsAbstract
