@@ -326,7 +326,7 @@ namespace GameServer
     // server's own gacha pools (gold, friend points, event).
     public static class Seeds
     {
-        public static readonly int[] Cards = { 1002, 1003, 2002, 2003, 1001, 1001 };
+        public static readonly int[] Cards = { 1002, 1003, 2002, 2003, 1001, 1001, 1005, 1006, 2004, 2004 };
         public static readonly int[] Items = { 30001, 10001, 10001, 10002, 20001, 30002, 40001 };
         public static readonly (string name, int level, int robot, int pilot)[] Others =
         {
