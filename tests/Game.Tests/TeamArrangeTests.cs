@@ -31,12 +31,11 @@ namespace Game.Tests
         [Fact]
         public void APairPutInASlotIsSavedOnExit()
         {
-            string shown = Open(Pair(1, 3, 3).Concat(new[] { "screen", Exit, "wait 100", "screen" }).ToArray());
+            string shown = Open(Pair(1, 3, 3).Concat(Pair(2, 4, 4)).Concat(new[] { "screen", Exit, "wait 100", "screen" }).ToArray());
 
-            Assert.Contains("Leadership: 12 / 30", shown);
-            Assert.Equal(2, S.Team.Count);
-            Assert.Equal(1002, Info(S.Team[1].Robot));
-            Assert.Equal(2003, Info(S.Team[1].Pilot));
+            Assert.Contains("Leadership: 18 / 30", shown);
+            Assert.Equal(3, S.Team.Count);
+            Assert.Equal(new[] { 1002, 2003, 1003, 2002 }, new[] { S.Team[1].Robot, S.Team[1].Pilot, S.Team[2].Robot, S.Team[2].Pilot }.Select(Info));
             string room = shown.Substring(shown.LastIndexOf("== scene"));
             Assert.DoesNotContain("UITeamArrange(Clone)", room);
             Assert.Contains("m_uiName \"Tidebreaker\"", room);
