@@ -78,18 +78,36 @@ namespace UnityEngine
             return content;
         }
         // A prefab's own section ("[path/of/prefab]", the scene list's form): "child/path: Behaviour, ..."
-        // puts the project's behaviours on it ("." the prefab's own object), "child/path: N" N children.
-        internal static void FillPrefab(GameObject go, string path)
+        // puts the project's behaviours on it where no code adds them ("." the prefab's own object;
+        // behaviours on one object refer to each other where a field asks for the other's type),
+        // "child/path: N" gives it N children.
+        internal static void FillPrefab(GameObject prefab, string path)
         {
             if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
             if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            var added = new List<Component>();
             foreach (string line in lines)
             {
                 int colon = line.IndexOf(':');
                 string at = line.Substring(0, colon).Trim(), spec = line.Substring(colon + 1).Trim();
-                Transform t = at == "." ? go.transform : go.transform.Find(at);
-                if (char.IsDigit(spec[0])) AddChildren(t, spec);
-                else foreach (string type in spec.Split(',')) t.gameObject.AddComponent(Runtime.FindType(type.Trim()));
+                Transform t = at == "." ? prefab.transform : prefab.transform.Find(at);
+                if (char.IsDigit(spec[0])) { AddChildren(t, spec); continue; }
+                foreach (string typeName in spec.Split(','))
+                {
+                    var c = (Component)Activator.CreateInstance(Runtime.FindType(typeName.Trim()), true);
+                    t.gameObject.Attach(c);
+                    added.Add(c);
+                }
+            }
+            foreach (Component c in added)
+            {
+                for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        Component sibling = added.FirstOrDefault(o => o != c && o.gameObject == c.gameObject && f.FieldType.IsInstanceOfType(o));
+                        if (IsSerialized(f) && sibling != null && f.GetValue(c) == null) f.SetValue(c, sibling);
+                    }
+                FillFields(c);
             }
         }
         // Art the code loads without a type and casts ("[untyped Type]" sections of path beginnings).
@@ -120,7 +138,7 @@ namespace UnityEngine
             var items = (IList)Activator.CreateInstance(type, type.IsArray ? new object[] { count } : new object[0]);
             for (int i = 0; i < count; i++)
             {
-                object item = Blank(owner, name + i, element);
+                object item = Blank(owner, name + i, element, true);
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
@@ -141,7 +159,8 @@ namespace UnityEngine
             if (parent == null) return;
             for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
         }
-        static object Blank(Transform owner, string name, Type type)
+        // An element of a counted array is a shown part of its window (bShown), not a window of its own.
+        static object Blank(Transform owner, string name, Type type, bool bShown = false)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -156,7 +175,7 @@ namespace UnityEngine
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
                 // closed until the game shows it.
                 GameObject child = owner.Find(name).gameObject;
-                if (child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
+                if (!bShown && child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
                 return child.GetComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !type.IsAbstract
