@@ -161,7 +161,7 @@ namespace GameServer
                 { "chat/getsid", r => JsonValue.Create(S.Chat.Count == 0 ? 0 : S.Chat[S.Chat.Count - 1].Sid) },
                 { "chat/adddailog", AddDialog },
                 { "chat/getdailogbysid", GetDialogs },
-                { "bulletin/news", r => new JsonObject { ["message"] = string.Empty, ["pic"] = string.Empty, ["url"] = string.Empty } },
+                { "bulletin/news", r => new JsonObject { ["message"] = S.Bulletin[0], ["pic"] = S.Bulletin[1], ["url"] = S.Bulletin[2] } },
 
                 { "shop/query_isCoin", r => new JsonObject { ["isCoin"] = S.IsCoin } },
                 { "shop/spend_isCoin", SpendIsCoin },

@@ -82,6 +82,8 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
+            // A widget's object holds one widget: asked for another kind, it has none.
+            if (typeof(UIWidget).IsAssignableFrom(type) && m_Components.Any(c => c is UIWidget)) return null;
             if (m_bPlaceholder && Placeholders.CanMake(type)) return AddComponent(type);
             return null;
         }

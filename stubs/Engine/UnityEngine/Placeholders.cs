@@ -77,6 +77,20 @@ namespace UnityEngine
             }
             return content;
         }
+        // A prefab's own behaviours (PrefabList.txt): a "[prefab/path]" section of "child/path: Component,
+        // Component" lines, "." the prefab's root; they come along when the prefab is instantiated.
+        internal static void AddBehaviours(GameObject prefab, string path)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                string at = line.Substring(0, colon).Trim();
+                GameObject go = at == "." ? prefab : prefab.transform.Find(at).gameObject;
+                foreach (string type in line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0)) go.AddComponent(Runtime.FindType(type));
+            }
+        }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
             if (!char.IsDigit(spec[0]))

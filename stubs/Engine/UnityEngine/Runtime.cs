@@ -77,8 +77,14 @@ namespace UnityEngine
         static object Call(MonoBehaviour mb, MethodInfo m, object value)
         {
             ParameterInfo[] ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
-            try { return m.Invoke(mb, args); }
+            try
+            {
+                // A value typed at the console comes as text: it reaches a bool or number parameter converted.
+                if (ps.Length > 0 && value is string text && ps[0].ParameterType.IsPrimitive) value = Convert.ChangeType(text, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+                return m.Invoke(mb, args);
+            }
+            catch (FormatException e) { Debug.LogException(e); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (ArgumentException e) { Debug.LogException(e); }
             return null;

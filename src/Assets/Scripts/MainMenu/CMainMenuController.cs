@@ -158,6 +158,7 @@ public class CMainMenuController : MonoBehaviour, INewGuideListener
             {
                 onRewardUI.onClose = delegate()
                 {
+                    CDaemon<CUITool>.Instance.OnRelease("ScenePageData/UISignInGift/UISignInGift");
                     DestroyModalCollider();
                     CheckLoginOpenActivity();
                 };
