@@ -76,6 +76,13 @@ namespace GameServer
         {
             HttpListenerRequest request = context.Request;
             string path = request.Url.AbsolutePath;
+            if (path.StartsWith(m_Path + "news/"))
+            {
+                // The news picture the bulletin names is here (a blank picture); others are not.
+                context.Response.StatusCode = State.Bulletin[1].EndsWith(path) ? 200 : 404;
+                context.Response.Close();
+                return;
+            }
             string action = (path.StartsWith(m_Path) ? path.Substring(m_Path.Length) : path).Trim('/');
             string body;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();

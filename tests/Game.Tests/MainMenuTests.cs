@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -61,6 +63,17 @@ namespace Game.Tests
             Assert.Contains("UISignInGift(Clone)", Type("screen"));
             Play("sendmessage " + SignIn + " OnClose", "wait 20");
             Assert.Contains("m_Announcement \"Welcome to M2 Legend of Mech Heroes!", Type("screen"));
+        }
+
+        [Theory]
+        [InlineData("http://localhost:8080/news/today.png", true)]
+        [InlineData("http://localhost:9/news/today.png", false)]
+        public void ANewsPictureShowsOnlyWhenItLoads(string picture, bool shown)
+        {
+            m_Server.State.Bulletin = new[] { string.Empty, picture, string.Empty };
+            string screen = Enter(false) + Type("screen");
+            Assert.Equal(shown, screen.Contains("UIBulltin(Clone)\n        2Texture\n"));
+            Assert.Equal(!shown, screen.Contains("UISignInGift(Clone)"));
         }
 
         [Fact]
@@ -183,6 +196,22 @@ namespace Game.Tests
             screen = Type("screen");
             Assert.DoesNotContain("UIMessageBox(Clone)", screen);
             Assert.Contains("UIInGamePurchase(Clone)", screen);
+        }
+    
+        [Fact]
+        public void AnAnswerWaitedForShowsTheConnectingSign()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                Enter();
+                Play("sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", "wait 20");
+                Type("setweburl http://localhost:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/");
+                Type("sendmessage UI_Root(2D) OnMail");
+                Assert.Contains("UIConnect(Clone)\n        m_Label \"Connecting...\"", Type("screen"));
+            }
+            finally { silent.Stop(); }
         }
     }
 }
