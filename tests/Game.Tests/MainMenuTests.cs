@@ -15,11 +15,13 @@ namespace Game.Tests
 
         static string Text(int id) { return CDaemon<CommonData>.Instance.UIContent(id); }
 
-        // Enters the main menu and closes the sign-in window that opens on the first entry of the day.
-        string Enter(bool closeSignIn = true)
+        const string CloseNews = "sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose";
+
+        // Enters the main menu and closes the sign-in window and the announcement that follows it.
+        string Enter(bool close = true)
         {
             string shown = Play("switchweb Local", "wait 200");
-            if (closeSignIn) Play("sendmessage " + SignIn + " OnClose", "wait 20");
+            if (close) Play("sendmessage " + SignIn + " OnClose", "wait 20", CloseNews, "wait 20");
             return shown;
         }
 
@@ -49,7 +51,7 @@ namespace Game.Tests
             Assert.Contains("3Mail\n            Text \"Mail\"\n            TipTexture", screen);
             Assert.DoesNotContain("2Community\n            Text \"Friends\"\n            TipTexture", screen);
         }
-    
+
         [Fact]
         public void EnteringShowsTheNewsThenTheSignInThenTheAnnouncement()
         {
@@ -95,8 +97,7 @@ namespace Game.Tests
         {
             Enter(false);
             Play("sendmessage " + SignIn + " SetGift2", "sendmessage " + SignIn + "/10001:Item OnClick", "wait 20");
-            Assert.Contains("UISubItemDialog(Clone)", Type("screen"));
-            Assert.Contains("2Name \"Alloy Plate\"", Type("screen"));
+            Assert.Contains("UIDetailItem(Clone)\n                  1Icon\n                    1CardSprite\n                    3Quality [sprite m11_p9]\n                  2Name \"Alloy Plate\"", Type("screen"));
         }
 
         [Fact]
@@ -112,7 +113,7 @@ namespace Game.Tests
             Assert.Contains("UIPresent(Clone)\n            10001:Item\n", screen);
             Play("sendmessage " + SignIn + " OnClose", "wait 20");
             Assert.Equal(items + 2, plates());
-            Play("sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", "wait 20", "sendmessage UI_Root(2D) OnReward", "wait 20");
+            Play(CloseNews, "wait 20", "sendmessage UI_Root(2D) OnReward", "wait 20");
             screen = Type("screen");
             Assert.Contains("SignInDays \"Signed in 2 days this month\"", screen);
             Assert.DoesNotContain("UIPresent(Clone)", screen);
@@ -144,7 +145,7 @@ namespace Game.Tests
         {
             Play("switchweb Local", "wait 200", "sendmessage UI_Root(2D) OnSetting", "wait 5");
             Assert.DoesNotContain("UIOptionSetting(Clone)", Type("screen"));
-            Play("sendmessage " + SignIn + " OnClose", "wait 20", "sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", "wait 20");
+            Play("sendmessage " + SignIn + " OnClose", "wait 20", CloseNews, "wait 20");
             Play("sendmessage UI_Root(2D) OnSetting", "wait 5", "sendmessage UI_Root(2D) OnActivity", "wait 5");
             string screen = Type("screen");
             Assert.Contains("UIOptionSetting(Clone)", screen);
@@ -156,7 +157,7 @@ namespace Game.Tests
         {
             Enter();
             string options = Dialog + "UIOptionSetting(Clone)";
-            Play("sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", "wait 20", "sendmessage UI_Root(2D) OnSetting", "wait 20");
+            Play("sendmessage UI_Root(2D) OnSetting", "wait 20");
             Assert.Contains("LougoutLabel \"" + Text(19005) + "\"", Type("screen"));
             GameObject.Find(options + "/m_uiMusicScrollBar").GetComponent<UIScrollBar>().scrollValue = 0.4f;
             Play("sendmessage " + options + " OnMusicSwitch false", "sendmessage " + options + " OnAVGReplaySwitch true", "sendmessage " + options + " OnClose", "wait 20");
@@ -174,7 +175,7 @@ namespace Game.Tests
         public void CallServiceAndFacebookOpenTheirPages()
         {
             Enter();
-            Play("sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", "wait 20", "sendmessage UI_Root(2D) OnSetting", "wait 20");
+            Play("sendmessage UI_Root(2D) OnSetting", "wait 20");
             Play("sendmessage " + Dialog + "UIOptionSetting(Clone) OnCallService", "sendmessage UI_Root(2D) OnFacebook");
             Assert.Contains("OpenURL: " + Text(19007) + "\n", m_Log.ToString());
             Assert.Contains("OpenURL: http://localhost:8080/community\n", m_Log.ToString());
@@ -185,7 +186,7 @@ namespace Game.Tests
         {
             m_Server.State.Player.ItemCapacity = 5;
             Enter();
-            Play("sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", "wait 20", "sendmessage UI_Root(2D) OnMission", "wait 5");
+            Play("sendmessage UI_Root(2D) OnMission", "wait 5");
             string screen = Type("screen");
             Assert.Contains("2Message \"" + Text(100007) + "\"", screen);
             Assert.DoesNotContain("MissionMainUI(Clone)", screen);
@@ -197,7 +198,7 @@ namespace Game.Tests
             Assert.DoesNotContain("UIMessageBox(Clone)", screen);
             Assert.Contains("UIInGamePurchase(Clone)", screen);
         }
-    
+
         [Fact]
         public void AnAnswerWaitedForShowsTheConnectingSign()
         {
@@ -206,7 +207,6 @@ namespace Game.Tests
             try
             {
                 Enter();
-                Play("sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", "wait 20");
                 Type("setweburl http://localhost:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/");
                 Type("sendmessage UI_Root(2D) OnMail");
                 Assert.Contains("UIConnect(Clone)\n        m_Label \"Connecting...\"", Type("screen"));
