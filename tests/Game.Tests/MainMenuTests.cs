@@ -213,5 +213,16 @@ namespace Game.Tests
             }
             finally { silent.Stop(); }
         }
+    
+        [Fact]
+        public void TheToolbarStretchesOpenAndBackClosed()
+        {
+            Enter();
+            Transform panel = GameObject.Find("UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar/0DraggablePanel").transform;
+            Play("sendmessage UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar OnStretch", "wait 60");
+            Assert.Equal(-305f, panel.localPosition.x, 0);
+            Play("sendmessage UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar OnStretch", "wait 60");
+            Assert.Equal(-36f, panel.localPosition.x, 0);
+        }
     }
 }
