@@ -2,6 +2,7 @@
 // each POST <action> with its form field byte_data, decodes it the way CWebService.EncryptPostData encodes
 // it (hex, header XOR, body XOR from the index in bytes 0-1, md5 of the body in bytes 2-17) and answers
 // with the JSON the action computes from the state. Login hands out a session (cookie and TOKEN header).
+// A GET under news/ is a picture the news names: a blank one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,8 +79,8 @@ namespace GameServer
             string path = request.Url.AbsolutePath;
             if (path.StartsWith(m_Path + "news/"))
             {
-                // The news picture the bulletin names is here (a blank picture); others are not.
-                context.Response.StatusCode = State.Bulletin[1].EndsWith(path) ? 200 : 404;
+                // The pictures the news (bulletin/news) names: blank ones.
+                context.Response.StatusCode = 200;
                 context.Response.Close();
                 return;
             }

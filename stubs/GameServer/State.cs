@@ -1,5 +1,5 @@
 // Stand-in for the game server's database: the one account the server keeps in memory (player, cards,
-// team, items, mails, other players and friendship, missions, sign-in, options, chat, shop balance,
+// team, items, mails, other players and friendship, missions, sign-in, options, news, chat, shop balance,
 // the fight in progress), built from a small seed and changed by the actions.
 using System;
 using System.Collections.Generic;
