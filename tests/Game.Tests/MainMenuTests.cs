@@ -65,6 +65,10 @@ namespace Game.Tests
             Assert.Contains("UISignInGift(Clone)", Type("screen"));
             Play("sendmessage " + SignIn + " OnClose", "wait 20");
             Assert.Contains("m_Announcement \"Welcome to M2 Legend of Mech Heroes!", Type("screen"));
+            Play(CloseNews, "wait 20", "loadscene MainMenu", "wait 200");
+            screen = Type("screen");
+            Assert.DoesNotContain("UIBulltin(Clone)", screen);
+            Assert.DoesNotContain("UIAnnouncement(Clone)", screen);
         }
 
         [Theory]
