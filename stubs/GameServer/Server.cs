@@ -2,6 +2,7 @@
 // each POST <action> with its form field byte_data, decodes it the way CWebService.EncryptPostData encodes
 // it (hex, header XOR, body XOR from the index in bytes 0-1, md5 of the body in bytes 2-17) and answers
 // with the JSON the action computes from the state. Login hands out a session (cookie and TOKEN header).
+// A GET under news/ is a picture the news names: a blank one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +77,13 @@ namespace GameServer
         {
             HttpListenerRequest request = context.Request;
             string path = request.Url.AbsolutePath;
+            if (path.StartsWith(m_Path + "news/"))
+            {
+                // The pictures the news (bulletin/news) names: blank ones.
+                context.Response.StatusCode = 200;
+                context.Response.Close();
+                return;
+            }
             string action = (path.StartsWith(m_Path) ? path.Substring(m_Path.Length) : path).Trim('/');
             string body;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
