@@ -52,7 +52,8 @@ namespace UnityEngine
                         }
                     }
                 foreach (var entry in Content(c.GetType()))
-                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+                    if (entry.Key.Contains(' ')) SetPart(c.transform, entry.Key, entry.Value);
+                    else if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
                         AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
@@ -62,7 +63,8 @@ namespace UnityEngine
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "field: path/name" puts the field's object at that path below the behaviour's object;
+        // "child/path Component.field: value" sets a plain value (or object path) of a component of that child.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)
@@ -102,6 +104,17 @@ namespace UnityEngine
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
             return items;
+        }
+        // "child/path Component.field: value": a plain value the prefab gives a component of that child
+        // (for an object field, the path of the object below the behaviour's, "." its own).
+        static void SetPart(Transform owner, string key, string value)
+        {
+            int space = key.LastIndexOf(' '), dot = key.LastIndexOf('.');
+            string path = key.Substring(0, space);
+            Component part = (path == "." ? owner : owner.Find(path)).gameObject.GetComponent(Runtime.FindType(key.Substring(space + 1, dot - space - 1)));
+            FieldInfo f = part.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f.FieldType == typeof(GameObject)) f.SetValue(part, (value == "." ? owner : owner.Find(value)).gameObject);
+            else f.SetValue(part, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
         static void AddChildren(Transform parent, string spec)
         {

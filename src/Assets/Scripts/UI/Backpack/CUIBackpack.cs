@@ -544,7 +544,8 @@ public class CUIBackpack : MonoBehaviour, INewGuideListener
                 }
                 else
                 {
-                    if (CDaemon<CommonData>.Instance.ItemTable.Entries[backpackItem.ItemData.m_iItemID].Category == (EItemCategory.GIFT) ||
+                    if (backpackItem.ItemData.m_iItemID == -1 || !CDaemon<CommonData>.Instance.ItemTable.Entries[backpackItem.ItemData.m_iItemID].IsCanSale ||
+                        CDaemon<CommonData>.Instance.ItemTable.Entries[backpackItem.ItemData.m_iItemID].Category == (EItemCategory.GIFT) ||
                         CDaemon<CommonData>.Instance.ItemTable.Entries[backpackItem.ItemData.m_iItemID].Category == EItemCategory.LUCKY_BAG)
                     {
                         return;
