@@ -17,9 +17,10 @@ namespace GameServer
             return new JsonObject { ["idlist"] = list };
         }
 
+        // The newest serial the client has seen; its saves can arrive out of order, and serials only grow.
         JsonNode SaveSerial(Request r)
         {
-            S.ClientSerial = (ulong)Math.Max(0, r.Long("id"));
+            S.ClientSerial = Math.Max(S.ClientSerial, (ulong)Math.Max(0, r.Long("id")));
             return new JsonObject { ["result"] = 0 };
         }
 
