@@ -150,7 +150,8 @@ namespace GameServer
             return new JsonObject { ["totalprice"] = total, ["cardNotFound"] = notFound };
         }
 
-        // ItemList: item serials. The client looks for "sale price" in the reply.
+        // ItemList: item serials, one of each sold at the table's price (what the client shows). The client
+        // looks for "sale price" in the reply.
         JsonNode SaleItem(Request r)
         {
             int total = 0, sold = 0;
@@ -159,8 +160,8 @@ namespace GameServer
                 Item item = S.FindItem((ulong)Request.ToLong(e, 0));
                 string[] row = item == null ? null : T.Item(item.ItemID);
                 if (row == null || Tables.Int(row, Tables.ItemCanSell) <= 0) continue;
-                total += Tables.Int(row, Tables.ItemPrice) * item.Amount;
-                S.Items.Remove(item);
+                total += Tables.Int(row, Tables.ItemPrice);
+                RemoveItem(item);
                 sold++;
             }
             if (sold == 0) return new JsonObject { ["result"] = "nothing sold" };
