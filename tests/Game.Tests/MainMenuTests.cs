@@ -101,7 +101,7 @@ namespace Game.Tests
         {
             Enter(false);
             Play("sendmessage " + SignIn + " SetGift2", "sendmessage " + SignIn + "/10001:Item OnClick", "wait 20");
-            Assert.Contains("UIDetailItem(Clone)\n                  1Icon\n                    1CardSprite\n                    3Quality [sprite m11_p9]\n                  2Name \"Alloy Plate\"", Type("screen"));
+            Assert.Contains("UIDetailItem(Clone)\n                  1Icon\n                    1CardSprite [texture item_10001]\n                    3Quality [sprite m11_p9]\n                  2Name \"Alloy Plate\"", Type("screen"));
         }
 
         [Fact]
