@@ -9,6 +9,8 @@ namespace UnityEngine
         internal GameObject m_GameObject;
 
         public GameObject gameObject { get { return m_GameObject; } }
+        // A component's name is its object's.
+        public override string name { get { return base.name; } set { if (m_GameObject != null && m_GameObject.name != value) m_GameObject.name = value; else base.name = value; } }
         public Transform transform { get { return m_GameObject?.transform; } }
         public Animation animation { get { return m_GameObject.animation; } }
         public Renderer renderer { get { return m_GameObject.renderer; } }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -44,7 +45,8 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (!IsSerialized(f) || f.IsInitOnly) continue;
-                        if (Content(t).TryGetValue(f.Name, out string spec)) f.SetValue(c, Blank(c.transform, f.Name, f.FieldType, spec));
+                        if (Content(t).TryGetValue(f.Name, out string spec))
+                            f.SetValue(c, f.FieldType.IsPrimitive ? Convert.ChangeType(spec, f.FieldType, CultureInfo.InvariantCulture) : Blank(c.transform, f.Name, f.FieldType, spec));
                         else if (f.GetValue(c) == null)
                         {
                             object value = Blank(c.transform, f.Name, f.FieldType);
@@ -52,8 +54,10 @@ namespace UnityEngine
                         }
                     }
                 foreach (var entry in Content(c.GetType()))
-                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-                        AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
+                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
+                    else if (entry.Key.Length > 1 && entry.Key.IndexOf('.') > 0) SetComponentField(c, entry.Key, entry.Value);
+                    else if (entry.Value.StartsWith("carries ")) c.transform.Find(entry.Key).gameObject.GetComponent(Runtime.FindType(entry.Value.Substring(8).Trim()));
+                    else AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
         }
@@ -63,6 +67,15 @@ namespace UnityEngine
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "Component.field: value" sets a field of a component on the behaviour's object ("." for the object itself);
+        // "child/path: carries Component" puts that component on the child.
+        static void SetComponentField(Component c, string key, string value)
+        {
+            int dot = key.IndexOf('.');
+            Component target = c.gameObject.GetComponent(Runtime.FindType(key.Substring(0, dot)));
+            FieldInfo f = target.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            f.SetValue(target, value == "." ? c.gameObject : (object)value);
+        }
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)

@@ -206,9 +206,10 @@ namespace UnityEngine
             if (obj.m_bDestroyed) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
+                // As in Unity, the object's own behaviours are told before its children's.
                 bool bActive = go.activeInHierarchy;
                 foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c, bActive);
+                foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
                 go.transform.DetachFromParent();
                 go.m_bDestroyed = true;
                 s_Objects.Remove(go);
