@@ -47,6 +47,7 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, null); }
         public static Object Load(string path, Type type)
         {
+            if (type == null && DataFile(path) == null) type = AssetType(path);
             string key = path + "|" + type;
             if (s_Loaded.TryGetValue(key, out Object cached) && cached) return cached;
             string name = path.Substring(path.LastIndexOfAny(new[] { '/', '\\' }) + 1);
@@ -67,6 +68,22 @@ namespace UnityEngine
                 asset.name = name;
             }
             return s_Loaded[key] = asset;
+        }
+
+        // An untyped load of an asset that is not data: its type as PrefabList.txt's [Assets] section names it
+        // ("path prefix: Type"), else a prefab.
+        static Dictionary<string, List<string>> s_Sections;
+        static Type AssetType(string path)
+        {
+            if (s_Sections == null) s_Sections = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Sections.TryGetValue("Assets", out List<string> lines)) return null;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                if (colon > 0 && path.StartsWith(line.Substring(0, colon).Trim()))
+                    return typeof(Object).Assembly.GetType("UnityEngine." + line.Substring(colon + 1).Trim());
+            }
+            return null;
         }
 
         public static void UnloadAsset(Object assetToUnload)

@@ -77,6 +77,8 @@ namespace UnityEngine
         static object Call(MonoBehaviour mb, MethodInfo m, object value)
         {
             ParameterInfo[] ps = m.GetParameters();
+            // A value typed at the console names the object where the handler takes one (a button sends itself).
+            if (value is string path && ps.Length == 1 && ps[0].ParameterType == typeof(GameObject)) value = GameObject.Find(path);
             object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
             try { return m.Invoke(mb, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
