@@ -82,7 +82,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
-            if (m_bPlaceholder && Placeholders.CanMake(type)) return AddComponent(type);
+            if (m_bPlaceholder && Placeholders.CanMake(type) && !Placeholders.OtherImage(this, type)) return AddComponent(type);
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

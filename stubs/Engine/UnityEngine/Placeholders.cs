@@ -26,6 +26,12 @@ namespace UnityEngine
             return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && t != typeof(Transform)
                 && t != typeof(ParticleSystem) && t != typeof(ParticleEmitter);
         }
+        // An image widget is a sprite or a texture: a placeholder showing one is not the other.
+        internal static bool OtherImage(GameObject go, Type t)
+        {
+            Type other = t == typeof(UISprite) ? typeof(UITexture) : t == typeof(UITexture) ? typeof(UISprite) : null;
+            return other != null && go.GetComponents(other).Length > 0;
+        }
         static bool IsEngineType(Type t) { return t.Assembly == typeof(Placeholders).Assembly; }
         internal static bool IsSerialized(FieldInfo f)
         {
@@ -45,7 +51,9 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (!IsSerialized(f) || f.IsInitOnly) continue;
-                        if (Content(t).TryGetValue(f.Name, out string spec))
+                        if (Content(t).TryGetValue(f.Name, out string spec) && spec.StartsWith("carries "))
+                            f.SetValue(c, ObjectAs(Carry(c.transform.Find(f.Name), spec), f.FieldType));
+                        else if (spec != null)
                             f.SetValue(c, f.FieldType.IsPrimitive ? Convert.ChangeType(spec, f.FieldType, CultureInfo.InvariantCulture) : Blank(c.transform, f.Name, f.FieldType, spec));
                         else if (f.GetValue(c) == null)
                         {
@@ -56,7 +64,7 @@ namespace UnityEngine
                 foreach (var entry in Content(c.GetType()))
                     if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
                     else if (entry.Key.Length > 1 && entry.Key.IndexOf('.') > 0) SetComponentField(c, entry.Key, entry.Value);
-                    else if (entry.Value.StartsWith("carries ")) c.transform.Find(entry.Key).gameObject.GetComponent(Runtime.FindType(entry.Value.Substring(8).Trim()));
+                    else if (entry.Value.StartsWith("carries ")) Carry(c.transform.Find(entry.Key), entry.Value);
                     else AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
@@ -67,14 +75,21 @@ namespace UnityEngine
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object.
-        // "Component.field: value" sets a field of a component on the behaviour's object ("." for the object itself);
-        // "child/path: carries Component" puts that component on the child.
+        // "[child/path/]Component.field: value" sets a field of a component on the behaviour's object or a child below
+        // it ("." for the behaviour's object); "child/path: carries Component" puts that component on the child.
         static void SetComponentField(Component c, string key, string value)
         {
-            int dot = key.IndexOf('.');
-            Component target = c.gameObject.GetComponent(Runtime.FindType(key.Substring(0, dot)));
+            int slash = key.LastIndexOf('/'), dot = key.IndexOf('.', slash + 1);
+            Transform owner = slash < 0 ? c.transform : c.transform.Find(key.Substring(0, slash));
+            Component target = owner.gameObject.GetComponent(Runtime.FindType(key.Substring(slash + 1, dot - slash - 1)));
             FieldInfo f = target.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            f.SetValue(target, value == "." ? c.gameObject : (object)value);
+            f.SetValue(target, value == "." ? ObjectAs(c.gameObject, f.FieldType) : value);
+        }
+        static object ObjectAs(GameObject go, Type type) { return type == typeof(GameObject) ? go : (object)go.GetComponent(type); }
+        static GameObject Carry(Transform t, string spec)
+        {
+            t.gameObject.GetComponent(Runtime.FindType(spec.Substring(8).Trim()));
+            return t.gameObject;
         }
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();

@@ -47,7 +47,9 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, null); }
         public static Object Load(string path, Type type)
         {
-            if (type == null && DataFile(path) == null) type = AssetType(path);
+            Type named = type == null && DataFile(path) == null ? AssetType(path) : null;
+            Type carried = named != null && typeof(Component).IsAssignableFrom(named) ? named : null;
+            if (carried == null) type = type ?? named;
             string key = path + "|" + type;
             if (s_Loaded.TryGetValue(key, out Object cached) && cached) return cached;
             string name = path.Substring(path.LastIndexOfAny(new[] { '/', '\\' }) + 1);
@@ -60,6 +62,7 @@ namespace UnityEngine
             {
                 GameObject go = Placeholders.Make(name);
                 go.m_bAsset = true;
+                if (carried != null) go.AddComponent(carried);
                 asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             else
@@ -71,7 +74,7 @@ namespace UnityEngine
         }
 
         // An untyped load of an asset that is not data: its type as PrefabList.txt's [Assets] section names it
-        // ("path prefix: Type"), else a prefab.
+        // ("path prefix: Type"; a behaviour: a prefab carrying it), else a prefab.
         static Dictionary<string, List<string>> s_Sections;
         static Type AssetType(string path)
         {
@@ -81,7 +84,7 @@ namespace UnityEngine
             {
                 int colon = line.IndexOf(':');
                 if (colon > 0 && path.StartsWith(line.Substring(0, colon).Trim()))
-                    return typeof(Object).Assembly.GetType("UnityEngine." + line.Substring(colon + 1).Trim());
+                    return typeof(Object).Assembly.GetType("UnityEngine." + line.Substring(colon + 1).Trim()) ?? Runtime.FindType(line.Substring(colon + 1).Trim());
             }
             return null;
         }
