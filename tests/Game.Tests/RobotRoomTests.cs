@@ -1,3 +1,4 @@
+using GameServer;
 using Xunit;
 
 namespace Game.Tests
@@ -6,23 +7,161 @@ namespace Game.Tests
     {
         const string Evolution = "UI_Root(2D)/m_UIPanelEvolution/UIMechLevelUpController(Clone)/";
         const string LevelUpMain = Evolution + "UIMechLevelUpMain(Clone)";
-        const string LevelUpCards = LevelUpMain + "/10CardList/3PageScrollView/UIPageScroll/_ArrangeCardsManager/Page0/";
+        const string Merge = "UI_Root(2D)/m_UIPanelCombine/UIMechMergeController(Clone)/";
+        const string MergeMain = Merge + "UIMechMergeMain(Clone)";
+        const string Page = "/3PageScrollView/UIPageScroll/_ArrangeCardsManager/Page0/";
 
-        string EvolveFirstCard()
+        string Enter(params string[] lines)
         {
-            return Play("switchweb Local", "wait 200", "loadscene robot_room", "wait 150",
-                "sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100",
-                "sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpCards + "0 OnClick",
+            Play("switchweb Local", "wait 200", "loadscene robot_room", "wait 150");
+            return Play(lines);
+        }
+
+        // Card 1 (the team's robot, first on the evolution list) chosen and its evolution confirmed.
+        string Evolve()
+        {
+            return Play("sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100",
+                "sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpMain + "/10CardList" + Page + "0 OnClick",
                 "sendmessage " + LevelUpMain + " OnLevelUp", "wait 60",
                 "sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone) OnOK", "wait 400", "screen");
+        }
+
+        // Card 1 (the team's robot) as main, the page's cards at the given places as materials, then OK.
+        string Feed(params int[] materials)
+        {
+            Play("sendmessage UI_Root(2D) OnButtonCombineClick", "wait 100",
+                "sendmessage " + MergeMain + "/9Selector/1MainMech/UICardItem OnClick", "sendmessage " + MergeMain + "/8CardList" + Page + "0 OnClick");
+            if (materials.Length > 0) Play("sendmessage " + MergeMain + "/9Selector/2MaterialMech/2CardList/0UICardItem OnClick");
+            foreach (int i in materials) Play("sendmessage " + MergeMain + "/8CardList" + Page + i + " OnClick");
+            return Play("sendmessage " + MergeMain + "/9Selector/3OK OnClick", "wait 60", "screen");
+        }
+
+        [Fact]
+        public void TheHubShowsEachTeamSlotAndARobotsDetails()
+        {
+            m_Server.State.Team.Add(new Pair { Robot = "3", Pilot = "5", Position = 2 });
+            m_Server.State.Team.Add(new Pair { Robot = "4", Pilot = "6", Position = 3 });
+            m_Server.State.FindCard("4").Level = 3;
+            string screen = Enter("screen");
+            Assert.Contains("m_uiName \"Ryo\"", screen);
+
+            screen = Play("sendmessage UI_Root(2D) OnButtonInfoClick", "screen");
+            Assert.DoesNotContain("m_uiName \"Ryo\"", screen);
+            Assert.Contains("m_uiCaptainSkilllabel \"Frontline Spirit\"", screen);
+            Assert.Contains("m_RobotAttrButton2", screen);
+            Assert.Contains("m_uiName \"Tidebreaker\"\n      m_Type \"Gunner\"\n      m_Lv \"1\"\n      m_Cost \"4\"\n      m_HP \"440\"", screen);
+            Assert.Contains("m_Lv \"3\"\n      m_Cost \"4\"\n      m_HP \"520\"\n      m_Atk \"104\"", screen);
+            Assert.Contains("m_uiInfoButtonlabel \"ATK\"", screen);
+
+            screen = Play("sendmessage UI_Root(2D) OnClickRobot3", "screen");
+            Assert.Contains("m_RobotName \"Skylancer\"", screen);
+            Assert.Contains("m_RobotLevel \"3/10\"", screen);
+        }
+
+        [Fact]
+        public void ReturnAndStageLeaveTheRobotRoom()
+        {
+            Assert.Contains("== scene MainMenu", Enter("sendmessage UI_Root(2D) OnButtonReturnClick", "wait 150", "screen"));
+            Assert.Contains("== scene WorldMap", Enter("sendmessage UI_Root(2D) OnButtonStageClick", "wait 150", "screen"));
+        }
+
+        [Fact]
+        public void TheSortShowsTheRobotsOfOneElement()
+        {
+            string screen = Enter("sendmessage UI_Root(2D) OnButtonCombineClick", "wait 100", "sendmessage " + MergeMain + " OnCategory", "wait 30",
+                "sendmessage " + MergeMain + "/UISort(Clone) OnSortKind " + MergeMain + "/UISort(Clone)/7MainElement2Button", "wait 60", "screen");
+
+            Assert.Contains("1OrderText \"Water\"", screen);
+            Assert.Contains("[sprite job_2_s]", screen);
+            Assert.DoesNotContain("[sprite job_1_s]", screen);
         }
 
         [Fact]
         public void AMaxLevelCardEvolvesIntoTheCompositeCard()
         {
+            State s = m_Server.State;
+            s.FindCard("1").Level = 10;
+            Enter();
+            int silver = s.Player.Silver;
+            string screen = Evolve();
+
+            Assert.Contains("m_RobotName \"Vanguard Kai\"\n        m_RobotLevel \"1/10\"", screen);
+            Assert.Equal(1004, s.FindCard("1").InfoID);
+            Assert.Null(s.FindCard("3"));
+            Assert.Equal(silver - 1000, s.Player.Silver);
+            Assert.DoesNotContain(s.Items, i => i.ItemID == 10002);
+            Assert.Single(s.Items, i => i.ItemID == 10001);
+        }
+
+        [Theory]
+        [InlineData(1, 20000, "The card must reach max level first.")]
+        [InlineData(10, 0, "Not enough coins.")]
+        public void EvolutionNeedsMaxLevelAndCoins(int level, int silver, string message)
+        {
+            m_Server.State.FindCard("1").Level = level;
+            m_Server.State.Player.Silver = silver;
+            Enter();
+
+            Assert.Contains("2Message \"" + message + "\"", Evolve());
+            Assert.Equal(1001, m_Server.State.FindCard("1").InfoID);
+        }
+
+        [Fact]
+        public void EvolutionNeedsEveryMaterial()
+        {
             m_Server.State.FindCard("1").Level = 10;
-            string screen = EvolveFirstCard();
-            System.IO.File.WriteAllText("/tmp/i11/evolve.txt", screen);
+            m_Server.State.Cards.Remove(m_Server.State.FindCard("3"));
+            Enter();
+
+            Assert.Contains("2Message \"Some materials are missing.\"", Evolve());
+            Assert.Equal(1001, m_Server.State.FindCard("1").InfoID);
+        }
+
+        [Fact]
+        public void FeedingRaisesTheCardAndGoesBackToMergeWithIt()
+        {
+            State s = m_Server.State;
+            Enter();
+            int silver = s.Player.Silver;
+            string screen = Feed(1, 4);
+            Assert.Contains("1Cost \"Cost: 240 coins\"", screen);
+            Assert.Contains("1Value \"125\"", screen);
+
+            screen = Play("sendmessage " + Merge + "UIMechMergeConfirm(Clone) OnOK", "wait 600", "screen");
+            Assert.Contains("1OldValue \"[00ff00]2\"", screen);
+            Assert.Contains("1Value \"[00ff00]96\"", screen);
+            Card card = s.FindCard("1");
+            Assert.Equal((2, 25, 2), (card.Level, card.Exp, card.SkillLevel));
+            Assert.Equal(silver - 240, s.Player.Silver);
+            Assert.Null(s.FindCard("3"));
+            Assert.Null(s.FindCard("8"));
+
+            screen = Play("sendmessage " + Merge + "UIMechMergeLVUp(Clone) OnCloseAnimation", "wait 200", "screen");
+            Assert.Contains("UIMechMergeMain(Clone)", screen);
+            Assert.Matches(@"1MainMech\n( .*\n){6} +Text ""Lv.2""", screen);
+        }
+
+        [Fact]
+        public void MergingWithNoMaterialDoesNothing()
+        {
+            Enter();
+            string screen = Feed();
+
+            Assert.Contains("UIMechMergeMain(Clone)", screen);
+            Assert.DoesNotContain("UIMechMergeConfirm", screen);
+            Assert.Equal(8, m_Server.State.Cards.Count);
+        }
+
+        [Fact]
+        public void MergingNeedsCoins()
+        {
+            m_Server.State.Player.Silver = 0;
+            m_Server.State.FindCard("1").Level = 9;
+            Enter();
+            Feed(1, 2, 3, 4);
+
+            Assert.Contains("2Message \"Not enough coins.\"", Play("sendmessage " + Merge + "UIMechMergeConfirm(Clone) OnOK", "wait 60", "screen"));
+            Assert.Equal(9, m_Server.State.FindCard("1").Level);
         }
     }
 }

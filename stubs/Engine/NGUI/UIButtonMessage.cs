@@ -27,9 +27,11 @@ public class UIButtonMessage : MonoBehaviour
     }
 
     // The patched click: triggerClickHandler may swallow it (true); hookClickHandler is told after it is sent.
+    // A button whose collider is off (UIImageButton.isEnabled false) takes no click.
     void OnClick()
     {
         if (!enabled || trigger != Trigger.OnClick) return;
+        foreach (Collider col in GetComponents<Collider>()) if (!col.enabled) return;
         if (triggerClickHandler != null && triggerClickHandler(gameObject)) return;
         Send();
         if (hookClickHandler != null) hookClickHandler();
