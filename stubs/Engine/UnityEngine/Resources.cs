@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset: data files under src/Assets/Resources load as
-// TextAssets; anything else (prefab, texture, sound...) loads as a blank placeholder of the asked type.
+// TextAssets; anything else (prefab, texture, sound...) loads as a blank placeholder of the asked type
+// (asked for none, of the type PrefabList.txt's [Assets] names).
 using System;
 using System.Collections.Generic;
 using System.IO;
