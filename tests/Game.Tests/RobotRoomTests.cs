@@ -44,6 +44,7 @@ namespace Game.Tests
             m_Server.State.FindCard("4").Level = 3;
             string screen = Enter("screen");
             Assert.Contains("m_uiName \"Ryo\"", screen);
+            Assert.Contains("\nR1003(Clone)", screen);
 
             screen = Play("sendmessage UI_Root(2D) OnButtonInfoClick", "screen");
             Assert.DoesNotContain("m_uiName \"Ryo\"", screen);
