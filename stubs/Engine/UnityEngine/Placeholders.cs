@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -44,7 +45,10 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (!IsSerialized(f) || f.IsInitOnly) continue;
-                        if (Content(t).TryGetValue(f.Name, out string spec)) f.SetValue(c, Blank(c.transform, f.Name, f.FieldType, spec));
+                        if (Content(t).TryGetValue(f.Name, out string spec) && spec.StartsWith("carries "))
+                            f.SetValue(c, ObjectAs(Carry(c.transform.Find(f.Name), spec), f.FieldType));
+                        else if (spec != null)
+                            f.SetValue(c, f.FieldType.IsPrimitive ? Convert.ChangeType(spec, f.FieldType, CultureInfo.InvariantCulture) : Blank(c.transform, f.Name, f.FieldType, spec));
                         else if (f.GetValue(c) == null)
                         {
                             object value = Blank(c.transform, f.Name, f.FieldType);
@@ -52,9 +56,10 @@ namespace UnityEngine
                         }
                     }
                 foreach (var entry in Content(c.GetType()))
-                    if (entry.Key.Contains(' ')) SetPart(c.transform, entry.Key, entry.Value);
-                    else if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-                        AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
+                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
+                    else if (entry.Key.Length > 1 && entry.Key.IndexOf('.') > 0) SetComponentField(c, entry.Key, entry.Value);
+                    else if (entry.Value.StartsWith("carries ")) Carry(c.transform.Find(entry.Key), entry.Value);
+                    else AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
         }
@@ -64,7 +69,26 @@ namespace UnityEngine
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object;
-        // "child/path Component.field: value" sets a plain value (or object path) of a component of that child.
+        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "[child/path/]Component.field: value" sets a field of a component on the behaviour's object or a child below
+        // it ("." for the behaviour's object); "child/path: carries Component" puts that component on the child.
+        static void SetComponentField(Component c, string key, string value)
+        {
+            int slash = key.LastIndexOf('/'), dot = key.IndexOf('.', slash + 1);
+            Transform owner = slash < 0 ? c.transform : c.transform.Find(key.Substring(0, slash));
+            Component target = owner.gameObject.GetComponent(Runtime.FindType(key.Substring(slash + 1, dot - slash - 1)));
+            FieldInfo f = target.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f.FieldType == typeof(string)) f.SetValue(target, value);
+            else if (f.FieldType.IsEnum) f.SetValue(target, Enum.Parse(f.FieldType, value));
+            else if (f.FieldType.IsPrimitive) f.SetValue(target, Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
+            else f.SetValue(target, ObjectAs((value == "." ? c.transform : c.transform.Find(value)).gameObject, f.FieldType));
+        }
+        static object ObjectAs(GameObject go, Type type) { return type == typeof(GameObject) ? go : (object)go.GetComponent(type); }
+        static GameObject Carry(Transform t, string spec)
+        {
+            t.gameObject.GetComponent(Runtime.FindType(spec.Substring(8).Trim()));
+            return t.gameObject;
+        }
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)
@@ -112,23 +136,8 @@ namespace UnityEngine
                 FillFields(c);
             }
         }
-        // Art the code loads without a type and casts ("[untyped Type]" sections of path beginnings).
-        internal static Type Untyped(string path)
-        {
-            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
-            foreach (var section in s_Content)
-                if (section.Key.StartsWith("untyped ") && section.Value.Any(path.StartsWith)) return typeof(Placeholders).Assembly.GetType("UnityEngine." + section.Key.Substring(8));
-            return null;
-        }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
-            // "field: Component": the field's object carries that component (which kind of widget it is).
-            if (!spec.Contains('/') && Runtime.FindType(spec) is Type carried && typeof(Component).IsAssignableFrom(carried))
-            {
-                object value = Blank(owner, name, type);
-                (value is GameObject go ? go : (value as Component)?.gameObject)?.GetComponent(carried);
-                return value;
-            }
             if (!char.IsDigit(spec[0]))
             {
                 int slash = spec.LastIndexOf('/');
@@ -152,17 +161,6 @@ namespace UnityEngine
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
             return items;
-        }
-        // "child/path Component.field: value": a plain value the prefab gives a component of that child
-        // (for an object field, the path of the object below the behaviour's, "." its own).
-        static void SetPart(Transform owner, string key, string value)
-        {
-            int space = key.LastIndexOf(' '), dot = key.LastIndexOf('.');
-            string path = key.Substring(0, space);
-            Component part = (path == "." ? owner : owner.Find(path)).gameObject.GetComponent(Runtime.FindType(key.Substring(space + 1, dot - space - 1)));
-            FieldInfo f = part.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f.FieldType == typeof(GameObject)) f.SetValue(part, (value == "." ? owner : owner.Find(value)).gameObject);
-            else f.SetValue(part, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
         static void AddChildren(Transform parent, string spec)
         {
