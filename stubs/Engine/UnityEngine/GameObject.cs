@@ -17,6 +17,8 @@ namespace UnityEngine
         internal bool m_bPlaceholder;
         // An asset (a loaded prefab) is not in the scene: only its clones are.
         internal bool m_bAsset;
+        // The root of a loaded prefab or of a copy of one: the object its behaviours are asked for on.
+        internal bool m_bPrefab;
         Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
@@ -82,18 +84,19 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
-            if (m_bPlaceholder && Placeholders.CanMake(type)) return AddComponent(type);
+            // Below a prefab's root, a behaviour of the game that an owner above carries is not made: code looking upward finds the owner.
+            if (m_bPlaceholder && Placeholders.CanMake(type) && (m_bPrefab || Placeholders.Owner(m_Transform.parent, type) == null)) return AddComponent(type);
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component[] GetComponents(Type type) { return m_Components.Where(type.IsInstanceOfType).ToArray(); }
         public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
 
-        // On a placeholder that has none, a blank one on the object itself.
+        // On a placeholder that has none, a blank one of the engine's on the object itself (a part the game adds, such as a button, may be absent).
         public Component GetComponentInChildren(Type type)
         {
             Component found = FindInChildren(type);
-            return found == null && m_bPlaceholder && activeInHierarchy && Placeholders.CanMake(type) ? GetComponent(type) : found;
+            return found == null && m_bPlaceholder && activeInHierarchy && Placeholders.CanMake(type) && Placeholders.IsEngineType(type) ? GetComponent(type) : found;
         }
         Component FindInChildren(Type type)
         {

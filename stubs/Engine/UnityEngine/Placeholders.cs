@@ -25,7 +25,7 @@ namespace UnityEngine
             return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && t != typeof(Transform)
                 && t != typeof(ParticleSystem) && t != typeof(ParticleEmitter);
         }
-        static bool IsEngineType(Type t) { return t.Assembly == typeof(Placeholders).Assembly; }
+        internal static bool IsEngineType(Type t) { return t.Assembly == typeof(Placeholders).Assembly; }
         internal static bool IsSerialized(FieldInfo f)
         {
             return !f.IsStatic && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
@@ -44,15 +44,19 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (!IsSerialized(f) || f.IsInitOnly) continue;
-                        if (Content(t).TryGetValue(f.Name, out string spec)) f.SetValue(c, Blank(c.transform, f.Name, f.FieldType, spec));
+                        if (Content(c, t).TryGetValue(f.Name, out string spec))
+                        {
+                            f.SetValue(c, Blank(c.transform, f.Name, f.FieldType, spec));
+                            if (Content(c, t).TryGetValue(f.Name + ".", out string values)) SetMembers(f.GetValue(c) as IList, values);
+                        }
                         else if (f.GetValue(c) == null)
                         {
                             object value = Blank(c.transform, f.Name, f.FieldType);
                             if (value != null) f.SetValue(c, value);
                         }
                     }
-                foreach (var entry in Content(c.GetType()))
-                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+                foreach (var entry in Content(c, c.GetType()))
+                    if (!entry.Key.EndsWith(".") && c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
                         AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
@@ -62,23 +66,40 @@ namespace UnityEngine
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "field: path/name" puts the field's object at that path below the behaviour's object;
+        // "field: none" leaves it null; "field.member: value, value": the member of each element, in order. A "[Prefab: Behaviour]"
+        // section adds to "[Behaviour]" for the prefab of that name (one behaviour on several prefabs).
         static Dictionary<string, List<string>> s_Content;
-        static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
-        static Dictionary<string, string> Content(Type t)
+        static Dictionary<string, string> Content(Component c, Type t)
         {
             if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
-            if (!s_Content.TryGetValue(t.Name, out List<string> lines)) return s_None;
             var content = new Dictionary<string, string>();
-            foreach (string line in lines)
-            {
-                int colon = line.IndexOf(':');
-                if (colon > 0) content[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
-            }
+            foreach (string section in new[] { t.Name, c.gameObject.name.Replace("(Clone)", "").Trim() + ": " + t.Name })
+                if (s_Content.TryGetValue(section, out List<string> lines))
+                    foreach (string line in lines)
+                    {
+                        int colon = line.IndexOf(':');
+                        if (colon <= 0) continue;
+                        string key = line.Substring(0, colon).Trim();
+                        int dot = key.IndexOf('.');
+                        content[dot > 0 ? key.Substring(0, dot + 1) : key] = (dot > 0 ? key.Substring(dot + 1) + "=" : "") + line.Substring(colon + 1).Trim();
+                    }
             return content;
+        }
+        // "member=value, value": sets the member (a field; enums by name) of each element in turn.
+        static void SetMembers(IList items, string spec)
+        {
+            int eq = spec.IndexOf('=');
+            string[] values = spec.Substring(eq + 1).Split(',').Select(v => v.Trim()).ToArray();
+            for (int i = 0; i < values.Length && items != null && i < items.Count; i++)
+            {
+                FieldInfo f = items[i]?.GetType().GetField(spec.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null) f.SetValue(items[i], f.FieldType.IsEnum ? Enum.Parse(f.FieldType, values[i]) : Convert.ChangeType(values[i], f.FieldType));
+            }
         }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
+            if (spec == "none") return null;   // the prefab leaves it empty
             if (!char.IsDigit(spec[0]))
             {
                 int slash = spec.LastIndexOf('/');
@@ -98,6 +119,7 @@ namespace UnityEngine
             for (int i = 0; i < count; i++)
             {
                 object item = Blank(owner, name + i, element);
+                if (item is Component part && !part.gameObject.activeSelf) part.gameObject.SetActive(true);   // a part, not a window
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
@@ -118,6 +140,15 @@ namespace UnityEngine
             if (parent == null) return;
             for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
         }
+        // The game's behaviour of that type on the object or above it: what a prefab's reference to its owner points at.
+        internal static Component Owner(Transform from, Type type)
+        {
+            if (IsEngineType(type)) return null;
+            for (Transform t = from; t != null; t = t.parent)
+                foreach (Component c in t.gameObject.m_Components)
+                    if (type.IsInstanceOfType(c)) return c;
+            return null;
+        }
         static object Blank(Transform owner, string name, Type type)
         {
             if (type == typeof(string)) return "";
@@ -126,6 +157,7 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return owner.Find(name).gameObject;
             if (type == typeof(Transform)) return owner.Find(name);
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
+            if (CanMake(type) && Owner(owner, type) != null) return Owner(owner, type);
             if (CanMake(type) && !s_Filling.Contains(type))
             {
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps

@@ -58,7 +58,7 @@ namespace UnityEngine
             else if (type == null || type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = Placeholders.Make(name);
-                go.m_bAsset = true;
+                go.m_bAsset = go.m_bPrefab = true;
                 asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             else

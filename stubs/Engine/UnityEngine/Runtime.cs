@@ -183,6 +183,7 @@ namespace UnityEngine
         public static void Step()
         {
             if (s_sPendingScene != null) LoadSceneNow();
+            FlushDestroys();   // what a typed line destroyed goes at the end of its frame, before this one
             Time.Advance(FrameTime);
             MonoBehaviour[] live = LiveBehaviours();
             foreach (MonoBehaviour mb in live)
@@ -195,6 +196,10 @@ namespace UnityEngine
             IMGUIState.BeginPass();
             Each(LiveBehaviours(), "OnGUI");
             IMGUIState.EndPass();
+            FlushDestroys();
+        }
+        static void FlushDestroys()
+        {
             foreach (KeyValuePair<Object, float> d in s_Destroys.ToArray())
                 if (Time.time >= d.Value) { s_Destroys.Remove(d); DestroyNow(d.Key); }
         }
@@ -246,6 +251,7 @@ namespace UnityEngine
         {
             GameObject root = CloneObject(original, map);
             root.name = original.name + "(Clone)";
+            root.m_bPrefab = original.m_bPrefab;
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
                 if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
             if (position.HasValue) root.transform.localPosition = position.Value;
