@@ -103,7 +103,9 @@ namespace UnityEngine
             if (!char.IsDigit(spec[0]))
             {
                 int slash = spec.LastIndexOf('/');
-                return Blank(slash < 0 ? owner : owner.Find(spec.Substring(0, slash)), spec.Substring(slash + 1), type);
+                object placed = Blank(slash < 0 ? owner : owner.Find(spec.Substring(0, slash)), spec.Substring(slash + 1), type);
+                if (placed is Component shown && !shown.gameObject.activeSelf) shown.gameObject.SetActive(true);   // a part, not a window
+                return placed;
             }
             string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
             int count = int.Parse(parts[0].Trim());
