@@ -21,9 +21,12 @@ namespace Game.Tests
         [Fact]
         public void AMailIsReadWithItsAttachmentOnce()
         {
+            S.Mails[1].SenderID = 2001;
+            S.Mails[1].Sender = "Akí";
             string list = Open("OnMail");
             int silver = S.Player.Silver;
             Assert.Contains("m_UIContent \"Welcome\"", list);
+            Assert.Contains("m_UITitle \"Akí\"", list);
             Assert.Contains("m_UIMailAmountInfo \"3/50\"", list);
 
             string detail = Play("sendmessage UIMailSlot(Clone) OnUIClick", "wait 30", "screen");
