@@ -17,7 +17,7 @@ namespace UnityEngine
         internal bool m_bPlaceholder;
         // An asset (a loaded prefab) is not in the scene: only its clones are.
         internal bool m_bAsset;
-        // The root of a loaded prefab or of a copy of one: the object its behaviours are asked for on.
+        // The root of a loaded prefab or of a copy: the object its behaviours are asked for on.
         internal bool m_bPrefab;
         Transform m_Transform;
 

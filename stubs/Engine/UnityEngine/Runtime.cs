@@ -251,7 +251,7 @@ namespace UnityEngine
         {
             GameObject root = CloneObject(original, map);
             root.name = original.name + "(Clone)";
-            root.m_bPrefab = original.m_bPrefab;
+            root.m_bPrefab = true;
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
                 if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
             if (position.HasValue) root.transform.localPosition = position.Value;
