@@ -142,7 +142,7 @@ namespace UnityEngine
             if (parent == null) return;
             for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
         }
-        // The game's behaviour of that type on the object or above it: what a prefab's reference to its owner points at.
+        // The game's behaviour of that type on the object or above it: what a reference to the owner of a part points at.
         internal static Component Owner(Transform from, Type type)
         {
             if (IsEngineType(type)) return null;
@@ -159,7 +159,7 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return owner.Find(name).gameObject;
             if (type == typeof(Transform)) return owner.Find(name);
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
-            if (CanMake(type) && Owner(owner, type) != null) return Owner(owner, type);
+            if (CanMake(type) && Owner(owner.parent, type) is Component above) return above;
             if (CanMake(type) && !s_Filling.Contains(type))
             {
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
