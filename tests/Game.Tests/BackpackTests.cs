@@ -15,7 +15,8 @@ namespace Game.Tests
         // The bag by level: 0-1 10001, 2 10002, 3 40001, 4 20001 (use), 5 30001 (gift), 6 30002 (lucky bag, Lv.3), then empty slots.
         string Open()
         {
-            return Play("switchweb Local", "wait 200", "sendmessage UISignInGift(Clone) OnClose", "wait 30", "sendmessage UIAnnouncement(Clone) OnClose", "wait 30", "sendmessage UI_Root(2D) OnBackpack", "wait 100", "screen");
+            EnterMainMenu();
+            return Play("sendmessage UI_Root(2D) OnBackpack", "wait 100", "screen");
         }
 
         // The item ids of the page's slots, in order.

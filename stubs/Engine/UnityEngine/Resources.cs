@@ -62,7 +62,7 @@ namespace UnityEngine
             else if (type == null || type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = Placeholders.Make(name);
-                go.m_bAsset = true;
+                go.m_bAsset = go.m_bPrefab = true;
                 Placeholders.FillPrefab(go, path);
                 if (carried != null) go.AddComponent(carried);
                 asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
