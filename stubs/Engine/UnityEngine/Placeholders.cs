@@ -11,6 +11,7 @@ namespace UnityEngine
     internal static class Placeholders
     {
         static readonly List<Type> s_Filling = new List<Type>();
+        static readonly List<Component> s_Holders = new List<Component>();
 
         internal static GameObject Make(string name) { return new GameObject(name) { m_bPlaceholder = true }; }
         internal static GameObject MakeChild(Transform parent, string name)
@@ -38,6 +39,7 @@ namespace UnityEngine
         {
             if (IsEngineType(c.GetType()) || s_Filling.Contains(c.GetType()) || s_Filling.Count > 6) return;
             s_Filling.Add(c.GetType());
+            s_Holders.Add(c);
             try
             {
                 for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
@@ -52,17 +54,20 @@ namespace UnityEngine
                         }
                     }
                 foreach (var entry in Content(c.GetType()))
-                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-                        AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
+                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
+                    else if (char.IsDigit(entry.Value[0])) AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
+                    else SetValue(c.transform.Find(entry.Key), entry.Value);
             }
-            finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
+            finally { s_Filling.RemoveAt(s_Filling.Count - 1); s_Holders.RemoveAt(s_Holders.Count - 1); }
         }
 
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
+        // "field: [path/name] shown" makes another behaviour's object shown rather than kept closed;
+        // "child/path: Component.field = value" gives a component at that path a value.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)
@@ -81,8 +86,13 @@ namespace UnityEngine
         {
             if (!char.IsDigit(spec[0]))
             {
-                int slash = spec.LastIndexOf('/');
-                return Blank(slash < 0 ? owner : owner.Find(spec.Substring(0, slash)), spec.Substring(slash + 1), type);
+                for (; spec.StartsWith("../"); spec = spec.Substring(3)) owner = owner.parent;
+                string[] words = spec.Split(' ');
+                string path = words[0] == "shown" ? name : words[0];
+                int slash = path.LastIndexOf('/');
+                object value = Blank(slash < 0 ? owner : owner.Find(path.Substring(0, slash)), path.Substring(slash + 1), type);
+                if (words[words.Length - 1] == "shown") (value as Component)?.gameObject.SetActive(true);
+                return value;
             }
             string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
             int count = int.Parse(parts[0].Trim());
@@ -102,6 +112,15 @@ namespace UnityEngine
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
             return items;
+        }
+        // "Component.field = value": a value the prefab gives a component below the behaviour.
+        static void SetValue(Transform at, string spec)
+        {
+            string[] parts = spec.Split('=');
+            string[] target = parts[0].Trim().Split('.');
+            Component c = at.gameObject.GetComponent(Runtime.FindType(target[0]));
+            FieldInfo f = c.GetType().GetField(target[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            f.SetValue(c, Convert.ChangeType(parts[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
         static void AddChildren(Transform parent, string spec)
         {
@@ -126,6 +145,8 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return owner.Find(name).gameObject;
             if (type == typeof(Transform)) return owner.Find(name);
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
+            // The behaviour being filled that holds this one: the prefab's reference back to it.
+            if (CanMake(type) && s_Filling.Contains(type)) return s_Holders.Last(h => h.GetType() == type);
             if (CanMake(type) && !s_Filling.Contains(type))
             {
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
