@@ -66,7 +66,8 @@ namespace UnityEngine
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
-        // "field: [path/name] shown" makes another behaviour's object shown rather than kept closed;
+        // "field: [path/name] shown" makes another behaviour's object shown rather than kept closed, "field: none"
+        // leaves it null (the prefab leaves it for the code to find or make);
         // "child/path: Component.field = value" gives a component at that path a value.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
@@ -82,8 +83,22 @@ namespace UnityEngine
             }
             return content;
         }
+        // A prefab's own behaviours ("[prefab/path]" sections, lines "child/path: Component, Component" as in
+        // the scene list, "." the prefab's root): what the code expects its instance to carry already.
+        internal static void Carry(GameObject asset, string path)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                Transform at = asset.transform.Find(line.Substring(0, colon).Trim().TrimStart('.'));
+                foreach (string component in line.Substring(colon + 1).Split(',')) at.gameObject.GetComponent(Runtime.FindType(component.Trim()));
+            }
+        }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
+            if (spec == "none") return null;
             if (!char.IsDigit(spec[0]))
             {
                 for (; spec.StartsWith("../"); spec = spec.Substring(3)) owner = owner.parent;
@@ -147,6 +162,9 @@ namespace UnityEngine
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
             // The behaviour being filled that holds this one: the prefab's reference back to it.
             if (CanMake(type) && s_Filling.Contains(type)) return s_Holders.Last(h => h.GetType() == type);
+            // One the behaviour's own object or one above it carries already.
+            for (Transform t = owner; CanMake(type) && t != null; t = t.parent)
+                if (t.gameObject.GetComponents(type).Length > 0) return t.gameObject.GetComponents(type)[0];
             if (CanMake(type) && !s_Filling.Contains(type))
             {
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
