@@ -40,18 +40,20 @@ namespace Game.Tests
             string map = Map();
             Assert.Contains("Text \"Earth Front\"\n            uiStateTip \"Cleared\"", map);
             Assert.Contains("Text \"Ocean Rim\"\n            uiStateTip \"Not cleared\"\n            uiActivityTip \"Stamina cost down\"", map);
-            string panel = Play("sendmessage Button1 OnClick", "wait 60", "screen");
+            Assert.Contains("DescriptionText \"The enemy fleet gathers offshore.", Play("sendmessage Button2 OnClick", "wait 10", "screen"));
+            string next = Play("sendmessage Button2 OnClick", "wait 60", "screen");
+            Assert.Contains("NameText \"2-1 Harbor Raid\"", next);
+            Assert.Contains("ApCostValue \"2\"", next);
+            string panel = Play("sendmessage UIStagePanel OnPreviousWorld", "wait 60", "screen");
             Assert.Contains("stateText \"Cleared\"", panel);
             Assert.Contains("Exp \"15\"", panel);
             Assert.Contains("Stage 1010103", panel);
             Assert.Equal(2, panel.Split("Line(Clone)").Length - 1);
             Assert.Contains("NowApValue \"20/24\"\n        StaminaTimeText \"Next stamina in\"", panel);
+            Assert.Contains("NextWorldButton", panel);
             string hard = Play("sendmessage UIStagePanel OnHardMode", "wait 60", "screen");
             Assert.Contains("NameText \"1-1 Hard: Iron Rain\"", hard);
             Assert.Contains("ApCostValue \"6\"", hard);
-            string next = Play("sendmessage UIStagePanel OnNextWorld", "wait 60", "screen");
-            Assert.Contains("NameText \"2-1 Harbor Raid\"", next);
-            Assert.Contains("ApCostValue \"2\"", next);
         }
 
         [Fact]
@@ -73,6 +75,19 @@ namespace Game.Tests
             Assert.Contains("== scene scene_01", Play("sendmessage m_StartButton OnClick", "wait 100", "screen"));
             Assert.Equal(3, S.Team[0].Position);
             Assert.Equal(0, S.HelperPosition);
+        }
+
+        [Fact]
+        public void WithNoHelperToHireTheFormationOpensWithoutOne()
+        {
+            S.Others.Clear();
+            Map();
+            Go();
+            string formation = Play("sendmessage m_SkipButton OnClick", "wait 100", "screen");
+            Assert.DoesNotContain("UIHireFriend", formation);
+            Assert.DoesNotContain("R1003_B", formation);
+            Assert.Contains("CardItem [sprite R1001_B]", formation);
+            Assert.Equal(0, S.HelperID);
         }
 
         [Theory]
