@@ -61,8 +61,10 @@ namespace UnityEngine
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
-        // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // optionally "of Behaviour" (the elements are of that kind of the field's type) and "with Component,
+        // Component": each element or child gets one child per component;
+        // "field: path/name" puts the field's object at that path below the behaviour's object,
+        // "field: /Root/path" at that path below another root object of the scene (made before it).
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)
@@ -77,17 +79,41 @@ namespace UnityEngine
             }
             return content;
         }
+        // A prefab's own behaviours (PrefabList.txt): a "[prefab/path]" section of "child/path: Component,
+        // Component" lines, "." the prefab's root; they come along when the prefab is instantiated.
+        internal static void AddBehaviours(GameObject prefab, string path)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                string at = line.Substring(0, colon).Trim();
+                GameObject go = at == "." ? prefab : prefab.transform.Find(at).gameObject;
+                foreach (string type in line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0)) go.AddComponent(Runtime.FindType(type));
+            }
+        }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
+            if (spec[0] == '/')
+            {
+                string[] path = spec.Substring(1).Split(new[] { '/' }, 2);
+                GameObject root = Runtime.Roots().LastOrDefault(r => r.name == path[0]);
+                Transform target = root == null ? null : path.Length > 1 ? root.transform.Find(path[1]) : root.transform;
+                if (target == null || type == typeof(Transform)) return target;
+                return type == typeof(GameObject) ? (object)target.gameObject : target.gameObject.GetComponent(type);
+            }
             if (!char.IsDigit(spec[0]))
             {
                 int slash = spec.LastIndexOf('/');
                 return Blank(slash < 0 ? owner : owner.Find(spec.Substring(0, slash)), spec.Substring(slash + 1), type);
             }
             string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
-            int count = int.Parse(parts[0].Trim());
+            string[] of = parts[0].Split(new[] { " of " }, 2, StringSplitOptions.None);
+            int count = int.Parse(of[0].Trim());
             string[] with = parts.Length > 1 ? parts[1].Split(',').Select(s => s.Trim()).ToArray() : new string[0];
             Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
+            Type made = of.Length > 1 ? Runtime.FindType(of[1].Trim()) : element;
             if (element == null)
             {
                 object value = Blank(owner, name, type);
@@ -97,7 +123,7 @@ namespace UnityEngine
             var items = (IList)Activator.CreateInstance(type, type.IsArray ? new object[] { count } : new object[0]);
             for (int i = 0; i < count; i++)
             {
-                object item = Blank(owner, name + i, element);
+                object item = element.IsValueType ? Activator.CreateInstance(element) : Blank(owner, name + i, made, true);
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
@@ -118,7 +144,8 @@ namespace UnityEngine
             if (parent == null) return;
             for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
         }
-        static object Blank(Transform owner, string name, Type type)
+        // An element of a counted array is a shown part of its window (bShown), not a window of its own.
+        static object Blank(Transform owner, string name, Type type, bool bShown = false)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -131,7 +158,7 @@ namespace UnityEngine
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
                 // closed until the game shows it.
                 GameObject child = owner.Find(name).gameObject;
-                if (child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
+                if (!bShown && child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
                 return child.GetComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !type.IsAbstract

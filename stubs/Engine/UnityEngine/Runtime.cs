@@ -311,7 +311,8 @@ namespace UnityEngine
 
         // ---- scenes ---------------------------------------------------------------------------------
         static Dictionary<string, List<string>> s_Scenes;
-        // The scene list: "[Scene]" headers, then "RootObject: Component, Component" lines.
+        // The scene list: "[Scene]" headers, then "RootObject: Component, Component" lines ("RootObject/child at
+        // x y z: ..." places the object where the scene has it).
         public static Dictionary<string, List<string>> Scenes
         {
             get
@@ -350,11 +351,17 @@ namespace UnityEngine
             foreach (string line in Scenes[scene])
             {
                 int colon = line.IndexOf(':');
-                string objectPath = (colon < 0 ? line : line.Substring(0, colon)).Trim();
+                string[] at = (colon < 0 ? line : line.Substring(0, colon)).Split(new[] { " at " }, 2, StringSplitOptions.None);
+                string objectPath = at[0].Trim();
                 string[] parts = objectPath.Split('/');
                 GameObject root = Roots().FirstOrDefault(r => r.name == parts[0] && made.Contains(r));
                 if (root == null) { root = Placeholders.Make(parts[0]); root.m_bActiveSelf = false; made.Add(root); }
                 GameObject go = parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
+                if (at.Length > 1)
+                {
+                    float[] v = at[1].Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    go.transform.localPosition = new Vector3(v[0], v[1], v[2]);
+                }
                 if (colon < 0) continue;
                 foreach (string typeName in line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
                 {
