@@ -349,6 +349,16 @@ namespace GameServer
 
         int RelivePrice { get { return T.SettingInt("ContinueGamePrice", 5); } }
 
+        // The gold one card costs to bring back: the formation's price (CCharacterDataEntry.GetRepairCost) of the
+        // robot at its level; CharacterData 2 is the rank.
+        int RepairCost(Unit u)
+        {
+            Card c = S.FindCard(u.Key) ?? S.FindOther(S.HelperID)?.Robot;
+            string[] ch = T.Character(u.RobotID);
+            int quality = Tables.Int(ch, Tables.CharQuality), rank = Tables.Int(ch, 2), lv = c == null ? 1 : c.Level;
+            return (int)((1.0f + (quality - 1) * 0.021f * lv) * (1.0 + (rank - 1) * 0.01 * lv) * 200.0 / 50.0 * 50);
+        }
+
         // key: the unit to bring back; paid in gold. Result 0 done (type/money: the gold left), 1 not enough gold.
         JsonNode ReliveCharacter(Request r)
         {
@@ -356,8 +366,8 @@ namespace GameServer
             Unit u = f?.Team.Values.FirstOrDefault(x => x.Key == r.Str("key"));
             if (u == null) return new JsonObject();
             if (!u.Dead) return new JsonObject { ["result"] = 0, ["type"] = 1, ["money"] = P.Gold };
-            if (P.Gold < RelivePrice) return new JsonObject { ["result"] = 1, ["type"] = 1, ["money"] = P.Gold };
-            P.Gold -= RelivePrice;
+            if (P.Gold < RepairCost(u)) return new JsonObject { ["result"] = 1, ["type"] = 1, ["money"] = P.Gold };
+            P.Gold -= RepairCost(u);
             u.HP = u.MaxHP;
             return new JsonObject { ["result"] = 0, ["type"] = 1, ["money"] = P.Gold };
         }

@@ -1,0 +1,140 @@
+using System.Linq;
+using GameServer;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class FightTests : GameTest
+    {
+        const int Stage = 1010101, Aki = 2001;
+
+        State S { get { return m_Server.State; } }
+
+        // As the stage panel's Go and the formation's Start do: the current stage, then its scene (LevelContent).
+        string Enter()
+        {
+            Play("switchweb Local", "wait 200");
+            CDaemon<GameApp>.Instance.GetMainPlayer().currentStageID = Stage;
+            CommonData data = CDaemon<CommonData>.Instance;
+            return Play("loadscene " + data.StageContent.Entries[data.Stage.Entries[Stage].MonsterGroupID].SceneName, "wait 600", "screen");
+        }
+
+        string Continue() { return Play("sendmessage m_ContinueButton OnClick", "wait 1800", "screen"); }
+
+        // Alone, the player's one pair wins the first wave and falls in the second.
+        string Lose()
+        {
+            Enter();
+            Continue();
+            return Continue();
+        }
+
+        [Fact]
+        public void AStageIsFoughtOverThreeWavesToItsResultAndBackToTheWorldMap()
+        {
+            S.HelperID = Aki;
+            S.Player.Exp = 90;
+            int cards = S.Cards.Count;
+            string formation = Enter();
+            Assert.Contains("CardItem [sprite R1001_B]", formation);
+            Assert.Contains("CardItem [sprite R1003_B]", formation);
+            Assert.Contains("CardItem [sprite M9001_B]", formation);
+            Continue();
+            Assert.Contains("m_ValueLabel \"3/3\"", Continue());
+            string result = Continue();
+
+            Assert.True(S.LevelRecords.ContainsKey(Stage));
+            Assert.Equal(2, S.Player.Level);
+            Assert.Contains("m_ClearInfoStageLabel \"1-1 First Contact\"", result);
+            int money = S.Fight.Coin + S.Fight.Waves.SelectMany(w => w.Values).Where(u => u.DropType == 1).Sum(u => u.DropValue);
+            Assert.Contains("m_ClearInfoMoneyLabel \"" + money + "\"", result);
+            Assert.Contains("m_ClearInfoExpLabel \"30\"", result);
+            Assert.Contains("m_LevelUpLevelUpgradeOldValueLabel \"1\"", result);
+            Assert.Contains("m_LevelUpLevelUpgradeNewValueLabel \"2\"", result);
+            Assert.Contains("m_LevelUpMaxHpUpgradeNewValueLabel \"22\"", result);
+
+            string rewards = Play("sendmessage UIBattleResult(Clone) OnLevelUpContinueButtonClick", "wait 30", "screen");
+            // the boss's card, the first clear's reward card and the partner reward; the drop and the partner are tiles
+            Assert.Equal(new[] { 1003, 2003, 2002 }, S.Cards.Skip(cards).Select(c => c.InfoID));
+            Assert.Contains("m_IconItem [sprite P2002_H]", rewards);
+            Assert.Contains("m_IconItem [sprite R1003_H]", rewards);
+            Assert.Contains("m_RewardPageInfoLabel \"1 / 1\"", rewards);
+
+            string friend = Play("sendmessage UIBattleResult(Clone) OnRewardEndButtonClick", "wait 100", "screen");
+            Assert.Contains("m_FriendNameLabel \"Aki\"", friend);
+            Play("sendmessage UISubFriendResult(Clone) OnConformButtonClick", "wait 10");
+            Type("wait 300");
+            Assert.Equal("WorldMap", UnityEngine.Application.loadedLevelName);
+            Assert.Equal(S.Player.Silver, CDaemon<GameApp>.Instance.GetMainPlayer().Silver);
+        }
+
+        [Fact]
+        public void ALostFightIsRelivedForGoldAndFoughtOn()
+        {
+            Assert.Contains("2Message \"Continue the battle for 10 gold?\"", Lose());
+            string formation = Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 100", "screen");
+            Assert.Equal(490, S.Player.Gold);
+            Assert.True(S.Fight.Team.Values.All(u => u.HP == u.MaxHP));
+            Assert.Contains("m_ContinueButtonTextField \"Continue\"", formation);
+            Assert.Contains("m_ValueLabel \"3/3\"", Continue());
+        }
+
+        [Fact]
+        public void GivingUpALostFightEndsItAndGoesBackToTheWorldMap()
+        {
+            Lose();
+            Play("sendmessage UIMessageBox(Clone) OnCancelTweenEnd", "wait 10");
+            Type("wait 300");
+            Assert.Null(S.Fight);
+            Assert.False(S.LevelRecords.ContainsKey(Stage));
+            Assert.Equal("WorldMap", UnityEngine.Application.loadedLevelName);
+        }
+
+        // The harmless mistake: the server refuses, ReliveTeam says so and offers the choices again.
+        [Fact]
+        public void RelivingTheTeamWithTooLittleGoldShowsItsMessageAndTheChoicesAgain()
+        {
+            S.Player.Gold = 5;
+            Lose();
+            string refused = Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30", "screen");
+            Assert.Contains("2Message \"Not enough gold.\"", refused);
+            Assert.Contains("Text \"Top up\"", refused);
+            Assert.Contains("2Message \"Continue the battle for 10 gold?\"", Play("sendmessage UIMessageBox(Clone) OnCancelTweenEnd", "wait 60", "screen"));
+            Assert.Equal(5, S.Player.Gold);
+            Assert.True(S.Fight.Lost);
+        }
+
+        [Fact]
+        public void ACardThatFellIsRelivedFromTheFormationForItsRepairCost()
+        {
+            S.HelperID = Aki;
+            Enter();
+            Unit wounded = S.Fight.Team.Values.First(u => u.Key != "0");
+            wounded.HP = 1;
+            Continue();
+            Assert.True(wounded.Dead);
+            string asked = Play("sendmessage m_FormationCards1 OnClick", "wait 30", "screen");
+            Assert.Contains("2Message \"Use 200 gold?\"", asked);
+            Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30");
+            Assert.Equal(300, S.Player.Gold);
+            Assert.Equal(wounded.MaxHP, wounded.HP);
+        }
+
+        [Fact]
+        public void TheSpeedButtonStepsThroughTheSpeedsThePlayersLevelAllows()
+        {
+            Enter();
+            Assert.Contains("m_SpeedLabel \"X2\"", Play("sendmessage UI_Root(2D) OnSpeedButtonClick", "screen"));
+            Assert.Equal(2, UnityEngine.Time.timeScale);
+            Assert.Contains("m_SpeedLabel \"X1\"", Play("sendmessage UI_Root(2D) OnSpeedButtonClick", "screen"));
+        }
+
+        // Without a stage the server gives nothing: the fight shows its reply in a message box.
+        [Fact]
+        public void AFightWithoutAStageShowsTheServersEmptyReply()
+        {
+            Play("switchweb Local", "wait 200");
+            Assert.Contains("2Message \"Error:{}\"", Play("loadscene scene_01", "wait 100", "screen"));
+        }
+    }
+}
