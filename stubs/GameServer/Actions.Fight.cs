@@ -113,6 +113,8 @@ namespace GameServer
             u.Attack = Math.Max(1, u.Attack);
             u.HP = u.MaxHP;
             u.Skill = CharValue(robot.InfoID, Tables.CharNormalAttack);
+            int active = CharValue(robot.InfoID, Tables.CharActiveSkill);
+            if (active != 0 && T.Row("Skill", active + robot.SkillLevel - 1) != null) u.ActiveSkill = active + robot.SkillLevel - 1;
             u.Element = CharValue(robot.InfoID, Tables.CharElement);
             return u;
         }
@@ -233,15 +235,24 @@ namespace GameServer
             return -1;
         }
 
-        // One attack: hit by hit rate against dodge, critical by critical rate; damage is the attack less the
-        // defence share, at least 1. Type (CharController): 0 dodged, 1 hit, 2 critical.
-        JsonObject Strike(Unit attacker, Unit target)
+        // Skill (CSkillEntry): 5 round (launch round * 100 + rounds between launches), 12 damage percent.
+        // The active skill fires in its rounds; the others are the normal attack.
+        string[] SkillIn(Unit u, int round)
+        {
+            string[] skill = u.ActiveSkill == 0 ? null : T.Row("Skill", u.ActiveSkill);
+            int launch = Tables.Int(skill, 5) / 100, every = Math.Max(1, Tables.Int(skill, 5) % 100);
+            return skill != null && launch > 0 && round >= launch && (round - launch) % every == 0 ? skill : null;
+        }
+
+        // One attack: hit by hit rate against dodge, critical by critical rate; damage is the attack (times an
+        // active skill's percent) less the defence share, at least 1. Type (CharController): 0 dodged, 1 hit, 2 critical.
+        JsonObject Strike(Unit attacker, Unit target, int percent = 100)
         {
             int hit = (attacker.HitRate > 0 ? attacker.HitRate : 10000) - target.DodgeRate;
             int type = 0, damage = 0;
             if (S.Random.Next(10000) < Math.Max(1000, hit))
             {
-                damage = Math.Max(1, attacker.Attack * Math.Max(0, 10000 - target.Defence) / 10000);
+                damage = Math.Max(1, attacker.Attack * percent / 100 * Math.Max(0, 10000 - target.Defence) / 10000);
                 type = 1;
                 if (S.Random.Next(10000) < attacker.Critical)
                 {
@@ -279,11 +290,12 @@ namespace GameServer
                     var foes = a.mine ? enemies : f.Team;
                     int target = Target(foes, a.index % Side);
                     if (target < 0) break;
-                    JsonObject damage = Strike(a.unit, foes[target]);
+                    string[] skill = SkillIn(a.unit, round);
+                    JsonObject damage = Strike(a.unit, foes[target], skill == null ? 100 : Tables.Int(skill, 12, 100));
                     messages.Add(new JsonObject
                     {
-                        ["character"] = a.index, ["round"] = round, ["skill"] = a.unit.Skill,
-                        ["damage"] = new JsonObject { [(a.mine ? target + Side : target).ToString()] = damage },
+                        ["character"] = a.index, ["round"] = round, ["skill"] = skill == null ? a.unit.Skill : a.unit.ActiveSkill,
+                        ["damage"] = new JsonObject { [(a.mine ? target + Side : target).ToString()] = damage }, ["cutin"] = skill != null,
                     });
                 }
             }

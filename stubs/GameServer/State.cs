@@ -109,6 +109,7 @@ namespace GameServer
         public int PilotID;
         public int HP, MaxHP, Attack, Defence, MagicDefence, HitRate, DodgeRate, Critical, CriticalDamage, Initiative;
         public int Skill;                  // the skill its attack shows
+        public int ActiveSkill;            // the robot's active skill at its skill level, 0 when none
         public int Element;
         public int DropType, DropValue, DropLevel;
         public bool Boss;
