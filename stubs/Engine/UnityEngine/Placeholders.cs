@@ -11,6 +11,7 @@ namespace UnityEngine
     internal static class Placeholders
     {
         static readonly List<Type> s_Filling = new List<Type>();
+        static readonly List<Component> s_Holders = new List<Component>();
 
         internal static GameObject Make(string name) { return new GameObject(name) { m_bPlaceholder = true }; }
         internal static GameObject MakeChild(Transform parent, string name)
@@ -38,6 +39,7 @@ namespace UnityEngine
         {
             if (IsEngineType(c.GetType()) || s_Filling.Contains(c.GetType()) || s_Filling.Count > 6) return;
             s_Filling.Add(c.GetType());
+            s_Holders.Add(c);
             try
             {
                 for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
@@ -52,19 +54,21 @@ namespace UnityEngine
                         }
                     }
                 foreach (var entry in Content(c.GetType()))
-                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-                        AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
+                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
+                    else if (char.IsDigit(entry.Value[0])) AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
+                    else SetValue(c.transform.Find(entry.Key), entry.Value);
             }
-            finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
+            finally { s_Filling.RemoveAt(s_Filling.Count - 1); s_Holders.RemoveAt(s_Holders.Count - 1); }
         }
 
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
-        // optionally "of Behaviour" (the elements are of that kind of the field's type) and "with Component,
-        // Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object,
-        // "field: /Root/path" at that path below another root object of the scene (made before it).
+        // optionally "with Component, Component": each element or child gets one child per component;
+        // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
+        // "field: [path/name] shown" makes another behaviour's object shown rather than kept closed, "field: none"
+        // leaves it null (the prefab leaves it for the code to find or make);
+        // "child/path: Component.field = value" gives a component at that path a value.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)
@@ -79,41 +83,36 @@ namespace UnityEngine
             }
             return content;
         }
-        // A prefab's own behaviours (PrefabList.txt): a "[prefab/path]" section of "child/path: Component,
-        // Component" lines, "." the prefab's root; they come along when the prefab is instantiated.
-        internal static void AddBehaviours(GameObject prefab, string path)
+        // A prefab's own behaviours ("[prefab/path]" sections, lines "child/path: Component, Component" as in
+        // the scene list, "." the prefab's root): what the code expects its instance to carry already.
+        internal static void Carry(GameObject asset, string path)
         {
             if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
             if (!s_Content.TryGetValue(path, out List<string> lines)) return;
             foreach (string line in lines)
             {
                 int colon = line.IndexOf(':');
-                string at = line.Substring(0, colon).Trim();
-                GameObject go = at == "." ? prefab : prefab.transform.Find(at).gameObject;
-                foreach (string type in line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0)) go.AddComponent(Runtime.FindType(type));
+                Transform at = asset.transform.Find(line.Substring(0, colon).Trim().TrimStart('.'));
+                foreach (string component in line.Substring(colon + 1).Split(',')) at.gameObject.GetComponent(Runtime.FindType(component.Trim()));
             }
         }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
-            if (spec[0] == '/')
-            {
-                string[] path = spec.Substring(1).Split(new[] { '/' }, 2);
-                GameObject root = Runtime.Roots().LastOrDefault(r => r.name == path[0]);
-                Transform target = root == null ? null : path.Length > 1 ? root.transform.Find(path[1]) : root.transform;
-                if (target == null || type == typeof(Transform)) return target;
-                return type == typeof(GameObject) ? (object)target.gameObject : target.gameObject.GetComponent(type);
-            }
+            if (spec == "none") return null;
             if (!char.IsDigit(spec[0]))
             {
-                int slash = spec.LastIndexOf('/');
-                return Blank(slash < 0 ? owner : owner.Find(spec.Substring(0, slash)), spec.Substring(slash + 1), type);
+                for (; spec.StartsWith("../"); spec = spec.Substring(3)) owner = owner.parent;
+                string[] words = spec.Split(' ');
+                string path = words[0] == "shown" ? name : words[0];
+                int slash = path.LastIndexOf('/');
+                object value = Blank(slash < 0 ? owner : owner.Find(path.Substring(0, slash)), path.Substring(slash + 1), type);
+                if (words[words.Length - 1] == "shown") (value as Component)?.gameObject.SetActive(true);
+                return value;
             }
             string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
-            string[] of = parts[0].Split(new[] { " of " }, 2, StringSplitOptions.None);
-            int count = int.Parse(of[0].Trim());
+            int count = int.Parse(parts[0].Trim());
             string[] with = parts.Length > 1 ? parts[1].Split(',').Select(s => s.Trim()).ToArray() : new string[0];
             Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
-            Type made = of.Length > 1 ? Runtime.FindType(of[1].Trim()) : element;
             if (element == null)
             {
                 object value = Blank(owner, name, type);
@@ -123,11 +122,20 @@ namespace UnityEngine
             var items = (IList)Activator.CreateInstance(type, type.IsArray ? new object[] { count } : new object[0]);
             for (int i = 0; i < count; i++)
             {
-                object item = element.IsValueType ? Activator.CreateInstance(element) : Blank(owner, name + i, made, true);
+                object item = Blank(owner, name + i, element);
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
             return items;
+        }
+        // "Component.field = value": a value the prefab gives a component below the behaviour.
+        static void SetValue(Transform at, string spec)
+        {
+            string[] parts = spec.Split('=');
+            string[] target = parts[0].Trim().Split('.');
+            Component c = at.gameObject.GetComponent(Runtime.FindType(target[0]));
+            FieldInfo f = c.GetType().GetField(target[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            f.SetValue(c, Convert.ChangeType(parts[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
         static void AddChildren(Transform parent, string spec)
         {
@@ -144,8 +152,7 @@ namespace UnityEngine
             if (parent == null) return;
             for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
         }
-        // An element of a counted array is a shown part of its window (bShown), not a window of its own.
-        static object Blank(Transform owner, string name, Type type, bool bShown = false)
+        static object Blank(Transform owner, string name, Type type)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -153,12 +160,17 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return owner.Find(name).gameObject;
             if (type == typeof(Transform)) return owner.Find(name);
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
+            // The behaviour being filled that holds this one: the prefab's reference back to it.
+            if (CanMake(type) && s_Filling.Contains(type)) return s_Holders.Last(h => h.GetType() == type);
+            // One the behaviour's own object or one above it carries already.
+            for (Transform t = owner; CanMake(type) && t != null; t = t.parent)
+                if (t.gameObject.GetComponents(type).Length > 0) return t.gameObject.GetComponents(type)[0];
             if (CanMake(type) && !s_Filling.Contains(type))
             {
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
                 // closed until the game shows it.
                 GameObject child = owner.Find(name).gameObject;
-                if (!bShown && child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
+                if (child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
                 return child.GetComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !type.IsAbstract

@@ -59,7 +59,7 @@ namespace UnityEngine
             {
                 GameObject go = Placeholders.Make(name);
                 go.m_bAsset = true;
-                Placeholders.AddBehaviours(go, path);
+                Placeholders.Carry(go, path);
                 asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             else
