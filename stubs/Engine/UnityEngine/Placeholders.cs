@@ -62,8 +62,8 @@ namespace UnityEngine
         }
 
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
-        // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
-        // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
+        // headers, then "field: N [Type]" (an array or list of N blank elements, shown, of the element type or
+        // the derived Type named, or N children below the field's object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
         // "field: [path/name] shown" makes another behaviour's object shown rather than kept closed, "field: none"
@@ -110,9 +110,11 @@ namespace UnityEngine
                 return value;
             }
             string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
-            int count = int.Parse(parts[0].Trim());
+            string[] head = parts[0].Trim().Split(' ');
+            int count = int.Parse(head[0]);
             string[] with = parts.Length > 1 ? parts[1].Split(',').Select(s => s.Trim()).ToArray() : new string[0];
             Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
+            if (head.Length > 1 && element != null) element = Runtime.FindType(head[1]);
             if (element == null)
             {
                 object value = Blank(owner, name, type);
@@ -123,6 +125,7 @@ namespace UnityEngine
             for (int i = 0; i < count; i++)
             {
                 object item = Blank(owner, name + i, element);
+                (item as Component)?.gameObject.SetActive(true);
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
