@@ -62,7 +62,7 @@ namespace UnityEngine
         }
 
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
-        // headers, then "field: N [Type]" (an array or list of N blank elements, shown, of the element type or
+        // headers, then "field: N [Type] [shown]" (an array or list of N blank elements, of the element type or
         // the derived Type named, or N children below the field's object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
@@ -114,7 +114,7 @@ namespace UnityEngine
             int count = int.Parse(head[0]);
             string[] with = parts.Length > 1 ? parts[1].Split(',').Select(s => s.Trim()).ToArray() : new string[0];
             Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
-            if (head.Length > 1 && element != null) element = Runtime.FindType(head[1]);
+            if (head.Length > 1 && head[1] != "shown" && element != null) element = Runtime.FindType(head[1]);
             if (element == null)
             {
                 object value = Blank(owner, name, type);
@@ -125,7 +125,7 @@ namespace UnityEngine
             for (int i = 0; i < count; i++)
             {
                 object item = Blank(owner, name + i, element);
-                (item as Component)?.gameObject.SetActive(true);
+                if (head[head.Length - 1] == "shown") (item as Component)?.gameObject.SetActive(true);
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }

@@ -182,6 +182,7 @@ namespace UnityEngine
 
         public static void Step()
         {
+            DestroyDue();   // what a line typed between frames destroyed goes before the next frame, as at the end of Unity's frame
             if (s_sPendingScene != null) LoadSceneNow();
             Time.Advance(FrameTime);
             MonoBehaviour[] live = LiveBehaviours();
@@ -195,6 +196,10 @@ namespace UnityEngine
             IMGUIState.BeginPass();
             Each(LiveBehaviours(), "OnGUI");
             IMGUIState.EndPass();
+            DestroyDue();
+        }
+        static void DestroyDue()
+        {
             foreach (KeyValuePair<Object, float> d in s_Destroys.ToArray())
                 if (Time.time >= d.Value) { s_Destroys.Remove(d); DestroyNow(d.Key); }
         }
