@@ -68,6 +68,7 @@ namespace UnityEngine
         // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
         // "field: [path/name] shown" makes another behaviour's object shown rather than kept closed, "field: none"
         // leaves it null (the prefab leaves it for the code to find or make);
+        // "field: /Root/path" puts it at that path below another root object of the scene (made before it);
         // "child/path: Component.field = value" gives a component at that path a value.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
@@ -99,6 +100,14 @@ namespace UnityEngine
         static object Blank(Transform owner, string name, Type type, string spec)
         {
             if (spec == "none") return null;
+            if (spec[0] == '/')
+            {
+                string[] path = spec.Substring(1).Split(new[] { '/' }, 2);
+                GameObject root = Runtime.Roots().LastOrDefault(r => r.name == path[0]);
+                Transform target = root == null ? null : path.Length > 1 ? root.transform.Find(path[1]) : root.transform;
+                if (target == null || type == typeof(Transform)) return target;
+                return type == typeof(GameObject) ? (object)target.gameObject : target.gameObject.GetComponent(type);
+            }
             if (!char.IsDigit(spec[0]))
             {
                 for (; spec.StartsWith("../"); spec = spec.Substring(3)) owner = owner.parent;
