@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public enum EStageType
 {
-    Normal = 1,
-    Hard = 2,
+    Normal = 0,     // UIStageManager.mStageType starts at 0: the normal stages
+    Hard = 1,
 
     NORMAL = Normal,
 }
