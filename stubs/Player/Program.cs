@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: starts the game server stand-in on localhost, loads the first
 // scene of the scene list and runs frames; each input line goes to the game's own console
-// (CommandLine.Execute), except the player's own words: wait N, press <caption>, screen.
+// (CommandLine.Execute), except the player's own words: wait N, press <caption>, drag <from> <to>, screen.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -67,6 +67,12 @@ namespace Player
                     Frame();
                     return "";
                 case "screen": return Screen();
+                case "drag":
+                    string[] ends = words.Length > 1 ? words[1].Split(' ') : new string[0];
+                    if (ends.Length == 2 && GameObject.Find(ends[0]) != null && GameObject.Find(ends[1]) != null)
+                        UICamera.Drag(GameObject.Find(ends[0]), GameObject.Find(ends[1]));
+                    Frame();
+                    return "";
                 default:
                     WaitForConsole();
                     CommandLine.Execute(line);

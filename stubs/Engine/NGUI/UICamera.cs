@@ -38,6 +38,20 @@ public class UICamera : MonoBehaviour
         }
     }
 
+    // A touch pressed on one object, dragged and let go over another, told as NGUI tells it: OnPress(true) and
+    // OnDrag to the object pressed, then OnPress(false) to the one pressed by then and OnDrop to the one under it.
+    public static void Drag(GameObject from, GameObject to)
+    {
+        currentTouch = new MouseOrTouch { current = from, pressed = from, dragged = from };
+        hoveredObject = from;
+        from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        currentTouch.dragged.SendMessage("OnDrag", Vector2.zero, SendMessageOptions.DontRequireReceiver);
+        lastHit = new RaycastHit { collider = to.GetComponent<BoxCollider>(), point = to.transform.position };
+        hoveredObject = currentTouch.current = to;
+        currentTouch.pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        to.SendMessage("OnDrop", currentTouch.dragged, SendMessageOptions.DontRequireReceiver);
+    }
+
     // The object with the keyboard focus; it is told OnSelect(false) as it loses it and the new one OnSelect(true).
     public static GameObject selectedObject
     {

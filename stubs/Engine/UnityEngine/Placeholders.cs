@@ -66,6 +66,7 @@ namespace UnityEngine
         // the derived Type named, or N children below the field's object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
+        // "field: carrying Component" makes the field's object a whole one with just that component (no blank others),
         // "field: [path/name] shown" makes another behaviour's object shown rather than kept closed, "field: none"
         // leaves it null (the prefab leaves it for the code to find or make);
         // "field: /Root/path" puts it at that path below another root object of the scene (made before it);
@@ -112,6 +113,14 @@ namespace UnityEngine
             {
                 for (; spec.StartsWith("../"); spec = spec.Substring(3)) owner = owner.parent;
                 string[] words = spec.Split(' ');
+                if (words[0] == "carrying")
+                {
+                    object carrier = Blank(owner, name, type);
+                    GameObject go = (carrier as GameObject) ?? (carrier as Component).gameObject;
+                    go.GetComponent(Runtime.FindType(words[1]));
+                    go.m_bPlaceholder = false;
+                    return carrier;
+                }
                 string path = words[0] == "shown" ? name : words[0];
                 int slash = path.LastIndexOf('/');
                 object value = Blank(slash < 0 ? owner : owner.Find(path.Substring(0, slash)), path.Substring(slash + 1), type);
@@ -147,7 +156,8 @@ namespace UnityEngine
             string[] target = parts[0].Trim().Split('.');
             Component c = at.gameObject.GetComponent(Runtime.FindType(target[0]));
             FieldInfo f = c.GetType().GetField(target[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            f.SetValue(c, Convert.ChangeType(parts[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+            string value = parts[1].Trim();
+            f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
         static void AddChildren(Transform parent, string spec)
         {
