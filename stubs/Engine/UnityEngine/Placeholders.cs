@@ -63,7 +63,8 @@ namespace UnityEngine
 
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
         // headers, then "field: N [Type] [shown]" (an array or list of N blank elements, of the element type or
-        // the derived Type named, or N children below the field's object) or "child/path: N" (N children below that child, "." the behaviour's own object),
+        // the derived Type named, or N children below the field's object) or "child/path: N" (N children below
+        // that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent),
         // "field: carrying Component" makes the field's object a whole one with just that component (no blank others),
