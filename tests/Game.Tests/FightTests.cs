@@ -10,7 +10,8 @@ namespace Game.Tests
 
         State S { get { return m_Server.State; } }
 
-        // As the stage panel's Go and the formation's Start do: the current stage, then its scene (LevelContent).
+        // As the stage panel's Go and the formation's Start do, with no helper hired: the current stage, then its
+        // scene (LevelContent).
         string Enter()
         {
             Play("switchweb Local", "wait 200");
@@ -32,10 +33,11 @@ namespace Game.Tests
         [Fact]
         public void AStageIsFoughtOverThreeWavesToItsResultAndBackToTheWorldMap()
         {
-            S.HelperID = Aki;
             S.Player.Exp = 90;
             int cards = S.Cards.Count;
-            string formation = Enter();
+            string formation = Play("switchweb Local", "wait 200", "loadscene WorldMap", "wait 150", "sendmessage Button1 OnClick", "wait 60",
+                "sendmessage UIStagePanel OnGoButtonClick", "wait 100", "sendmessage m_SkipButton OnClick", "wait 100",
+                "sendmessage Hire OnClick", "wait 100", "sendmessage m_StartButton OnClick", "wait 600", "screen");
             Assert.Contains("CardItem [sprite R1001_B]", formation);
             Assert.Contains("CardItem [sprite R1003_B]", formation);
             Assert.Contains("CardItem [sprite M9001_B]", formation);
@@ -62,9 +64,9 @@ namespace Game.Tests
 
             string friend = Play("sendmessage UIBattleResult(Clone) OnRewardEndButtonClick", "wait 100", "screen");
             Assert.Contains("m_FriendNameLabel \"Aki\"", friend);
-            Play("sendmessage UISubFriendResult(Clone) OnConformButtonClick", "wait 10");
-            Type("wait 300");
-            Assert.Equal("WorldMap", UnityEngine.Application.loadedLevelName);
+            string map = Play("sendmessage UISubFriendResult(Clone) OnConformButtonClick", "wait 300", "screen");
+            Assert.Contains("== scene WorldMap", map);
+            Assert.Contains("NameText \"1-2 River Crossing\"", map);
             Assert.Equal(S.Player.Silver, CDaemon<GameApp>.Instance.GetMainPlayer().Silver);
         }
 
