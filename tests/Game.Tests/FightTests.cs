@@ -12,12 +12,12 @@ namespace Game.Tests
 
         // As the stage panel's Go and the formation's Start do, with no helper hired: the current stage, then its
         // scene (LevelContent).
-        string Enter()
+        string Enter(int stage = Stage)
         {
             Play("switchweb Local", "wait 200");
-            CDaemon<GameApp>.Instance.GetMainPlayer().currentStageID = Stage;
+            CDaemon<GameApp>.Instance.GetMainPlayer().currentStageID = stage;
             CommonData data = CDaemon<CommonData>.Instance;
-            return Play("loadscene " + data.StageContent.Entries[data.Stage.Entries[Stage].MonsterGroupID].SceneName, "wait 600", "screen");
+            return Play("loadscene " + data.StageContent.Entries[data.Stage.Entries[stage].MonsterGroupID].SceneName, "wait 600", "screen");
         }
 
         string Continue() { return Play("sendmessage m_ContinueButton OnClick", "wait 1800", "screen"); }
@@ -120,6 +120,18 @@ namespace Game.Tests
             Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30");
             Assert.Equal(300, S.Player.Gold);
             Assert.Equal(wounded.MaxHP, wounded.HP);
+        }
+
+        // A stage whose landform is the sky is fought in the air.
+        [Fact]
+        public void ASkyStageIsFoughtFlying()
+        {
+            foreach (int cleared in new[] { 1010101, 1010102, 1010103, 1020101 }) S.LevelRecords[cleared] = 1;
+            S.Player.Level = 2;
+            S.HelperID = Aki;
+            Enter(1020102);
+            Assert.Equal(EFightingType.eFly, UnityEngine.Object.FindObjectOfType<MainController>().m_eFightingType);
+            Assert.Contains("m_ValueLabel \"2/3\"", Continue());
         }
 
         [Fact]
