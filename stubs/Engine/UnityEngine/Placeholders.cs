@@ -73,7 +73,8 @@ namespace UnityEngine
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent);
+        // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent,
+        // "/Root/path" below another root object of the scene);
         // "field: N Type" makes the N elements of a derived type;
         // "field: path/name" puts the field's object at that path below the behaviour's object;
         // "field: none" leaves it null; "field.member: value, value": the member of each element, in order. A "[Prefab: Behaviour]"
@@ -168,6 +169,14 @@ namespace UnityEngine
         static object Blank(Transform owner, string name, Type type, string spec)
         {
             if (spec == "none") return null;   // the prefab leaves it empty
+            if (spec[0] == '/')   // below another root object of the scene, made before it
+            {
+                string[] path = spec.Substring(1).Split(new[] { '/' }, 2);
+                GameObject root = Runtime.Roots().LastOrDefault(r => r.name == path[0]);
+                Transform target = root == null ? null : path.Length > 1 ? root.transform.Find(path[1]) : root.transform;
+                if (target == null || type == typeof(Transform)) return target;
+                return type == typeof(GameObject) ? (object)target.gameObject : target.gameObject.GetComponent(type);
+            }
             if (!char.IsDigit(spec[0]))
             {
                 for (; spec.StartsWith("../"); spec = spec.Substring(3)) owner = owner.parent;
