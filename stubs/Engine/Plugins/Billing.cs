@@ -11,7 +11,9 @@ public interface IAppStore
 // There is no store here. Like the native store, the answer comes as a message to the game's
 // "AppStore" object on a later frame: a purchase comes back refused (PurchaseFailed) unless a
 // test has set NextPurchasePaid, which pays that one purchase (PurchaseSuccessful with a
-// receipt code the game server still has to verify). A product query answers RequestFailed.
+// receipt code the game server still has to verify). A product query answers with the store's
+// listing of it ("id:price:currency", QueryItemSuccess): the store sells the rows of the game's
+// Shop table paid in real money (Money 1) at their SPPrice; any other product answers RequestFailed.
 sealed class StoreAnswers
 {
     readonly Queue<Action> m_pending = new Queue<Action>();
@@ -32,6 +34,21 @@ sealed class StoreAnswers
             if (receiver != null) receiver.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
             else Debug.LogWarning("store answer " + message + " has no AppStore object to go to");
         });
+    }
+
+    public void Query(string productID)
+    {
+        TextAsset table = Resources.Load("Table/Shop") as TextAsset;
+        foreach (string line in table == null ? new string[0] : table.text.Split('\n'))
+        {
+            string[] row = line.TrimEnd('\r').Split('\t');
+            if (row.Length > 11 && row[9] == "1" && productID.Length > 2 && productID.Substring(2) == row[0])
+            {
+                Send("QueryItemSuccess", productID + ":$" + row[11] + ":$");
+                return;
+            }
+        }
+        Send("RequestFailed", null);
     }
 
     public void Later(Action action)
@@ -61,7 +78,7 @@ public class GooglePlayIAB : MonoBehaviour
 
     public void queryProduct(string productID)
     {
-        m_answers.Send("RequestFailed", null);
+        m_answers.Query(productID);
     }
 
     public void PurchaseItem(string productID)

@@ -62,7 +62,7 @@ namespace UnityEngine
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "field: path/name" puts the field's object at that path below the behaviour's object ("." on it).
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)
@@ -102,6 +102,7 @@ namespace UnityEngine
         }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
+            if (spec == ".") return owner.gameObject.GetComponent(type);
             if (!char.IsDigit(spec[0]))
             {
                 int slash = spec.LastIndexOf('/');
