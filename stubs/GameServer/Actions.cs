@@ -167,9 +167,9 @@ namespace GameServer
                 { "shop/spend_isCoin", SpendIsCoin },
                 { "shop/recharge", r => new JsonObject { ["result"] = false, ["rechargeURL"] = string.Empty } },
                 { "shop/refresh", r => new JsonObject { ["result"] = true } },
-                { "shop/flush", r => new JsonObject { ["result"] = false, ["details"] = new JsonArray() } },
+                { "shop/flush", Flush },
                 { "store/itemlist", StoreItemList },
-                { "store/verify", r => new JsonObject { ["success"] = false, ["productID"] = string.Empty } },
+                { "store/verify", Verify },
 
                 { "fighting/checkstage", CheckStage },
                 { "fighting/getCharacter", GetCharacter },
@@ -216,8 +216,10 @@ namespace GameServer
 
         // ---- login ----
 
+        // type 2 signs in with the code the web sign-in service gave; there is no such service here.
         JsonNode Login(Request r)
         {
+            if (r.Int("type") == 2) return new JsonObject { ["result"] = false };
             S.Session = Guid.NewGuid().ToString("N");
             S.Sessions.Add(S.Session);
             return new JsonObject { ["result"] = true, ["account_id"] = State.AccountID };
@@ -818,6 +820,7 @@ namespace GameServer
         // ---- shop and store ----
 
         // Shop (CShopEntry): 0 id, 1 item type (PresentType), 2 item id, 3 amount, 9 money, 10 price, 11 sale price.
+        // isCoin buys a product of the Shop as the store does: its amount in gold.
         JsonNode SpendIsCoin(Request r)
         {
             string[] row = T.Row("Shop", r.Int("product_id"));
@@ -828,8 +831,31 @@ namespace GameServer
             int cost = (int)Math.Ceiling(each * amount);
             if (S.IsCoin < cost) return new JsonObject { ["result"] = false, ["msg"] = "not enough money" };
             S.IsCoin -= cost;
-            for (int i = 0; i < amount; i++) GivePresent(Tables.Int(row, 1), Tables.Int(row, 2), Tables.Int(row, 3));
+            P.Gold += Tables.Int(row, 3) * amount;
             return new JsonObject { ["result"] = true, ["gold"] = P.Gold };
+        }
+
+        // What was paid on the recharge page turns into gold now.
+        JsonNode Flush(Request r)
+        {
+            var details = new JsonArray();
+            foreach (long[] recharge in S.Recharges)
+            {
+                P.Gold += (int)recharge[1];
+                details.Add(new JsonObject { ["time"] = recharge[0], ["gold"] = recharge[1] });
+            }
+            S.Recharges.Clear();
+            return new JsonObject { ["result"] = details.Count > 0, ["details"] = details };
+        }
+
+        // A receipt counts once, and only when the store has confirmed its payment; it gives the product's gold.
+        JsonNode Verify(Request r)
+        {
+            string code = r.Str("code") ?? string.Empty;
+            if (!S.PaidReceipts.TryGetValue(code, out string product)) return new JsonObject { ["success"] = false, ["productID"] = string.Empty };
+            S.PaidReceipts.Remove(code);
+            P.Gold += Tables.Int(T.Row("Shop", int.Parse(product.Substring(2))), 3);
+            return new JsonObject { ["success"] = true, ["productID"] = product };
         }
 
         // The products sold for real money (Shop rows with money > 0), named "gp<shop id>" as the client reads them.

@@ -160,6 +160,8 @@ namespace GameServer
         public Dictionary<int, MissionRecord> Missions = new Dictionary<int, MissionRecord>();
         public List<ChatLine> Chat = new List<ChatLine>();
         public int IsCoin;
+        public Dictionary<string, string> PaidReceipts = new Dictionary<string, string>();   // store receipt -> product, once the store confirms its payment
+        public List<long[]> Recharges = new List<long[]>();   // time, gold: paid on the recharge page, not yet transferred
         public int TapjoyPoints;
         public Dictionary<string, int[]> PromoCodes = new Dictionary<string, int[]>();   // code -> action, type, value
         public HashSet<string> UsedPromoCodes = new HashSet<string>();
