@@ -264,6 +264,7 @@ namespace GameServer
                 else if (i == 2) state.Inviters.Add(state.Others[i].Id);
             }
             state.PromoCodes["WELCOME"] = new[] { 0, 1, 100 };    // 100 gold
+            state.PromoCodes["ROBOT"] = new[] { 1, 1002, 1 };     // a card
             return state;
         }
 

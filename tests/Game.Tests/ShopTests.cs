@@ -92,11 +92,15 @@ namespace Game.Tests
         [Fact]
         public void APromoCodeShowsItsPresentAndGivesIt()
         {
-            string shown = Open(Redeem("welcome"));
-            Assert.Contains("UIPresent(Clone)", shown);
-            Assert.Contains("4Amount \"100\"", shown);
-            Assert.Contains("m_CrystalTextField \"600\"", shown);
-            Assert.Equal(600, m_Server.State.Player.Gold);
+            GameServer.State s = m_Server.State;
+            string shown = Open(Redeem("welcome").Concat(new[] { "sendmessage UIPresent(Clone) OnClose", "wait 30" }).Concat(Redeem("ROBOT")).ToArray());
+            string[] screens = shown.Split("== scene");
+            Assert.Contains("UIPresent(Clone)", screens[1]);
+            Assert.Contains("4Amount \"100\"", screens[1]);
+            Assert.Contains("m_CrystalTextField \"600\"", screens[1]);
+            Assert.Contains("UIPresent(Clone)\n          1002:Card", screens[2]);
+            Assert.Equal(600, s.Player.Gold);
+            Assert.Equal(1002, s.Cards.Last().InfoID);
         }
 
         [Fact]
