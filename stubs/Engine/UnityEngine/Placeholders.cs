@@ -75,8 +75,7 @@ namespace UnityEngine
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent,
         // "/Root/path" below another root object of the scene);
-        // "field: N Type" makes the N elements of a derived type;
-        // "field: path/name" puts the field's object at that path below the behaviour's object;
+        // "field: N Type" makes the N elements of a derived type; "field: ." is the behaviour's own object;
         // "field: none" leaves it null; "field.member: value, value": the member of each element, in order. A "[Prefab: Behaviour]"
         // section adds to "[Behaviour]" for the prefab of that name (one behaviour on several prefabs).
         // "[child/path/]Component.field: value" sets a field of a component on the behaviour's object or a child below
@@ -169,6 +168,7 @@ namespace UnityEngine
         static object Blank(Transform owner, string name, Type type, string spec)
         {
             if (spec == "none") return null;   // the prefab leaves it empty
+            if (spec == ".") return owner.gameObject.GetComponent(type);
             if (spec[0] == '/')   // below another root object of the scene, made before it
             {
                 string[] path = spec.Substring(1).Split(new[] { '/' }, 2);
