@@ -62,7 +62,8 @@ namespace UnityEngine
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "field: path/name" puts the field's object at that path below the behaviour's object, "field: ."
+        // gives the field the component of its type on the behaviour's own object, "field: none" leaves it empty.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
         static Dictionary<string, string> Content(Type t)
@@ -78,7 +79,8 @@ namespace UnityEngine
             return content;
         }
         // A prefab's own section ("[path/of/prefab]", the scene list's form): "child/path: Behaviour, ..."
-        // puts the project's behaviours on it ("." the prefab's own object), "child/path: N" N children.
+        // puts the project's behaviours on it ("." the prefab's own object) unless one is there already
+        // (a property's "." brings its control), "child/path: N" N children.
         internal static void FillPrefab(GameObject go, string path)
         {
             if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
@@ -89,7 +91,8 @@ namespace UnityEngine
                 string at = line.Substring(0, colon).Trim(), spec = line.Substring(colon + 1).Trim();
                 Transform t = at == "." ? go.transform : go.transform.Find(at);
                 if (char.IsDigit(spec[0])) AddChildren(t, spec);
-                else foreach (string type in spec.Split(',')) t.gameObject.AddComponent(Runtime.FindType(type.Trim()));
+                else foreach (Type type in spec.Split(',').Select(name => Runtime.FindType(name.Trim())))
+                        if (t.gameObject.GetComponents(type).Length == 0) t.gameObject.AddComponent(type);
             }
         }
         // Art the code loads without a type and casts ("[untyped Type]" sections of path beginnings).
@@ -102,6 +105,8 @@ namespace UnityEngine
         }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
+            if (spec == ".") return owner.gameObject.GetComponent(type);
+            if (spec == "none") return null;
             if (!char.IsDigit(spec[0]))
             {
                 int slash = spec.LastIndexOf('/');
