@@ -396,18 +396,26 @@ namespace GameServer
         {
             NewDay();
             Progress(0);
+            // the player's records, and the missions open to him not taken yet (progress -1)
             var list = new JsonArray();
-            foreach (MissionRecord m in S.Missions.Values.OrderBy(m => m.MissionID)) list.Add(MissionJson(m));
+            foreach (string[] q in T.Rows("QuestTable"))
+                if (S.Missions.TryGetValue(Tables.Int(q, 0), out MissionRecord m)) list.Add(MissionJson(m));
+                else if (Open(q)) list.Add(MissionJson(new MissionRecord { MissionID = Tables.Int(q, 0) }));
             return new JsonObject { ["resultID"] = 0, ["missionList"] = list };
+        }
+
+        // The player's level is within the mission's limits and its required mission was finished.
+        bool Open(string[] q)
+        {
+            int min = Tables.Int(q, 2), max = Tables.Int(q, 3), required = Tables.Int(q, 4);
+            if ((min > 0 && P.Level < min) || (max > 0 && P.Level > max)) return false;
+            return required == 0 || (S.Missions.TryGetValue(required, out MissionRecord pre) && pre.FinishTime > 0);
         }
 
         bool Accept(int id)
         {
             string[] q = Quest(id);
-            if (q == null) return false;
-            int min = Tables.Int(q, 2), max = Tables.Int(q, 3), required = Tables.Int(q, 4);
-            if ((min > 0 && P.Level < min) || (max > 0 && P.Level > max)) return false;
-            if (required != 0 && (!S.Missions.TryGetValue(required, out MissionRecord pre) || pre.FinishTime == 0)) return false;
+            if (q == null || !Open(q)) return false;
             if (!S.Missions.TryGetValue(id, out MissionRecord m)) S.Missions[id] = m = new MissionRecord { MissionID = id };
             int times = Tables.Int(q, 5) == 0 ? 1 : Math.Max(1, Tables.Int(q, 6));
             if (m.Progress >= 0 || m.FinishTime >= times) return false;
