@@ -1,5 +1,5 @@
 // Stand-in for the game server's database: the one account the server keeps in memory (player, cards,
-// team, items, mails, other players and friendship, missions, sign-in, options, chat, shop balance,
+// team, items, mails, other players and friendship, missions, sign-in, options, news, chat, shop balance,
 // the fight in progress), built from a small seed and changed by the actions.
 using System;
 using System.Collections.Generic;
@@ -152,6 +152,7 @@ namespace GameServer
         public int SignInSteps;
         public int SignInMonth;
         public string Options = "{}";
+        public string[] Bulletin = { string.Empty, string.Empty, string.Empty };   // the news: message, picture URL, link; none when empty
         public List<Mail> Mails = new List<Mail>();
         public List<OtherPlayer> Others = new List<OtherPlayer>();
         public HashSet<int> Friends = new HashSet<int>();
@@ -327,7 +328,7 @@ namespace GameServer
     // server's own gacha pools (gold, friend points, event).
     public static class Seeds
     {
-        public static readonly int[] Cards = { 1002, 1003, 2002, 2003, 1001, 1001 };
+        public static readonly int[] Cards = { 1002, 1003, 2002, 2003, 1001, 1001, 1005, 1006, 2004, 2004 };
         public static readonly int[] Items = { 30001, 10001, 10001, 10002, 20001, 30002, 40001 };
         public static readonly (string name, int level, int robot, int pilot)[] Others =
         {
