@@ -19,10 +19,11 @@ namespace Game.Tests
         const string NextLine = "sendmessage " + Window + "/AVGDialoggerMainUI(Clone)/m_NextButton OnClick";
         const string FirstOfGrowth = Growth + "/m_ContentWindow/m_DynamicMenuWindow/m_DynamicMenu/m_ItemPrefab(Clone) OnClick";
 
-        // From the main menu (its sign-in window closed) into the mission window, then the lines given.
+        // From the main menu (its sign-in window and announcement closed) into the mission window, then the lines given.
         string Missions(params string[] lines)
         {
-            return Play(new[] { "switchweb Local", "wait 200", "sendmessage UISignInGift(Clone) OnClose", "wait 30", "sendmessage UI_Root(2D) OnMission", "wait 100" }.Concat(lines).ToArray());
+            return Play(new[] { "switchweb Local", "wait 200", "sendmessage UISignInGift(Clone) OnClose", "wait 20", "sendmessage UIAnnouncement(Clone) OnClose", "wait 20",
+                "sendmessage UI_Root(2D) OnMission", "wait 100" }.Concat(lines).ToArray());
         }
         // Accepts the first mission of the Growth category (the gacha mission, taken by hand).
         static readonly string[] AcceptRecruiter = { "sendmessage " + Growth + "/m_TitleButton OnClick", "wait 5", "sendmessage " + FirstOfGrowth, "wait 5", "screen", "sendmessage " + Action, "wait 60" };
