@@ -114,8 +114,9 @@ namespace Game.Tests
         [Fact]
         public void TheExitButtonClosesTheWindowForTheNextOne()
         {
-            string shown = Missions("sendmessage " + Window + "/m_ExitButton OnClick", "wait 30", "sendmessage UI_Root(2D) OnMission", "wait 100", "screen");
-            Assert.Single(shown.Split("MissionMainUI(Clone)").Skip(1));
+            string[] screens = Missions("sendmessage " + Window + "/m_ExitButton OnClick", "wait 30", "screen", "sendmessage UI_Root(2D) OnMission", "wait 100", "screen").Split("== scene");
+            Assert.DoesNotContain("MissionMainUI", screens[1]);
+            Assert.Contains("MissionMainUI(Clone)\n        m_MissionContext", screens[2]);
         }
     }
 }
