@@ -110,6 +110,8 @@ namespace Player
             if (label != null && !string.IsNullOrEmpty(label.text)) shown.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
             UISprite sprite = t.gameObject.GetComponents<UISprite>().FirstOrDefault();
             if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) shown.Append(" [sprite ").Append(sprite.spriteName).Append(']');
+            UITexture texture = t.gameObject.GetComponents<UITexture>().FirstOrDefault();
+            if (texture != null && texture.mainTexture != null && texture.mainTexture.name.Length > 0) shown.Append(" [texture ").Append(texture.mainTexture.name).Append(']');
             UIInput input = t.gameObject.GetComponents<UIInput>().FirstOrDefault();
             if (input != null) shown.Append(" [input ").Append(input.text).Append(']');
             sb.Append(' ', 2 * depth).Append(t.name).Append(shown).Append('\n');

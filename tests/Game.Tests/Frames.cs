@@ -28,6 +28,12 @@ namespace Game.Tests
 
         protected static string Type(string line) { return Player.Program.Command(line); }
 
+        // From the start to the main menu, with the windows that open on entering (sign-in gift, announcement) closed.
+        protected string EnterMainMenu()
+        {
+            return Play("switchweb Local", "wait 200", "sendmessage UISignInGift(Clone) OnClose", "wait 30", "sendmessage UIAnnouncement(Clone) OnClose", "wait 30");
+        }
+
         // Runs the lines as typed at the player, and fails on an exception the game logged on the way.
         protected string Play(params string[] lines)
         {

@@ -77,9 +77,11 @@ namespace UnityEngine
         static object Call(MonoBehaviour mb, MethodInfo m, object value)
         {
             ParameterInfo[] ps = m.GetParameters();
+            // A value typed at the console comes as text: it reaches a bool or number parameter converted,
+            // and names the object where the handler takes one (a button sends itself).
+            if (value is string path && ps.Length == 1 && ps[0].ParameterType == typeof(GameObject)) value = GameObject.Find(path);
             try
             {
-                // A value typed at the console comes as text: it reaches a bool or number parameter converted.
                 if (ps.Length > 0 && value is string text && ps[0].ParameterType.IsPrimitive) value = Convert.ChangeType(text, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
                 object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
                 return m.Invoke(mb, args);
@@ -189,6 +191,7 @@ namespace UnityEngine
         public static void Step()
         {
             if (s_sPendingScene != null) LoadSceneNow();
+            FlushDestroys();   // what a typed line destroyed goes at the end of its frame, before this one
             Time.Advance(FrameTime);
             MonoBehaviour[] live = LiveBehaviours();
             foreach (MonoBehaviour mb in live)
@@ -201,6 +204,10 @@ namespace UnityEngine
             IMGUIState.BeginPass();
             Each(LiveBehaviours(), "OnGUI");
             IMGUIState.EndPass();
+            FlushDestroys();
+        }
+        static void FlushDestroys()
+        {
             foreach (KeyValuePair<Object, float> d in s_Destroys.ToArray())
                 if (Time.time >= d.Value) { s_Destroys.Remove(d); DestroyNow(d.Key); }
         }
@@ -212,9 +219,10 @@ namespace UnityEngine
             if (obj.m_bDestroyed) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
+                // As in Unity, the object's own behaviours are told before its children's.
                 bool bActive = go.activeInHierarchy;
                 foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c, bActive);
+                foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
                 go.transform.DetachFromParent();
                 go.m_bDestroyed = true;
                 s_Objects.Remove(go);
@@ -252,6 +260,7 @@ namespace UnityEngine
         {
             GameObject root = CloneObject(original, map);
             root.name = original.name + "(Clone)";
+            root.m_bPrefab = true;
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
                 if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
             if (position.HasValue) root.transform.localPosition = position.Value;
