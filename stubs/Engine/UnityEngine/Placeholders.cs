@@ -12,6 +12,7 @@ namespace UnityEngine
     internal static class Placeholders
     {
         static readonly List<Type> s_Filling = new List<Type>();
+        static readonly List<Component> s_Holders = new List<Component>();
 
         internal static GameObject Make(string name) { return new GameObject(name) { m_bPlaceholder = true }; }
         internal static GameObject MakeChild(Transform parent, string name)
@@ -39,6 +40,7 @@ namespace UnityEngine
         {
             if (IsEngineType(c.GetType()) || s_Filling.Contains(c.GetType()) || s_Filling.Count > 6) return;
             s_Filling.Add(c.GetType());
+            s_Holders.Add(c);
             try
             {
                 for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
@@ -64,14 +66,16 @@ namespace UnityEngine
                     else if (entry.Value.StartsWith("carries ")) Carry(c.transform.Find(entry.Key), entry.Value);
                     else AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
-            finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
+            finally { s_Filling.RemoveAt(s_Filling.Count - 1); s_Holders.RemoveAt(s_Holders.Count - 1); }
         }
 
         // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object;
+        // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent,
+        // "/Root/path" below another root object of the scene);
+        // "field: N Type" makes the N elements of a derived type;
         // "field: path/name" puts the field's object at that path below the behaviour's object;
         // "field: none" leaves it null; "field.member: value, value": the member of each element, in order. A "[Prefab: Behaviour]"
         // section adds to "[Behaviour]" for the prefab of that name (one behaviour on several prefabs).
@@ -165,17 +169,29 @@ namespace UnityEngine
         static object Blank(Transform owner, string name, Type type, string spec)
         {
             if (spec == "none") return null;   // the prefab leaves it empty
+            if (spec[0] == '/')   // below another root object of the scene, made before it
+            {
+                string[] path = spec.Substring(1).Split(new[] { '/' }, 2);
+                GameObject root = Runtime.Roots().LastOrDefault(r => r.name == path[0]);
+                Transform target = root == null ? null : path.Length > 1 ? root.transform.Find(path[1]) : root.transform;
+                if (target == null || type == typeof(Transform)) return target;
+                return type == typeof(GameObject) ? (object)target.gameObject : target.gameObject.GetComponent(type);
+            }
             if (!char.IsDigit(spec[0]))
             {
+                for (; spec.StartsWith("../"); spec = spec.Substring(3)) owner = owner.parent;
                 int slash = spec.LastIndexOf('/');
                 object placed = Blank(slash < 0 ? owner : owner.Find(spec.Substring(0, slash)), spec.Substring(slash + 1), type);
                 if (placed is Component shown && !shown.gameObject.activeSelf) shown.gameObject.SetActive(true);   // a part, not a window
                 return placed;
             }
             string[] parts = spec.Split(new[] { " with " }, 2, StringSplitOptions.None);
-            int count = int.Parse(parts[0].Trim());
+            string[] head = parts[0].Trim().Split(' ');
+            int count = int.Parse(head[0]);
             string[] with = parts.Length > 1 ? parts[1].Split(',').Select(s => s.Trim()).ToArray() : new string[0];
             Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
+            Type declared = element;   // "N Type": elements of a derived type, or objects carrying that component
+            if (head.Length > 1 && element != null) element = Runtime.FindType(head[1]);
             if (element == null)
             {
                 object value = Blank(owner, name, type);
@@ -187,6 +203,7 @@ namespace UnityEngine
             {
                 object item = Blank(owner, name + i, element, true);
                 AddCarriers(item is GameObject go ? go.transform : (item as Component)?.transform, with);
+                if (declared == typeof(GameObject) && item is Component carrier) item = carrier.gameObject;
                 if (type.IsArray) items[i] = item; else items.Add(item);
             }
             return items;
@@ -226,7 +243,10 @@ namespace UnityEngine
             // A field of the base type refers to an asset: a blank prefab.
             if (type == typeof(Object)) { GameObject prefab = Make(name); prefab.m_bAsset = true; return prefab; }
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
-            if (CanMake(type) && Owner(owner.parent, type) is Component above) return above;
+            // The behaviour being filled that holds this one (the prefab's reference back to it), or one
+            // that the behaviour's own object or one above it carries already.
+            if (CanMake(type) && s_Filling.Contains(type)) return s_Holders.Last(h => h.GetType() == type);
+            if (CanMake(type) && Owner(owner, type) is Component above) return above;
             if (CanMake(type) && !s_Filling.Contains(type))
             {
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
