@@ -118,5 +118,16 @@ namespace Game.Tests
             Assert.DoesNotContain("MissionMainUI", screens[1]);
             Assert.Contains("MissionMainUI(Clone)\n        m_MissionContext", screens[2]);
         }
+
+        [Fact]
+        public void TheStagePanelsMissionButtonOpensTheWindowInItsPlaceUntilItsExit()
+        {
+            string[] screens = Play("switchweb Local", "wait 200", "loadscene WorldMap", "wait 150", "sendmessage Button1 OnClick", "wait 60", "sendmessage UIStagePanel OnMissionButtonClick", "wait 100",
+                "screen", "sendmessage UI_Root(2D)/Camera/Anchor/MissionMainUI(Clone)/m_ExitButton OnClick", "wait 40", "screen").Split("== scene");
+            Assert.DoesNotContain("UIStagePanel", screens[1]);
+            Assert.Contains("m_MissionGoalContextLabel \"Clear 1 stage(0/1)\"", screens[1]);
+            Assert.DoesNotContain("MissionMainUI", screens[2]);
+            Assert.Contains("UIStagePanel", screens[2]);
+        }
     }
 }
