@@ -17,9 +17,10 @@ namespace Player
         // first scene, so no run ever calls the remote addresses the game names.
         public const string ServerURL = "http://localhost:8080/";
 
-        public static int Main()
+        // "new": the account has no player yet, so the game begins with creating one.
+        public static int Main(string[] args)
         {
-            var server = new GameServer.Server(ServerURL);
+            var server = new GameServer.Server(ServerURL, null, !args.Contains("new"));
             server.Start();
             try
             {

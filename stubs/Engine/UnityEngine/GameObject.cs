@@ -149,11 +149,16 @@ namespace UnityEngine
                         Transform t = root.transform.Find(path.Substring(slash + 1));
                         if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
                     }
+                // Without a leading '/', the path may start below a root: an object whose own path ends so.
+                if (!name.StartsWith("/"))
+                    foreach (GameObject go in Runtime.AllGameObjects())
+                        if (go.activeInHierarchy && ("/" + go.Path()).EndsWith("/" + path)) return go;
                 return null;
             }
             return Runtime.AllGameObjects().FirstOrDefault(go => go.name == path && go.activeInHierarchy);
         }
-        public static GameObject FindGameObjectWithTag(string tag)
+        string Path() { return m_Transform.parent == null ? name : m_Transform.parent.gameObject.Path() + "/" + name; }
+                public static GameObject FindGameObjectWithTag(string tag)
         {
             return Runtime.AllGameObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }

@@ -52,8 +52,14 @@ namespace UnityEngine
                         }
                     }
                 foreach (var entry in Content(c.GetType()))
-                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-                        AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
+                    if (c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
+                    else if (entry.Value.StartsWith("button "))
+                    {
+                        var button = c.transform.Find(entry.Key).gameObject.AddComponent<UIButtonMessage>();
+                        button.target = c.gameObject;
+                        button.functionName = entry.Value.Substring(7).Trim();
+                    }
+                    else AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); }
         }
@@ -62,13 +68,18 @@ namespace UnityEngine
         // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object.
+        // "field: path/name" puts the field's object at that path below the behaviour's object ("."
+        // the behaviour's own object);
+        // "child/path: button Handler" makes that child a button sending Handler to the behaviour's object.
+        // A prefab's own section ("[Folder/Prefab]") names, as the scene list does, the game's
+        // behaviours its objects carry: "child/path: Component, Component", "." its root.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
-        static Dictionary<string, string> Content(Type t)
+        static Dictionary<string, string> Content(Type t) { return Content(t.Name); }
+        static Dictionary<string, string> Content(string section)
         {
             if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
-            if (!s_Content.TryGetValue(t.Name, out List<string> lines)) return s_None;
+            if (!s_Content.TryGetValue(section, out List<string> lines)) return s_None;
             var content = new Dictionary<string, string>();
             foreach (string line in lines)
             {
@@ -77,8 +88,15 @@ namespace UnityEngine
             }
             return content;
         }
+        internal static void AddPrefabComponents(GameObject prefab, string path)
+        {
+            foreach (var entry in Content(path))
+                foreach (string type in entry.Value.Split(',').Select(n => n.Trim()).Where(n => n.Length > 0))
+                    (entry.Key == "." ? prefab : prefab.transform.Find(entry.Key).gameObject).AddComponent(Runtime.FindType(type));
+        }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
+            if (spec == ".") return owner.gameObject.GetComponent(type);
             if (!char.IsDigit(spec[0]))
             {
                 int slash = spec.LastIndexOf('/');

@@ -59,6 +59,7 @@ namespace UnityEngine
             {
                 GameObject go = Placeholders.Make(name);
                 go.m_bAsset = true;
+                Placeholders.AddPrefabComponents(go, path);
                 asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             else

@@ -77,6 +77,9 @@ namespace UnityEngine
         static object Call(MonoBehaviour mb, MethodInfo m, object value)
         {
             ParameterInfo[] ps = m.GetParameters();
+            // A value typed at the console comes as text: a bool, number or enum parameter reads it.
+            if (value is string text && ps.Length == 1 && (ps[0].ParameterType.IsPrimitive || ps[0].ParameterType.IsEnum))
+                value = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, text, true) : Convert.ChangeType(text, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
             object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
             try { return m.Invoke(mb, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
