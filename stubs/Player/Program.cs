@@ -1,7 +1,7 @@
 // Stand-in for the Unity player: starts the game server stand-in on localhost, loads the first
 // scene of the scene list and runs frames; each input line goes to the game's own console
 // (CommandLine.Execute), except the player's own words: wait N, press <caption or key>, type <field> <text>,
-// screen.
+// tap <object>, screen.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -75,6 +75,12 @@ namespace Player
                     if (field.Length == 0 || !int.TryParse(field[0], out int number)) return "Usage: type <field number> <text>\n";
                     IMGUIState.Type(number, field.Length > 1 ? field[1] : "");
                     Frame();
+                    return "";
+                case "tap":
+                    GameObject tapped = GameObject.Find(words.Length > 1 ? words[1] : "");
+                    TouchState.Tap(tapped == null ? null : tapped.GetComponents<Collider>().FirstOrDefault());
+                    Frame();
+                    TouchState.Tap(null);
                     return "";
                 case "screen": return Screen();
                 default:

@@ -69,17 +69,14 @@ namespace UnityEngine
         // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
         // optionally "with Component, Component": each element or child gets one child per component;
         // "field: path/name" puts the field's object at that path below the behaviour's object ("."
-        // the behaviour's own object);
-        // "child/path: button Handler" makes that child a button sending Handler to the behaviour's object.
-        // A prefab's own section ("[Folder/Prefab]") names, as the scene list does, the game's
-        // behaviours its objects carry: "child/path: Component, Component", "." its root.
+        // the behaviour's own object); "child/path: button Handler" makes that child a button sending
+        // Handler to the behaviour's object.
         static Dictionary<string, List<string>> s_Content;
         static readonly Dictionary<string, string> s_None = new Dictionary<string, string>();
-        static Dictionary<string, string> Content(Type t) { return Content(t.Name); }
-        static Dictionary<string, string> Content(string section)
+        static Dictionary<string, string> Content(Type t)
         {
             if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
-            if (!s_Content.TryGetValue(section, out List<string> lines)) return s_None;
+            if (!s_Content.TryGetValue(t.Name, out List<string> lines)) return s_None;
             var content = new Dictionary<string, string>();
             foreach (string line in lines)
             {
@@ -88,11 +85,28 @@ namespace UnityEngine
             }
             return content;
         }
-        internal static void AddPrefabComponents(GameObject prefab, string path)
+        // A prefab's own section ("[path/of/prefab]", the scene list's form): "child/path: Behaviour, ..."
+        // puts the project's behaviours on it ("." the prefab's own object), "child/path: N" N children.
+        internal static void FillPrefab(GameObject go, string path)
         {
-            foreach (var entry in Content(path))
-                foreach (string type in entry.Value.Split(',').Select(n => n.Trim()).Where(n => n.Length > 0))
-                    (entry.Key == "." ? prefab : prefab.transform.Find(entry.Key).gameObject).AddComponent(Runtime.FindType(type));
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                string at = line.Substring(0, colon).Trim(), spec = line.Substring(colon + 1).Trim();
+                Transform t = at == "." ? go.transform : go.transform.Find(at);
+                if (char.IsDigit(spec[0])) AddChildren(t, spec);
+                else foreach (string type in spec.Split(',')) t.gameObject.AddComponent(Runtime.FindType(type.Trim()));
+            }
+        }
+        // Art the code loads without a type and casts ("[untyped Type]" sections of path beginnings).
+        internal static Type Untyped(string path)
+        {
+            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
+            foreach (var section in s_Content)
+                if (section.Key.StartsWith("untyped ") && section.Value.Any(path.StartsWith)) return typeof(Placeholders).Assembly.GetType("UnityEngine." + section.Key.Substring(8));
+            return null;
         }
         static object Blank(Transform owner, string name, Type type, string spec)
         {
@@ -143,6 +157,8 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(GameObject)) return owner.Find(name).gameObject;
             if (type == typeof(Transform)) return owner.Find(name);
+            // A field of the base type refers to an asset: a blank prefab.
+            if (type == typeof(Object)) { GameObject prefab = Make(name); prefab.m_bAsset = true; return prefab; }
             if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
             if (CanMake(type) && !s_Filling.Contains(type))
             {
