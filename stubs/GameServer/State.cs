@@ -1,5 +1,5 @@
 // Stand-in for the game server's database: the one account the server keeps in memory (player, cards,
-// team, items, mails, other players and friendship, missions, sign-in, options, chat, shop balance,
+// team, items, mails, other players and friendship, missions, sign-in, options, news, chat, shop balance,
 // the fight in progress), built from a small seed and changed by the actions.
 using System;
 using System.Collections.Generic;
@@ -109,6 +109,7 @@ namespace GameServer
         public int PilotID;
         public int HP, MaxHP, Attack, Defence, MagicDefence, HitRate, DodgeRate, Critical, CriticalDamage, Initiative;
         public int Skill;                  // the skill its attack shows
+        public int ActiveSkill;            // the robot's active skill at its skill level, 0 when none
         public int Element;
         public int DropType, DropValue, DropLevel;
         public bool Boss;
@@ -152,6 +153,7 @@ namespace GameServer
         public int SignInSteps;
         public int SignInMonth;
         public string Options = "{}";
+        public string[] Bulletin = { string.Empty, string.Empty, string.Empty };   // the news: message, picture URL, link; none when empty
         public List<Mail> Mails = new List<Mail>();
         public List<OtherPlayer> Others = new List<OtherPlayer>();
         public HashSet<int> Friends = new HashSet<int>();
@@ -160,6 +162,8 @@ namespace GameServer
         public Dictionary<int, MissionRecord> Missions = new Dictionary<int, MissionRecord>();
         public List<ChatLine> Chat = new List<ChatLine>();
         public int IsCoin;
+        public Dictionary<string, string> PaidReceipts = new Dictionary<string, string>();   // store receipt -> product, once the store confirms its payment
+        public List<long[]> Recharges = new List<long[]>();   // time, gold: paid on the recharge page, not yet transferred
         public int TapjoyPoints;
         public Dictionary<string, int[]> PromoCodes = new Dictionary<string, int[]>();   // code -> action, type, value
         public HashSet<string> UsedPromoCodes = new HashSet<string>();
@@ -262,6 +266,7 @@ namespace GameServer
                 else if (i == 2) state.Inviters.Add(state.Others[i].Id);
             }
             state.PromoCodes["WELCOME"] = new[] { 0, 1, 100 };    // 100 gold
+            state.PromoCodes["ROBOT"] = new[] { 1, 1002, 1 };     // a card
             return state;
         }
 
@@ -327,7 +332,7 @@ namespace GameServer
     // server's own gacha pools (gold, friend points, event).
     public static class Seeds
     {
-        public static readonly int[] Cards = { 1002, 1003, 2002, 2003, 1001, 1001 };
+        public static readonly int[] Cards = { 1002, 1003, 2002, 2003, 1001, 1001, 1005, 1006, 2004, 2004 };
         public static readonly int[] Items = { 30001, 10001, 10001, 10002, 20001, 30002, 40001 };
         public static readonly (string name, int level, int robot, int pilot)[] Others =
         {

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player: starts the game server stand-in on localhost, loads the first
 // scene of the scene list and runs frames; each input line goes to the game's own console
 // (CommandLine.Execute), except the player's own words: wait N, press <caption or key>, type <field> <text>,
-// tap <object>, screen.
+// tap <object>, drag <from> <to>, screen.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -83,6 +83,12 @@ namespace Player
                     TouchState.Tap(null);
                     return "";
                 case "screen": return Screen();
+                case "drag":
+                    string[] ends = words.Length > 1 ? words[1].Split(' ') : new string[0];
+                    if (ends.Length == 2 && GameObject.Find(ends[0]) != null && GameObject.Find(ends[1]) != null)
+                        UICamera.Drag(GameObject.Find(ends[0]), GameObject.Find(ends[1]));
+                    Frame();
+                    return "";
                 default:
                     WaitForConsole();
                     CommandLine.Execute(line);
@@ -111,6 +117,8 @@ namespace Player
             if (label != null && !string.IsNullOrEmpty(label.text)) shown.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
             UISprite sprite = t.gameObject.GetComponents<UISprite>().FirstOrDefault();
             if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) shown.Append(" [sprite ").Append(sprite.spriteName).Append(']');
+            UITexture texture = t.gameObject.GetComponents<UITexture>().FirstOrDefault();
+            if (texture != null && texture.mainTexture != null && texture.mainTexture.name.Length > 0) shown.Append(" [texture ").Append(texture.mainTexture.name).Append(']');
             UIInput input = t.gameObject.GetComponents<UIInput>().FirstOrDefault();
             if (input != null) shown.Append(" [input ").Append(input.text).Append(']');
             sb.Append(' ', 2 * depth).Append(t.name).Append(shown).Append('\n');

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset: data files under src/Assets/Resources load as
 // TextAssets; anything else (prefab, texture, sound...) loads as a blank placeholder of the asked type
-// (a prefab holds what PrefabList.txt says of it; art loaded with no type is of the type named there).
+// (a prefab holds what PrefabList.txt says of it; asked for none, of the type its [Assets] section names).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,6 +48,9 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, null); }
         public static Object Load(string path, Type type)
         {
+            Type named = type == null && DataFile(path) == null ? AssetType(path) : null;
+            Type carried = named != null && typeof(Component).IsAssignableFrom(named) ? named : null;
+            if (carried == null) type = type ?? named;
             string key = path + "|" + type;
             if (s_Loaded.TryGetValue(key, out Object cached) && cached) return cached;
             string name = path.Substring(path.LastIndexOfAny(new[] { '/', '\\' }) + 1);
@@ -56,16 +59,12 @@ namespace UnityEngine
             if (file != null && (type == null || type.IsAssignableFrom(typeof(TextAsset))))
                 asset = new TextAsset { name = name, bytes = File.ReadAllBytes(file) };
             else if (type == typeof(TextAsset)) return null;
-            else if (type == null && Placeholders.Untyped(path) != null)
-            {
-                asset = (Object)Activator.CreateInstance(Placeholders.Untyped(path), true);
-                asset.name = name;
-            }
             else if (type == null || type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = Placeholders.Make(name);
-                go.m_bAsset = true;
+                go.m_bAsset = go.m_bPrefab = true;
                 Placeholders.FillPrefab(go, path);
+                if (carried != null) go.AddComponent(carried);
                 asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             else
@@ -74,6 +73,22 @@ namespace UnityEngine
                 asset.name = name;
             }
             return s_Loaded[key] = asset;
+        }
+
+        // An untyped load of an asset that is not data: its type as PrefabList.txt's [Assets] section names it
+        // ("path prefix: Type"; a behaviour: a prefab carrying it), else a prefab.
+        static Dictionary<string, List<string>> s_Sections;
+        static Type AssetType(string path)
+        {
+            if (s_Sections == null) s_Sections = Runtime.ReadSections("PrefabList.txt");
+            if (!s_Sections.TryGetValue("Assets", out List<string> lines)) return null;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                if (colon > 0 && path.StartsWith(line.Substring(0, colon).Trim()))
+                    return typeof(Object).Assembly.GetType("UnityEngine." + line.Substring(colon + 1).Trim()) ?? Runtime.FindType(line.Substring(colon + 1).Trim());
+            }
+            return null;
         }
 
         public static void UnloadAsset(Object assetToUnload)

@@ -77,11 +77,16 @@ namespace UnityEngine
         static object Call(MonoBehaviour mb, MethodInfo m, object value)
         {
             ParameterInfo[] ps = m.GetParameters();
-            // A value typed at the console comes as text: a bool, number or enum parameter reads it.
-            if (value is string text && ps.Length == 1 && (ps[0].ParameterType.IsPrimitive || ps[0].ParameterType.IsEnum))
-                value = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, text, true) : Convert.ChangeType(text, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
-            object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
-            try { return m.Invoke(mb, args); }
+            // A value typed at the console comes as text: it reaches a bool or number parameter converted,
+            // and names the object where the handler takes one (a button sends itself).
+            if (value is string path && ps.Length == 1 && ps[0].ParameterType == typeof(GameObject)) value = GameObject.Find(path);
+            try
+            {
+                if (ps.Length > 0 && value is string text && ps[0].ParameterType.IsPrimitive) value = Convert.ChangeType(text, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+                return m.Invoke(mb, args);
+            }
+            catch (FormatException e) { Debug.LogException(e); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (ArgumentException e) { Debug.LogException(e); }
             return null;
@@ -186,6 +191,7 @@ namespace UnityEngine
         public static void Step()
         {
             if (s_sPendingScene != null) LoadSceneNow();
+            FlushDestroys();   // what a typed line destroyed goes at the end of its frame, before this one
             Time.Advance(FrameTime);
             MonoBehaviour[] live = LiveBehaviours();
             foreach (MonoBehaviour mb in live)
@@ -198,6 +204,10 @@ namespace UnityEngine
             IMGUIState.BeginPass();
             Each(LiveBehaviours(), "OnGUI");
             IMGUIState.EndPass();
+            FlushDestroys();
+        }
+        static void FlushDestroys()
+        {
             foreach (KeyValuePair<Object, float> d in s_Destroys.ToArray())
                 if (Time.time >= d.Value) { s_Destroys.Remove(d); DestroyNow(d.Key); }
         }
@@ -209,9 +219,10 @@ namespace UnityEngine
             if (obj.m_bDestroyed) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
+                // As in Unity, the object's own behaviours are told before its children's.
                 bool bActive = go.activeInHierarchy;
                 foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c, bActive);
+                foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
                 go.transform.DetachFromParent();
                 go.m_bDestroyed = true;
                 s_Objects.Remove(go);
@@ -249,6 +260,7 @@ namespace UnityEngine
         {
             GameObject root = CloneObject(original, map);
             root.name = original.name + "(Clone)";
+            root.m_bPrefab = true;
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
                 if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
             if (position.HasValue) root.transform.localPosition = position.Value;
@@ -314,7 +326,8 @@ namespace UnityEngine
 
         // ---- scenes ---------------------------------------------------------------------------------
         static Dictionary<string, List<string>> s_Scenes;
-        // The scene list: "[Scene]" headers, then "RootObject: Component, Component" lines.
+        // The scene list: "[Scene]" headers, then "RootObject: Component, Component" lines ("RootObject/child at
+        // x y z: ..." places the object where the scene has it).
         public static Dictionary<string, List<string>> Scenes
         {
             get
@@ -353,11 +366,17 @@ namespace UnityEngine
             foreach (string line in Scenes[scene])
             {
                 int colon = line.IndexOf(':');
-                string objectPath = (colon < 0 ? line : line.Substring(0, colon)).Trim();
+                string[] at = (colon < 0 ? line : line.Substring(0, colon)).Split(new[] { " at " }, 2, StringSplitOptions.None);
+                string objectPath = at[0].Trim();
                 string[] parts = objectPath.Split('/');
                 GameObject root = Roots().FirstOrDefault(r => r.name == parts[0] && made.Contains(r));
                 if (root == null) { root = Placeholders.Make(parts[0]); root.m_bActiveSelf = false; made.Add(root); }
                 GameObject go = parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
+                if (at.Length > 1)
+                {
+                    float[] v = at[1].Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    go.transform.localPosition = new Vector3(v[0], v[1], v[2]);
+                }
                 if (colon < 0) continue;
                 foreach (string typeName in line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
                 {
