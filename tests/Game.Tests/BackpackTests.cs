@@ -20,7 +20,7 @@ namespace Game.Tests
         }
 
         // The item ids of the page's slots, in order.
-        static string Items(string screen) { return string.Join(" ", Regex.Matches(screen, @"\n {22}1CardSprite \[texture item_(\d+)\]").Select(m => m.Groups[1].Value)); }
+        static string Items(string screen) { return string.Join(" ", Regex.Matches(screen, @"\n {26}1CardSprite \[texture item_(\d+)\]").Select(m => m.Groups[1].Value)); }
 
         [Fact]
         public void OpeningShowsTheBagByLevelAndKeepsTheNewestSerial()
@@ -92,7 +92,7 @@ namespace Game.Tests
 
             screen = Play("sendmessage UIPresent(Clone) OnClose", "wait 30", Slot + "6 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", OK, "wait 60", "screen");
             Assert.Equal(0, Count(30002));
-            Assert.Single(Regex.Matches(screen, @"\n {10}\d+:(Item|Card)\n"));
+            Assert.Single(Regex.Matches(screen, @"\n {14}\d+:(Item|Card)\n"));
         }
 
         [Fact]
@@ -113,7 +113,7 @@ namespace Game.Tests
             string screen = Play("sendmessage UIBackpackSell(Clone) OnOK", "wait 60", "screen");
             Assert.Equal(silver + 300, P.Silver);
             Assert.Equal(0, Count(10002));
-            Assert.Contains("8SilverCoin\n        1Text \"" + P.Silver + "\"", screen);
+            Assert.Contains("8SilverCoin\n            1Text \"" + P.Silver + "\"", screen);
             Assert.Contains("6Space \"6/30\"", screen);
         }
 
@@ -141,7 +141,7 @@ namespace Game.Tests
             Assert.Equal(490, P.Gold);
             Assert.Equal(40, P.ItemCapacity);
             Assert.Contains("6Space \"7/40\"", screen);
-            Assert.Contains("9GoldCoin\n        1Text \"490\"", screen);
+            Assert.Contains("9GoldCoin\n            1Text \"490\"", screen);
         }
 
         [Fact]

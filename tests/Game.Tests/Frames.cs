@@ -19,11 +19,18 @@ namespace Game.Tests
     // The game as the player runs it, against the game server stand-in on localhost.
     public abstract class GameTest : PlayerTest
     {
-        protected readonly GameServer.Server m_Server = new GameServer.Server(Player.Program.ServerURL);
+        protected readonly GameServer.Server m_Server;
         readonly TextWriter m_Console = Console.Out;
         protected readonly StringWriter m_Log = new StringWriter();
 
-        protected GameTest() { Console.SetOut(m_Log); m_Server.Start(); Player.Program.Start(); }
+        // withPlayer: false is a new account, with no player yet.
+        protected GameTest(bool withPlayer = true)
+        {
+            Console.SetOut(m_Log);
+            m_Server = new GameServer.Server(Player.Program.ServerURL, null, withPlayer);
+            m_Server.Start();
+            Player.Program.Start();
+        }
         public override void Dispose() { base.Dispose(); m_Server.Stop(); Console.SetOut(m_Console); }
 
         protected static string Type(string line) { return Player.Program.Command(line); }

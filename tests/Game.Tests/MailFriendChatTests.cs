@@ -31,7 +31,7 @@ namespace Game.Tests
 
             string detail = Play("sendmessage UIMailSlot(Clone) OnUIClick", "wait 30", "screen");
             Assert.Contains("m_UIMailContent \"Welcome, commander. A gift for the road.\"", detail);
-            Assert.Contains("8SilverCoin\n        1Text \"" + (silver + 1000) + "\"", detail);
+            Assert.Contains("8SilverCoin\n            1Text \"" + (silver + 1000) + "\"", detail);
 
             Play("sendmessage UIMailDetail(Clone) OnCloseButtonClick", "wait 30", "sendmessage UIMailList(Clone) OnCloseButtonClick", "wait 30",
                 "sendmessage UI_Root(2D) OnMail", "wait 60", "sendmessage UIMailSlot(Clone) OnUIClick", "wait 30");
@@ -83,7 +83,7 @@ namespace Game.Tests
 
             string inviters = Play("sendmessage uiFriendButtons1 OnClick", "wait 10", "screen");
             Assert.Contains("uiPlayerName \"Cora\"", inviters);
-            Assert.Contains("Accept\n              uiText \"Accept\"", inviters);
+            Assert.Contains("Accept\n                  uiText \"Accept\"", inviters);
             Assert.DoesNotContain("Aki", inviters);
         }
 
@@ -123,7 +123,7 @@ namespace Game.Tests
 
             string invited = Play("sendmessage Invite OnClick", "wait 30", "screen");
             Assert.Contains(2005, S.Invited);
-            Assert.Contains("Invited\n              uiText \"Invited\"", invited);
+            Assert.Contains("Invited\n                  uiText \"Invited\"", invited);
         }
 
         [Fact]

@@ -34,11 +34,11 @@ namespace Game.Tests
             p.Exp = 40;
             Enter();
             string screen = Type("screen");
-            Assert.Contains("5Exp\n        0Bar\n        1Text \"40/100\"", screen);
+            Assert.Contains("5Exp\n            0Bar\n            1Text \"40/100\"", screen);
             Assert.Contains("2Text \"7/20\"", screen);
             Assert.Contains("11StaminaTime \"2:", screen);
             Assert.Contains("12StaminaLabel \"" + Text(1015) + "\"", screen);
-            Assert.Contains("10FriendPoint\n        1Text \"" + p.FriendPoint + "\"", screen);
+            Assert.Contains("10FriendPoint\n            1Text \"" + p.FriendPoint + "\"", screen);
         }
 
         [Fact]
@@ -47,9 +47,9 @@ namespace Game.Tests
             m_Server.State.Inviters.Clear();
             Enter();
             string screen = Type("screen");
-            Assert.Contains("1StretchControl\n        TipTexture", screen);
-            Assert.Contains("3Mail\n            Text \"Mail\"\n            TipTexture", screen);
-            Assert.DoesNotContain("2Community\n            Text \"Friends\"\n            TipTexture", screen);
+            Assert.Contains("1StretchControl\n            TipTexture", screen);
+            Assert.Contains("3Mail\n                Text \"Mail\"\n                TipTexture", screen);
+            Assert.DoesNotContain("2Community\n                Text \"Friends\"\n                TipTexture", screen);
         }
 
         [Fact]
@@ -89,9 +89,9 @@ namespace Game.Tests
             Assert.Equal(1, m_Server.State.SignInSteps);
             Assert.Equal(20500, m_Server.State.Player.Silver);
             Assert.Contains("SignInDays \"Signed in 1 days this month\"", screen);
-            Assert.Contains("UIPresent(Clone)\n            0\n", screen);
+            Assert.Contains("UIPresent(Clone)\n                0\n", screen);
             Assert.Contains("4Amount \"500\"", screen);
-            Assert.Contains("8SilverCoin\n        1Text \"20500\"", screen);
+            Assert.Contains("8SilverCoin\n            1Text \"20500\"", screen);
             Play("sendmessage " + SignIn + "/ItemPoint/UIPresent(Clone) OnClose", "wait 20");
             Assert.DoesNotContain("UIPresent(Clone)", Type("screen"));
         }
@@ -101,7 +101,7 @@ namespace Game.Tests
         {
             Enter(false);
             Play("sendmessage " + SignIn + " SetGift2", "sendmessage " + SignIn + "/10001:Item OnClick", "wait 20");
-            Assert.Contains("UIDetailItem(Clone)\n                  1Icon\n                    1CardSprite [texture item_10001]\n                    3Quality [sprite m11_p9]\n                  2Name \"Alloy Plate\"", Type("screen"));
+            Assert.Contains("UIDetailItem(Clone)\n                      1Icon\n                        1CardSprite [texture item_10001]\n                        3Quality [sprite m11_p9]\n                      2Name \"Alloy Plate\"", Type("screen"));
         }
 
         [Fact]
@@ -114,7 +114,7 @@ namespace Game.Tests
             Func<int> plates = () => s.Items.Where(i => i.ItemID == 10001).Sum(i => i.Amount);
             int items = plates();
             string screen = Enter(false) + Type("screen");
-            Assert.Contains("UIPresent(Clone)\n            10001:Item\n", screen);
+            Assert.Contains("UIPresent(Clone)\n                10001:Item\n", screen);
             Play("sendmessage " + SignIn + " OnClose", "wait 20");
             Assert.Equal(items + 2, plates());
             Play(CloseNews, "wait 20", "sendmessage UI_Root(2D) OnReward", "wait 20");
@@ -141,7 +141,7 @@ namespace Game.Tests
         public void TheSignInMarqueeScrollsItsText()
         {
             Play("switchweb Local", "wait 200", "sendmessage " + SignIn + " OnStartTweenEnd", "wait 5");
-            Assert.Contains("UIScrollText(Clone)\n          m_targetText \"Sign in every day for gifts.\"", Type("screen"));
+            Assert.Contains("UIScrollText(Clone)\n              m_targetText \"Sign in every day for gifts.\"", Type("screen"));
         }
 
         [Fact]

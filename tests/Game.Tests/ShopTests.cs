@@ -22,9 +22,9 @@ namespace Game.Tests
         {
             string shown = Open("screen", Buy(1), "wait 30", "screen");
             Assert.Contains("m_AmountTextField \"1 / 1\"", shown);
-            Assert.Contains("0\n                m_IconItem [sprite gold_60001]", shown);
-            Assert.Contains("m_ItemNameTextField \"330 Gold\"\n                m_RegualrPriceTextField \"4.99\"", shown);
-            Assert.Contains("m_ItemNameTextField \"700 Gold\"\n                m_RegualrPriceTextField \"8.99\"", shown);
+            Assert.Contains("0\n                    m_IconItem [sprite gold_60001]", shown);
+            Assert.Contains("m_ItemNameTextField \"330 Gold\"\n                    m_RegualrPriceTextField \"4.99\"", shown);
+            Assert.Contains("m_ItemNameTextField \"700 Gold\"\n                    m_RegualrPriceTextField \"8.99\"", shown);
             Assert.Contains("m_ItemNameTextField \"Free Gold\"", shown);
             Assert.Contains("googleplay: purchase of MW60002 refused", m_Log.ToString());
             Assert.Contains("2Message \"Purchase failed.\"", shown.Substring(shown.LastIndexOf("== scene")));
@@ -60,10 +60,10 @@ namespace Game.Tests
             string shown = Open(Dialog("_OnRecoverAPButtonClick"), "wait 30", "screen", "sendmessage UIPurchaseMessageDialog(Clone) OnOKButtonClick", "wait 60",
                 "screen", Ok, "wait 30", Dialog("_OnExtendBackpackButtonClick"), "wait 30", "screen", "sendmessage UIPurchaseMessageDialog(Clone) OnOKButtonClick", "wait 60", "screen");
             string[] screens = shown.Split("== scene");
-            Assert.Contains("m_UIMainMessage \"Refill stamina for 5 gold?\"\n            m_UISecondMessage \"Stamina: 5/20\"", screens[1]);
+            Assert.Contains("m_UIMainMessage \"Refill stamina for 5 gold?\"\n                m_UISecondMessage \"Stamina: 5/20\"", screens[1]);
             Assert.Contains("2Message \"Purchase complete.\"", screens[2]);
             Assert.Contains("m_CrystalTextField \"495\"", screens[2]);
-            Assert.Contains("m_UIMainMessage \"Add 10 backpack slots for 10 gold?\"\n            m_UISecondMessage \"Items: 7/30\"", screens[3]);
+            Assert.Contains("m_UIMainMessage \"Add 10 backpack slots for 10 gold?\"\n                m_UISecondMessage \"Items: 7/30\"", screens[3]);
             Assert.Contains("2Message \"Purchase complete.\"", screens[4]);
             Assert.Equal(20, p.Stamina);
             Assert.Equal(40, p.ItemCapacity);
@@ -98,7 +98,7 @@ namespace Game.Tests
             Assert.Contains("UIPresent(Clone)", screens[1]);
             Assert.Contains("4Amount \"100\"", screens[1]);
             Assert.Contains("m_CrystalTextField \"600\"", screens[1]);
-            Assert.Contains("UIPresent(Clone)\n          1002:Card", screens[2]);
+            Assert.Contains("UIPresent(Clone)\n              1002:Card", screens[2]);
             Assert.Equal(600, s.Player.Gold);
             Assert.Equal(1002, s.Cards.Last().InfoID);
         }

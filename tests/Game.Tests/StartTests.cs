@@ -17,8 +17,8 @@ namespace Game.Tests
             Assert.Contains("== scene MainMenu", screen);
             Assert.Contains("3Name \"" + player.Name + "\"", screen);
             Assert.Contains("4Lv \"LV:" + player.Level + "\"", screen);
-            Assert.Contains("8SilverCoin\n        1Text \"" + player.Silver + "\"", screen);
-            Assert.Contains("9GoldCoin\n        1Text \"" + player.Gold + "\"", screen);
+            Assert.Contains("8SilverCoin\n            1Text \"" + player.Silver + "\"", screen);
+            Assert.Contains("9GoldCoin\n            1Text \"" + player.Gold + "\"", screen);
         }
 
         [Fact]
