@@ -64,6 +64,7 @@ namespace UnityEngine
                     if (entry.Key.EndsWith(".") || c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
                     else if (entry.Key.Length > 1 && entry.Key.IndexOf('.') > 0) SetComponentField(c, entry.Key, entry.Value);
                     else if (entry.Value.StartsWith("carries ")) Carry(c.transform.Find(entry.Key), entry.Value);
+                    else if (entry.Value.StartsWith("button ")) Button(c, entry.Key, entry.Value.Substring(7).Trim());
                     else AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); s_Holders.RemoveAt(s_Holders.Count - 1); }
@@ -90,6 +91,13 @@ namespace UnityEngine
             else if (f.FieldType.IsEnum) f.SetValue(target, Enum.Parse(f.FieldType, value));
             else if (f.FieldType.IsPrimitive) f.SetValue(target, Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
             else f.SetValue(target, ObjectAs((value == "." ? c.transform : c.transform.Find(value)).gameObject, f.FieldType));
+        }
+        // "child/path: button Handler": the child is a button sending Handler to the behaviour's object.
+        static void Button(Component c, string path, string handler)
+        {
+            var button = c.transform.Find(path).gameObject.AddComponent<UIButtonMessage>();
+            button.target = c.gameObject;
+            button.functionName = handler;
         }
         static object ObjectAs(GameObject go, Type type) { return type == typeof(GameObject) ? go : (object)go.GetComponent(type); }
         static GameObject Carry(Transform t, string spec)
