@@ -35,9 +35,9 @@ namespace Game.Tests
 
             Assert.Equal(new[] { 1, 3, 6 }, m_Server.State.Missions.Keys.OrderBy(id => id));
             Assert.All(m_Server.State.Missions.Values, m => Assert.Equal(0, m.Progress));
-            Assert.Contains("m_TitleLabel \"Story\"\n                m_IconWidget [sprite M06_p07]", shown);
+            Assert.Contains("m_TitleLabel \"Story\"\n                    m_IconWidget [sprite M06_p07]", shown);
             Assert.Contains("m_TitleLabel \"Growth\"", shown);
-            Assert.Contains("m_MissionName \"First Sortie\"\n                        m_MissionState [sprite M06_p10]", shown);
+            Assert.Contains("m_MissionName \"First Sortie\"\n                            m_MissionState [sprite M06_p10]", shown);
             Assert.Contains("m_MissionGoalContextLabel \"Clear 1 stage(0/1)\"", shown);
             Assert.Contains("m_EntryLabel \"EXP x50\"", shown);
             Assert.Contains("m_EntryLabel \"Stamina Drink x1\"", shown);
@@ -48,7 +48,7 @@ namespace Game.Tests
         {
             string[] screens = Missions(AcceptRecruiter.Concat(new[] { "screen" }).ToArray()).Split("== scene");
 
-            Assert.Contains("m_MissionName \"Recruiter\"\n                        m_MissionState [sprite M06_p08]", screens[1]);
+            Assert.Contains("m_MissionName \"Recruiter\"\n                            m_MissionState [sprite M06_p08]", screens[1]);
             Assert.Contains("m_ActionButtonLabel \"Accept\"", screens[1]);
             Assert.Equal(0, m_Server.State.Missions[4].Progress);
             Assert.Contains("m_MissionGoalContextLabel \"Draw from the gacha once(0/1)\"", screens[2]);
@@ -69,8 +69,8 @@ namespace Game.Tests
             Assert.Equal(1, s.Missions[4].FinishTime);
             Assert.Equal(silver + 300, s.Player.Silver);
             Assert.Equal(cores + 2, s.Items.Count(i => i.ItemID == 10002));
-            Assert.Contains("UIPresent(Clone)\n            0\n              UISprite0\n              UISprite1\n              1ItemTexture [sprite k2_a0008]\n              4Amount \"300\"", screens[3]);
-            Assert.Contains("1ItemTexture [sprite item_10002]\n              4Amount \"2\"", screens[3]);
+            Assert.Contains("UIPresent(Clone)\n                0\n                  UISprite0\n                  UISprite1\n                  1ItemTexture [sprite k2_a0008]\n                  4Amount \"300\"", screens[3]);
+            Assert.Contains("1ItemTexture [sprite item_10002]\n                  4Amount \"2\"", screens[3]);
             Assert.Contains("m_DialogContextLabel \"A new recruit has joined the team!\"", screens[2]);
             Assert.DoesNotContain("\"Recruiter\"", screens[3]);
             Assert.Contains("1Text \"" + s.Player.Silver + "\"", screens[3]);
@@ -93,9 +93,9 @@ namespace Game.Tests
         public void AnOpenCategorysTitleFoldsItAndClearsItsNewMark()
         {
             string shown = Missions("sendmessage " + Window + "/m_MissionCategory/m_CategoryGroupControl/m_DynamicMenu/0/m_TitleButton OnClick", "wait 5", "screen");
-            Assert.Contains("m_TitleLabel \"Story\"\n                m_IconWidget\n", shown);
+            Assert.Contains("m_TitleLabel \"Story\"\n                    m_IconWidget\n", shown);
             Assert.DoesNotContain("First Sortie", shown);
-            Assert.Contains("m_TitleLabel \"Daily\"\n                m_IconWidget [sprite M06_p07]", shown);
+            Assert.Contains("m_TitleLabel \"Daily\"\n                    m_IconWidget [sprite M06_p07]", shown);
         }
 
         [Fact]
@@ -116,7 +116,7 @@ namespace Game.Tests
         {
             string[] screens = Missions("sendmessage " + Window + "/m_ExitButton OnClick", "wait 30", "screen", "sendmessage UI_Root(2D) OnMission", "wait 100", "screen").Split("== scene");
             Assert.DoesNotContain("MissionMainUI", screens[1]);
-            Assert.Contains("MissionMainUI(Clone)\n        m_MissionContext", screens[2]);
+            Assert.Contains("MissionMainUI(Clone)\n            m_MissionContext", screens[2]);
         }
 
         [Fact]
