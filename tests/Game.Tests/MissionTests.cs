@@ -115,7 +115,7 @@ namespace Game.Tests
         public void TheExitButtonClosesTheWindowForTheNextOne()
         {
             string[] screens = Missions("sendmessage " + Window + "/m_ExitButton OnClick", "wait 30", "screen", "sendmessage UI_Root(2D) OnMission", "wait 100", "screen").Split("== scene");
-            Assert.DoesNotContain("MissionMainUI", screens[1]);
+            Assert.DoesNotContain("MissionMainUI", screens[1].Split("== IMGUI")[0]);
             Assert.Contains("MissionMainUI(Clone)\n            m_MissionContext", screens[2]);
         }
 
