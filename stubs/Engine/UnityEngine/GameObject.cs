@@ -164,7 +164,7 @@ namespace UnityEngine
             return Runtime.AllGameObjects().FirstOrDefault(go => go.name == path && go.activeInHierarchy);
         }
         string Path() { return m_Transform.parent == null ? name : m_Transform.parent.gameObject.Path() + "/" + name; }
-                public static GameObject FindGameObjectWithTag(string tag)
+        public static GameObject FindGameObjectWithTag(string tag)
         {
             return Runtime.AllGameObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }

@@ -70,17 +70,13 @@ namespace UnityEngine
             finally { s_Filling.RemoveAt(s_Filling.Count - 1); s_Holders.RemoveAt(s_Holders.Count - 1); }
         }
 
-        // What the prefabs hold where the code reads by index or parent (PrefabList.txt): "[Behaviour]"
-        // headers, then "field: N" (an array or list of N blank elements, or N children below the field's
-        // object) or "child/path: N" (N children below that child, "." the behaviour's own object),
-        // optionally "with Component, Component": each element or child gets one child per component;
-        // "field: path/name" puts the field's object at that path below the behaviour's object ("../" its parent,
-        // "/Root/path" below another root object of the scene);
-        // "field: N Type" makes the N elements of a derived type; "field: ." is the behaviour's own object;
-        // "field: none" leaves it null; "field.member: value, value": the member of each element, in order. A "[Prefab: Behaviour]"
-        // section adds to "[Behaviour]" for the prefab of that name (one behaviour on several prefabs).
-        // "[child/path/]Component.field: value" sets a field of a component on the behaviour's object or a child below
-        // it ("." for the behaviour's object); "child/path: carries Component" puts that component on the child.
+        // What the prefabs hold where no code sets it (PrefabList.txt, its forms listed at its top):
+        // "[Behaviour]" (and "[Prefab: Behaviour]") sections give a behaviour's fields and parts,
+        // "[path/of/prefab]" sections the behaviours a prefab carries.
+        static Dictionary<string, List<string>> s_Content;
+        internal static Dictionary<string, List<string>> Sections { get { return s_Content ?? (s_Content = Runtime.ReadSections("PrefabList.txt")); } }
+
+        // "[child/path/]Component.field: value": a field of a component on the behaviour's object or a child below it.
         static void SetComponentField(Component c, string key, string value)
         {
             int slash = key.LastIndexOf('/'), dot = key.IndexOf('.', slash + 1);
@@ -100,18 +96,17 @@ namespace UnityEngine
             button.functionName = handler;
         }
         static object ObjectAs(GameObject go, Type type) { return type == typeof(GameObject) ? go : (object)go.GetComponent(type); }
+        // "carries Component": the child carries that component (which kind of widget it is).
         static GameObject Carry(Transform t, string spec)
         {
             t.gameObject.GetComponent(Runtime.FindType(spec.Substring(8).Trim()));
             return t.gameObject;
         }
-        static Dictionary<string, List<string>> s_Content;
         static Dictionary<string, string> Content(Component c, Type t)
         {
-            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
             var content = new Dictionary<string, string>();
             foreach (string section in new[] { t.Name, c.gameObject.name.Replace("(Clone)", "").Trim() + ": " + t.Name })
-                if (s_Content.TryGetValue(section, out List<string> lines))
+                if (Sections.TryGetValue(section, out List<string> lines))
                     foreach (string line in lines)
                     {
                         int colon = line.IndexOf(':');
@@ -146,8 +141,7 @@ namespace UnityEngine
         // "child/path: N" gives it N children.
         internal static void FillPrefab(GameObject prefab, string path)
         {
-            if (s_Content == null) s_Content = Runtime.ReadSections("PrefabList.txt");
-            if (!s_Content.TryGetValue(path, out List<string> lines)) return;
+            if (!Sections.TryGetValue(path, out List<string> lines)) return;
             var added = new List<Component>();
             foreach (string line in lines)
             {
@@ -255,7 +249,7 @@ namespace UnityEngine
             // that the behaviour's own object or one above it carries already.
             if (CanMake(type) && s_Filling.Contains(type)) return s_Holders.Last(h => h.GetType() == type);
             if (CanMake(type) && Owner(owner, type) is Component above) return above;
-            if (CanMake(type) && !s_Filling.Contains(type))
+            if (CanMake(type))
             {
                 // Another of the game's behaviours: a hidden object, as a window the scene keeps
                 // closed until the game shows it.

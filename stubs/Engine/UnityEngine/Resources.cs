@@ -77,11 +77,9 @@ namespace UnityEngine
 
         // An untyped load of an asset that is not data: its type as PrefabList.txt's [Assets] section names it
         // ("path prefix: Type"; a behaviour: a prefab carrying it), else a prefab.
-        static Dictionary<string, List<string>> s_Sections;
         static Type AssetType(string path)
         {
-            if (s_Sections == null) s_Sections = Runtime.ReadSections("PrefabList.txt");
-            if (!s_Sections.TryGetValue("Assets", out List<string> lines)) return null;
+            if (!Placeholders.Sections.TryGetValue("Assets", out List<string> lines)) return null;
             foreach (string line in lines)
             {
                 int colon = line.IndexOf(':');
