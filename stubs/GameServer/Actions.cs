@@ -717,9 +717,12 @@ namespace GameServer
             return new JsonObject { ["Count"] = S.Friends.Count, ["State"] = state };
         }
 
+        // Type 1's Count is friends and inviters, as UIFriend keeps it (an accepted invite leaves it, a rejected one lowers it).
         JsonNode ContactList(Request r)
         {
-            return new JsonObject { ["PackData"] = new JsonArray(Pack(1, Of(S.Friends), true), Pack(2, Of(S.Inviters), true)) };
+            JsonObject friends = Pack(1, Of(S.Friends), true);
+            friends["Count"] = S.Friends.Count + S.Inviters.Count;
+            return new JsonObject { ["PackData"] = new JsonArray(friends, Pack(2, Of(S.Inviters), true)) };
         }
 
         // Friends (3) and strangers (5) who can be hired as helper.

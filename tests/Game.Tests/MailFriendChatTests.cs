@@ -76,7 +76,7 @@ namespace Game.Tests
         public void TheFriendsWindowShowsFriendsAndInviters()
         {
             string friends = Open("OnCommunity");
-            Assert.Contains("uiFriendCount \"Friends: 2/10\"", friends);
+            Assert.Contains("uiFriendCount \"Friends: 3/10\"", friends);   // the two friends and the inviter
             Assert.Contains("uiPlayerName \"Aki\"", friends);
             Assert.Contains("uiPilotName \"Ryo\"", friends);
             Assert.Contains("uiInviteCount \"1\"", friends);
@@ -99,10 +99,11 @@ namespace Game.Tests
             Assert.Contains("uiPlayerName \"Cora\"", screen);
         }
 
+        // The count holds friends and inviters: a rejected invite takes the inviter off it, a refused accept keeps it.
         [Theory]
-        [InlineData("Reject", 0)]
-        [InlineData("Accept", -8)]
-        public void ARejectedInviteOrAFullListAddsNoFriend(string button, int extraFriends)
+        [InlineData("Reject", 0, "Friends: 2/10")]
+        [InlineData("Accept", -8, "Friends: 3/2")]
+        public void ARejectedInviteOrAFullListAddsNoFriend(string button, int extraFriends, string count)
         {
             S.Player.ExtraFriends = extraFriends;
             Open("OnCommunity");
@@ -110,6 +111,7 @@ namespace Game.Tests
             Assert.DoesNotContain(2003, S.Friends);
             Assert.Equal(extraFriends < 0, S.Inviters.Contains(2003));
             Assert.Equal(extraFriends < 0, screen.Contains("uiLabel \"Your friend list is full.\""));
+            Assert.Contains("uiFriendCount \"" + count + "\"", screen);
         }
 
         [Fact]
@@ -143,7 +145,7 @@ namespace Game.Tests
             Assert.Contains("uiLabel \"Remove this friend?\"", Play("sendmessage OpenDeleteDialog OnClick", "wait 10", "screen"));
             string screen = Play("sendmessage " + Friend + "UIDeleteDialog/uiFriendButtons0 OnClick", "wait 30", "screen");
             Assert.DoesNotContain(2001, S.Friends);
-            Assert.Contains("uiFriendCount \"Friends: 1/10\"", screen);
+            Assert.Contains("uiFriendCount \"Friends: 2/10\"", screen);   // the friend left and the inviter
             Assert.DoesNotContain("Aki", screen);
         }
 

@@ -704,7 +704,6 @@ public class UIFriend : MonoBehaviour
                     {
                         if (accept)
                         {
-                            friendCount++;
                             Player player = m_mapInviters[inviter];
                             if (player != null)
                             {
@@ -712,6 +711,7 @@ public class UIFriend : MonoBehaviour
                                 player.isFriend = true;
                             }
                         }
+                        else friendCount--;
                         m_mapInviters.Remove(inviter);
                     }
                     break;
