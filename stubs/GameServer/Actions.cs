@@ -428,7 +428,7 @@ namespace GameServer
             return new JsonObject { ["pattern"] = S.SignInPattern, ["step"] = S.SignInSteps };
         }
 
-        // The hired helper, {} when none.
+        // The hired helper, {} when none; point is what its hire paid.
         JsonNode GetAssistant(Request r)
         {
             OtherPlayer o = S.FindOther(S.HelperID);
@@ -436,7 +436,7 @@ namespace GameServer
             return new JsonObject
             {
                 ["id"] = o.Id, ["level"] = o.Level, ["name"] = o.Name, ["friend"] = S.Friends.Contains(o.Id),
-                ["point"] = AssistReward(o), ["robotInfo"] = o.Robot.InfoID, ["robotLevel"] = o.Robot.Level,
+                ["point"] = S.HelperPoint, ["robotInfo"] = o.Robot.InfoID, ["robotLevel"] = o.Robot.Level,
                 ["robotSkillLevel"] = o.Robot.SkillLevel, ["pilotInfo"] = o.Pilot.InfoID, ["pilotLevel"] = o.Pilot.Level,
                 ["position"] = S.HelperPosition,
             };
@@ -788,8 +788,8 @@ namespace GameServer
             S.HelperID = id;
             if (S.Team.Any(p => p.Position == S.HelperPosition))
                 S.HelperPosition = Enumerable.Range(0, 6).Reverse().FirstOrDefault(i => !S.Team.Any(p => p.Position == i));
-            if (DateTimeOffset.FromUnixTimeSeconds(o.LastHired).LocalDateTime.Date < DateTime.Today)
-                P.FriendPoint += AssistReward(o);
+            S.HelperPoint = DateTimeOffset.FromUnixTimeSeconds(o.LastHired).LocalDateTime.Date < DateTime.Today ? AssistReward(o) : 0;
+            P.FriendPoint += S.HelperPoint;
             o.LastHired = State.Now;
             int hp = Tables.Int(T.Attribute(o.Robot.InfoID, o.Robot.Level), Tables.AttrHP, 1);
             return new JsonArray(hp, o.Id, o.Robot.InfoID, o.Robot.Level, o.Robot.SkillLevel, o.Pilot.InfoID, o.Pilot.Level);

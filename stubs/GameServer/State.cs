@@ -142,6 +142,7 @@ namespace GameServer
         public List<Card> Cards = new List<Card>();
         public List<Pair> Team = new List<Pair>();
         public int HelperID;               // the hired helper, 0 when none
+        public int HelperPoint;            // the friend points the hire paid
         public int HelperPosition = 5;
         public List<Item> Items = new List<Item>();
         public ulong ClientSerial;         // the serial the client keeps for new items (item/saveserial)

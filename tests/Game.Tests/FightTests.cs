@@ -64,10 +64,24 @@ namespace Game.Tests
 
             string friend = Play("sendmessage UIBattleResult(Clone) OnRewardEndButtonClick", "wait 100", "screen");
             Assert.Contains("m_FriendNameLabel \"Aki\"", friend);
+            Assert.Contains("m_GotFriendValueLabel \"20\"", friend);
             string map = Play("sendmessage UISubFriendResult(Clone) OnConformButtonClick", "wait 300", "screen");
             Assert.Contains("== scene WorldMap", map);
             Assert.Contains("NameText \"1-2 River Crossing\"", map);
             Assert.Equal(S.Player.Silver, CDaemon<GameApp>.Instance.GetMainPlayer().Silver);
+        }
+
+        // A helper hired again the same day pays nothing, and the fight's helper says so.
+        [Fact]
+        public void AHelperHiredAgainTheSameDayGivesNoFriendPoints()
+        {
+            S.FindOther(Aki).LastHired = State.Now;   // hired earlier today
+            int points = S.Player.FriendPoint;
+            Play("switchweb Local", "wait 200", "loadscene WorldMap", "wait 150", "sendmessage Button1 OnClick", "wait 60",
+                "sendmessage UIStagePanel OnGoButtonClick", "wait 100", "sendmessage m_SkipButton OnClick", "wait 100",
+                "sendmessage Hire OnClick", "wait 100", "sendmessage m_StartButton OnClick", "wait 600");
+            Assert.Equal(points, S.Player.FriendPoint);
+            Assert.Equal(0, CDaemon<GameApp>.Instance.GetMainPlayer().m_Assistant.m_iFriendValue);
         }
 
         [Fact]
@@ -132,6 +146,7 @@ namespace Game.Tests
             Enter(1020102);
             Assert.Equal(EFightingType.eFly, UnityEngine.Object.FindObjectOfType<MainController>().m_eFightingType);
             Assert.Contains("m_ValueLabel \"2/3\"", Continue());
+            Assert.All(S.Fight.Waves, wave => Assert.NotEmpty(wave));
         }
 
         [Fact]
