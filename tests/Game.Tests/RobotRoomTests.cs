@@ -74,6 +74,7 @@ namespace Game.Tests
 
             Assert.Contains("1OrderText \"Water\"", screen);
             Assert.Contains("[sprite job_2_s]", screen);
+            Assert.Contains("[texture R1005_H]", screen);
             Assert.DoesNotContain("[sprite job_1_s]", screen);
         }
 
