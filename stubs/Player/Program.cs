@@ -1,9 +1,11 @@
 // Stand-in for the Unity player: starts the game server stand-in on localhost, loads the first
 // scene of the scene list and runs frames; each input line goes to the game's own console
 // (CommandLine.Execute), except the player's own words: wait N, press <caption or key>, type <field> <text>,
-// tap <object>, drag <from> <to>, screen.
+// tap <object>, drag <from> <to>, screen. An object may be named in quotes when its name holds spaces, and
+// with #n for the n-th of that name (see Find); a sendmessage naming one so is sent as the console would send it.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -77,24 +79,58 @@ namespace Player
                     Frame();
                     return "";
                 case "tap":
-                    GameObject tapped = GameObject.Find(words.Length > 1 ? words[1] : "");
+                    GameObject tapped = Find(words.Length > 1 ? words[1].Trim('"') : "");
                     TouchState.Tap(tapped == null ? null : tapped.GetComponents<Collider>().FirstOrDefault());
                     Frame();
                     TouchState.Tap(null);
                     return "";
                 case "screen": return Screen();
                 case "drag":
-                    string[] ends = words.Length > 1 ? words[1].Split(' ') : new string[0];
-                    if (ends.Length == 2 && GameObject.Find(ends[0]) != null && GameObject.Find(ends[1]) != null)
-                        UICamera.Drag(GameObject.Find(ends[0]), GameObject.Find(ends[1]));
+                    string[] ends = Words(words.Length > 1 ? words[1] : "");
+                    if (ends.Length == 2 && Find(ends[0]) != null && Find(ends[1]) != null)
+                        UICamera.Drag(Find(ends[0]), Find(ends[1]));
                     Frame();
                     return "";
                 default:
                     WaitForConsole();
-                    CommandLine.Execute(line);
+                    string[] command = Words(line);
+                    if (command.Length >= 3 && command[0].ToLowerInvariant() == "sendmessage" && (line.Contains('"') || command[1].Contains('#')))
+                    {
+                        GameObject target = Find(command[1]);
+                        if (target != null) target.SendMessage(command[2], command.Skip(3).FirstOrDefault());
+                        else Debug.Log(string.Format("GameObjectName \"{0}\" not found", command[1]));
+                    }
+                    else CommandLine.Execute(line);
                     Frame();
                     return "";
             }
+        }
+
+        // The words of a line, split on spaces; a quoted word keeps its spaces ("Slot 1/Hire").
+        static string[] Words(string line)
+        {
+            return line.Trim().Split('"').SelectMany((part, i) => i % 2 == 1 ? new[] { part } : part.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
+        }
+
+        // An object by name or path, as GameObject.Find takes it; "name#n" is the n-th active object of that name
+        // or path in the order screen lists them (m_ItemPrefab(Clone)#2).
+        static GameObject Find(string word)
+        {
+            int hash = word.LastIndexOf('#');
+            if (hash < 0 || !int.TryParse(word.Substring(hash + 1), out int n)) return GameObject.Find(word);
+            string path = "/" + word.Substring(0, hash).TrimStart('/');
+            return Listed().Where(t => word.StartsWith("/") ? t.path == path : t.path.EndsWith(path)).Select(t => t.go).ElementAtOrDefault(n - 1);
+        }
+        static IEnumerable<(string path, GameObject go)> Listed()
+        {
+            var shown = new List<(string, GameObject)>();
+            void Walk(Transform t, string path)
+            {
+                shown.Add((path + "/" + t.name, t.gameObject));
+                foreach (Transform child in t) if (child.gameObject.activeSelf) Walk(child, path + "/" + t.name);
+            }
+            foreach (GameObject root in Runtime.Roots().Where(r => r.activeInHierarchy)) Walk(root.transform, "");
+            return shown;
         }
 
         // The text stand-in for a look at the screen: the active objects under each root with what they show.
