@@ -33,7 +33,7 @@ namespace Game.Tests
         {
             string shown = Missions("screen");
 
-            Assert.Equal(new[] { 1, 3, 6 }, m_Server.State.Missions.Keys.OrderBy(id => id));
+            Assert.Equal(new[] { 1, 3 }, m_Server.State.Missions.Keys.OrderBy(id => id));
             Assert.All(m_Server.State.Missions.Values, m => Assert.Equal(0, m.Progress));
             Assert.Contains("m_TitleLabel \"Story\"\n                    m_IconWidget [sprite M06_p07]", shown);
             Assert.Contains("m_TitleLabel \"Growth\"", shown);
@@ -53,6 +53,22 @@ namespace Game.Tests
             Assert.Equal(0, m_Server.State.Missions[4].Progress);
             Assert.Contains("m_MissionGoalContextLabel \"Draw from the gacha once(0/1)\"", screens[2]);
             Assert.Contains("m_DialogContextLabel \"We need more pilots. Try your luck at the gacha.\"", screens[2]);
+        }
+
+        // The entries of a category share one name: the player names the n-th.
+        [Fact]
+        public void TheSecondAndThirdEntriesOfACategoryAreSelectedAndAccepted()
+        {
+            const string Entry = "sendmessage m_DynamicMenuWindow/m_DynamicMenu/m_ItemPrefab(Clone)#";
+            string[] screens = Missions("sendmessage " + Growth + "/m_TitleButton OnClick", "wait 5", Entry + "2 OnClick", "wait 5", "screen", "sendmessage " + Action, "wait 60",
+                Entry + "3 OnClick", "wait 5", "screen", "sendmessage " + Action, "wait 60", "screen").Split("== scene");
+
+            Assert.Contains("m_MissionGoalContextLabel \"Reach player level 5\"", screens[1]);
+            Assert.Contains("m_ActionButtonLabel \"Accept\"", screens[1]);
+            Assert.Contains("m_MissionGoalContextLabel \"Merge or evolve a card once\"", screens[2]);
+            Assert.Contains("m_MissionName \"Rising Captain\"\n                            m_MissionState [sprite M06_p10]", screens[2]);
+            Assert.Contains("m_MissionName \"Tune-Up\"\n                            m_MissionState [sprite M06_p10]", screens[3]);
+            Assert.Equal((1, 0), (m_Server.State.Missions[5].Progress, m_Server.State.Missions[6].Progress));
         }
 
         [Fact]
