@@ -238,6 +238,9 @@ namespace GameServer
 
                 foreach (int id in Seeds.Cards)
                     if (tables.Character(id) != null) state.AddCard(id, 1);
+                // one spare robot at its max level, to be evolved (its Composite materials are among the seed's)
+                Card grown = state.Cards.FirstOrDefault(c => c.InfoID == Seeds.Grown && !state.InTeam(c.Id));
+                if (grown != null) grown.Level = MaxLevel(tables, grown.InfoID);
                 foreach (int id in Seeds.Items)
                     if (tables.Item(id) != null) state.AddItem(id, 1);
 
@@ -333,7 +336,8 @@ namespace GameServer
     public static class Seeds
     {
         public static readonly int[] Cards = { 1002, 1003, 2002, 2003, 1001, 1001, 1005, 1006, 2004, 2004 };
-        public static readonly int[] Items = { 30001, 10001, 10001, 10002, 20001, 30002, 40001 };
+        public static readonly int[] Items = { 30001, 10001, 10001, 10002, 20001, 30002, 40001, 10003 };
+        public const int Grown = 1001;     // the robot one of whose spares starts at its max level
         public static readonly (string name, int level, int robot, int pilot)[] Others =
         {
             ("Aki", 5, 1003, 2003), ("Bolt", 3, 1002, 2002), ("Cora", 4, 1005, 2004), ("Dax", 2, 1001, 2001), ("Eve", 6, 1006, 2004),

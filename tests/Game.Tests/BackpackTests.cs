@@ -12,7 +12,7 @@ namespace Game.Tests
         GameServer.Player P { get { return m_Server.State.Player; } }
         int Count(int id) { return m_Server.State.Items.Where(i => i.ItemID == id).Sum(i => i.Amount); }
 
-        // The bag by level: 0-1 10001, 2 10002, 3 40001, 4 20001 (use), 5 30001 (gift), 6 30002 (lucky bag, Lv.3), then empty slots.
+        // The bag by level: 0-1 10001, 2 10002, 3 10003, 4 40001, 5 20001 (use), 6 30001 (gift), 7 30002 (lucky bag, Lv.3), then empty slots.
         string Open()
         {
             EnterMainMenu();
@@ -26,8 +26,8 @@ namespace Game.Tests
         public void OpeningShowsTheBagByLevelAndKeepsTheNewestSerial()
         {
             string screen = Open();
-            Assert.Equal("10001 10001 10002 40001 20001 30001 30002", Items(screen));
-            Assert.Contains("6Space \"7/30\"", screen);
+            Assert.Equal("10001 10001 10002 10003 40001 20001 30001 30002", Items(screen));
+            Assert.Contains("6Space \"8/30\"", screen);
             Assert.Contains("PageCounter \"01 / 03\"", screen);
             Assert.Equal(m_Server.State.Items.Max(i => i.Serial), m_Server.State.ClientSerial);
         }
@@ -56,7 +56,7 @@ namespace Game.Tests
             Assert.Contains("10Sell", screen);
             Assert.DoesNotContain("9Use", screen);
 
-            screen = Play(Slot + "5 OnClick", "wait 10", "screen");
+            screen = Play(Slot + "6 OnClick", "wait 10", "screen");
             Assert.Contains("2Name \"Starter Gift Box\"", screen);
             Assert.Contains("3LVLimit \"Use at Lv.1\"", screen);
             Assert.Contains("1Content \"Open it for co\\nins,", screen);
@@ -69,11 +69,11 @@ namespace Game.Tests
         public void UsingAnItemSpendsItForItsEffect()
         {
             Open();
-            Assert.Contains("2Message \"Use Stamina Drink?\"", Play(Slot + "4 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", "screen"));
+            Assert.Contains("2Message \"Use Stamina Drink?\"", Play(Slot + "5 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", "screen"));
             string screen = Play(OK, "wait 60", "screen");
             Assert.Equal(30, P.Stamina);
             Assert.Equal(0, Count(20001));
-            Assert.Contains("6Space \"6/30\"", screen);
+            Assert.Contains("6Space \"7/30\"", screen);
         }
 
         [Fact]
@@ -82,7 +82,7 @@ namespace Game.Tests
             P.Level = 3;
             Open();
             int silver = P.Silver, cards = m_Server.State.Cards.Count;
-            string screen = Play(Slot + "5 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", OK, "wait 60", "screen");
+            string screen = Play(Slot + "6 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", OK, "wait 60", "screen");
             Assert.Contains("4Amount \"1000\"", screen);
             Assert.Contains("10001:Item", screen);
             Assert.Contains("1002:Card", screen);
@@ -90,7 +90,7 @@ namespace Game.Tests
             Assert.Equal(5, Count(10001));
             Assert.Equal(cards + 1, m_Server.State.Cards.Count);
 
-            screen = Play("sendmessage UIPresent(Clone) OnClose", "wait 30", Slot + "6 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", OK, "wait 60", "screen");
+            screen = Play("sendmessage UIPresent(Clone) OnClose", "wait 30", Slot + "7 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", OK, "wait 60", "screen");
             Assert.Equal(0, Count(30002));
             Assert.Single(Regex.Matches(screen, @"\n {14}\d+:(Item|Card)\n"));
         }
@@ -98,9 +98,9 @@ namespace Game.Tests
         [Fact]
         public void AFullBagRefusesAGift()
         {
-            P.ItemCapacity = 7;
+            P.ItemCapacity = 8;
             Open();
-            Assert.Contains("2Message \"Your backpack is full.\"", Play(Slot + "5 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", "screen"));
+            Assert.Contains("2Message \"Your backpack is full.\"", Play(Slot + "6 OnClick", "wait 10", "sendmessage UIDetailItem(Clone) OnUse", "wait 30", "screen"));
             Assert.Equal(1, Count(30001));
         }
 
@@ -114,22 +114,22 @@ namespace Game.Tests
             Assert.Equal(silver + 300, P.Silver);
             Assert.Equal(0, Count(10002));
             Assert.Contains("8SilverCoin\n            1Text \"" + P.Silver + "\"", screen);
-            Assert.Contains("6Space \"6/30\"", screen);
+            Assert.Contains("6Space \"7/30\"", screen);
         }
 
         [Fact]
         public void SellingManyPaysForAllSelectedAndRefusesUnsellablesAndEmptySlots()
         {
             Open();
-            string screen = Play("sendmessage UIBackpack(Clone) OnMultiSell", "wait 10", Slot + "0 OnClick", Slot + "1 OnClick", Slot + "3 OnClick",
-                Slot + "5 OnClick", Slot + "6 OnClick", Slot + "8 OnClick", "wait 10", "screen");
+            string screen = Play("sendmessage UIBackpack(Clone) OnMultiSell", "wait 10", Slot + "0 OnClick", Slot + "1 OnClick", Slot + "4 OnClick",
+                Slot + "6 OnClick", Slot + "7 OnClick", Slot + "9 OnClick", "wait 10", "screen");
             Assert.Contains("3Price \"Total: 700 coins\"", screen);
             Assert.Equal(3, Regex.Matches(screen, "6Tip \"Selected\"").Count);
             int silver = P.Silver;
             screen = Play("sendmessage UIBackpackMultiSell(Clone) OnOK", "wait 60", "screen");
             Assert.Equal(silver + 700, P.Silver);
-            Assert.Equal("10002 20001 30001 30002", Items(screen));
-            Assert.Contains("6Space \"4/30\"", screen);
+            Assert.Equal("10002 10003 20001 30001 30002", Items(screen));
+            Assert.Contains("6Space \"5/30\"", screen);
         }
 
         [Fact]
@@ -140,7 +140,7 @@ namespace Game.Tests
             string screen = Play(OK, "wait 60", "screen");
             Assert.Equal(490, P.Gold);
             Assert.Equal(40, P.ItemCapacity);
-            Assert.Contains("6Space \"7/40\"", screen);
+            Assert.Contains("6Space \"8/40\"", screen);
             Assert.Contains("9GoldCoin\n            1Text \"490\"", screen);
         }
 

@@ -17,11 +17,11 @@ namespace Game.Tests
             return Play(lines);
         }
 
-        // Card 1 (the team's robot, first on the evolution list) chosen and its evolution confirmed.
-        string Evolve()
+        // The evolution list's card at the given place (0 the team's robot, card 1; 1 the seed's max-level Vanguard, card 7)
+        // chosen and its evolution confirmed.
+        string Evolve(int place)
         {
-            return Play("sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100",
-                "sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpMain + "/10CardList" + Page + "0 OnClick",
+            return Play("sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpMain + "/10CardList" + Page + place + " OnClick",
                 "sendmessage " + LevelUpMain + " OnLevelUp", "wait 60",
                 "sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone) OnOK", "wait 400", "screen");
         }
@@ -78,44 +78,41 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMaxLevelCardEvolvesIntoTheCompositeCard()
+        public void BelowMaxLevelACardCannotEvolveAndAMaxLevelCardEvolvesIntoTheCompositeCard()
         {
             State s = m_Server.State;
-            s.FindCard("1").Level = 10;
-            Enter();
+            Enter("sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100");
             int silver = s.Player.Silver;
-            string screen = Evolve();
+            Assert.Contains("2Message \"The card must reach max level first.\"", Evolve(0));
+            Play("sendmessage UIMessageBox(Clone) OnOK", "sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone) OnCancel", "wait 60");
+            string screen = Evolve(1);
 
             Assert.Contains("m_RobotName \"Vanguard Kai\"\n        m_RobotLevel \"1/10\"", screen);
-            Assert.Equal(1004, s.FindCard("1").InfoID);
+            Assert.Equal((1001, 1004), (s.FindCard("1").InfoID, s.FindCard("7").InfoID));
             Assert.Null(s.FindCard("3"));
             Assert.Equal(silver - 1000, s.Player.Silver);
             Assert.DoesNotContain(s.Items, i => i.ItemID == 10002);
             Assert.Single(s.Items, i => i.ItemID == 10001);
         }
 
-        [Theory]
-        [InlineData(1, 20000, "The card must reach max level first.")]
-        [InlineData(10, 0, "Not enough coins.")]
-        public void EvolutionNeedsMaxLevelAndCoins(int level, int silver, string message)
+        [Fact]
+        public void EvolutionNeedsCoins()
         {
-            m_Server.State.FindCard("1").Level = level;
-            m_Server.State.Player.Silver = silver;
-            Enter();
+            m_Server.State.Player.Silver = 0;
+            Enter("sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100");
 
-            Assert.Contains("2Message \"" + message + "\"", Evolve());
-            Assert.Equal(1001, m_Server.State.FindCard("1").InfoID);
+            Assert.Contains("2Message \"Not enough coins.\"", Evolve(1));
+            Assert.Equal(1001, m_Server.State.FindCard("7").InfoID);
         }
 
         [Fact]
         public void EvolutionNeedsEveryMaterial()
         {
-            m_Server.State.FindCard("1").Level = 10;
             m_Server.State.Cards.Remove(m_Server.State.FindCard("3"));
-            Enter();
+            Enter("sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100");
 
-            Assert.Contains("2Message \"Some materials are missing.\"", Evolve());
-            Assert.Equal(1001, m_Server.State.FindCard("1").InfoID);
+            Assert.Contains("2Message \"Some materials are missing.\"", Evolve(1));
+            Assert.Equal(1001, m_Server.State.FindCard("7").InfoID);
         }
 
         [Fact]

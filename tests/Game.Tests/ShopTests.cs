@@ -63,7 +63,7 @@ namespace Game.Tests
             Assert.Contains("m_UIMainMessage \"Refill stamina for 5 gold?\"\n                m_UISecondMessage \"Stamina: 5/20\"", screens[1]);
             Assert.Contains("2Message \"Purchase complete.\"", screens[2]);
             Assert.Contains("m_CrystalTextField \"495\"", screens[2]);
-            Assert.Contains("m_UIMainMessage \"Add 10 backpack slots for 10 gold?\"\n                m_UISecondMessage \"Items: 7/30\"", screens[3]);
+            Assert.Contains("m_UIMainMessage \"Add 10 backpack slots for 10 gold?\"\n                m_UISecondMessage \"Items: 8/30\"", screens[3]);
             Assert.Contains("2Message \"Purchase complete.\"", screens[4]);
             Assert.Equal(20, p.Stamina);
             Assert.Equal(40, p.ItemCapacity);
