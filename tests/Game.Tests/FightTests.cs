@@ -22,14 +22,6 @@ namespace Game.Tests
 
         string Continue() { return Play("sendmessage m_ContinueButton OnClick", "wait 1800", "screen"); }
 
-        // Alone, the player's one pair wins the first wave and falls in the second.
-        string Lose()
-        {
-            Enter();
-            Continue();
-            return Continue();
-        }
-
         [Fact]
         public void AStageIsFoughtOverThreeWavesToItsResultAndBackToTheWorldMap()
         {
@@ -70,56 +62,33 @@ namespace Game.Tests
             Assert.Equal(S.Player.Silver, CDaemon<GameApp>.Instance.GetMainPlayer().Silver);
         }
 
-        [Fact]
-        public void ALostFightIsRelivedForGoldAndFoughtOn()
-        {
-            Assert.Contains("2Message \"Continue the battle for 10 gold?\"", Lose());
-            string formation = Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 100", "screen");
-            Assert.Equal(490, S.Player.Gold);
-            Assert.True(S.Fight.Team.Values.All(u => u.HP == u.MaxHP));
-            Assert.Contains("m_ContinueButtonTextField \"Continue\"", formation);
-            Assert.Contains("m_ValueLabel \"3/3\"", Continue());
-        }
+        // From the world map into the hard stage 1-1 (open from the start) with Cora, the third helper, hired, through its
+        // first wave: the stage's boss fells the player's pair and Cora wins the wave.
+        public static readonly string[] HardStageFirstWave = { "loadscene WorldMap", "wait 150", "sendmessage Button1 OnClick", "wait 60",
+            "sendmessage UIStagePanel OnHardMode", "wait 60", "sendmessage UIStagePanel OnGoButtonClick", "wait 100", "sendmessage \"Slot 2/Hire\" OnClick", "wait 100",
+            "sendmessage m_StartButton OnClick", "wait 600", "sendmessage m_ContinueButton OnClick", "wait 1800", "screen" };
 
+        // The fallen card is relived for its repair cost; the second wave's three bosses beat the team, which is relived
+        // for gold and beaten again; then the stage is given up.
         [Fact]
-        public void GivingUpALostFightEndsItAndGoesBackToTheWorldMap()
+        public void AHardStageIsLostByPlayWithACardAndTheTeamRelivedThenGivenUp()
         {
-            Lose();
-            Play("sendmessage UIMessageBox(Clone) OnCancelTweenEnd", "wait 10");
-            Type("wait 300");
-            Assert.Null(S.Fight);
-            Assert.False(S.LevelRecords.ContainsKey(Stage));
-            Assert.Equal("WorldMap", UnityEngine.Application.loadedLevelName);
-        }
-
-        // The harmless mistake: the server refuses, ReliveTeam says so and offers the choices again.
-        [Fact]
-        public void RelivingTheTeamWithTooLittleGoldShowsItsMessageAndTheChoicesAgain()
-        {
-            S.Player.Gold = 5;
-            Lose();
-            string refused = Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30", "screen");
-            Assert.Contains("2Message \"Not enough gold.\"", refused);
-            Assert.Contains("Text \"Top up\"", refused);
-            Assert.Contains("2Message \"Continue the battle for 10 gold?\"", Play("sendmessage UIMessageBox(Clone) OnCancelTweenEnd", "wait 60", "screen"));
-            Assert.Equal(5, S.Player.Gold);
-            Assert.True(S.Fight.Lost);
-        }
-
-        [Fact]
-        public void ACardThatFellIsRelivedFromTheFormationForItsRepairCost()
-        {
-            S.HelperID = Aki;
-            Enter();
-            Unit wounded = S.Fight.Team.Values.First(u => u.Key != "0");
-            wounded.HP = 1;
-            Continue();
-            Assert.True(wounded.Dead);
-            string asked = Play("sendmessage m_FormationCards1 OnClick", "wait 30", "screen");
-            Assert.Contains("2Message \"Use 200 gold?\"", asked);
-            Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30");
+            string formation = Play(new[] { "switchweb Local", "wait 200" }.Concat(HardStageFirstWave).ToArray());
+            Assert.Equal(2003, S.HelperID);
+            Assert.Matches(@"m_FormationCards1\n( .*\n){3} +m_StateTextField ""Defeated""", formation);
+            Assert.Contains("2Message \"Use 200 gold?\"", Play("sendmessage m_FormationCards1 OnClick", "wait 30", "screen"));
+            Assert.DoesNotContain("Defeated", Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30", "screen"));
             Assert.Equal(300, S.Player.Gold);
-            Assert.Equal(wounded.MaxHP, wounded.HP);
+
+            Assert.Contains("2Message \"Continue the battle for 10 gold?\"", Continue());
+            Assert.Contains("m_ContinueButtonTextField \"Continue\"", Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 100", "screen"));
+            Assert.Equal(290, S.Player.Gold);
+            Assert.True(S.Fight.Team.Values.All(u => u.HP == u.MaxHP));
+
+            Assert.Contains("2Message \"Continue the battle for 10 gold?\"", Continue());
+            Assert.Contains("== scene WorldMap", Play("sendmessage UIMessageBox(Clone) OnCancelTweenEnd", "wait 300", "screen"));
+            Assert.Null(S.Fight);
+            Assert.False(S.LevelRecords.ContainsKey(1010201));
         }
 
         // A stage whose landform is the sky is fought in the air.

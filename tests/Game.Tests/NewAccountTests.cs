@@ -44,6 +44,24 @@ namespace Game.Tests
             Assert.Equal(new[] { 101, 102 }, m_Server.State.AvgRecords.Keys);
         }
 
+        // A new player's 10 gold: the fallen card's repair is refused, the team is relived once and then no more.
+        [Fact]
+        public void WithTooLittleGoldNeitherACardNorTheTeamAgainIsRelived()
+        {
+            Create("Rex");
+            Play("sendmessage UI_Root(2D) NextStep", "wait 90", Next, "wait 90", Next, "wait 300", Next, "wait 90", "sendmessage Grid/0Backpack OnClick", "wait 100");
+            Play(FightTests.HardStageFirstWave);
+            Assert.Contains("2Message \"Not enough gold.\"", Play("sendmessage m_FormationCards1 OnClick", "wait 30", "sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30", "screen"));
+            Play("sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30", "sendmessage m_ContinueButton OnClick", "wait 1800", "sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 100");
+            Assert.Equal(0, m_Server.State.Player.Gold);
+
+            string refused = Play("sendmessage m_ContinueButton OnClick", "wait 1800", "sendmessage UIMessageBox(Clone) OnOKTweenEnd", "wait 30", "screen");
+            Assert.Contains("2Message \"Not enough gold.\"", refused);
+            Assert.Contains("Text \"Top up\"", refused);
+            Assert.Contains("2Message \"Continue the battle for 10 gold?\"", Play("sendmessage UIMessageBox(Clone) OnCancelTweenEnd", "wait 60", "screen"));
+            Assert.True(m_Server.State.Fight.Lost);
+        }
+
         [Fact]
         public void AnEmptyOrTooLongNameIsRefused()
         {
