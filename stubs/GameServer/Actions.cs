@@ -161,7 +161,7 @@ namespace GameServer
                 { "chat/getsid", r => JsonValue.Create(S.Chat.Count == 0 ? 0 : S.Chat[S.Chat.Count - 1].Sid) },
                 { "chat/adddailog", AddDialog },
                 { "chat/getdailogbysid", GetDialogs },
-                { "bulletin/news", r => new JsonObject { ["message"] = S.Bulletin[0], ["pic"] = S.Bulletin[1], ["url"] = S.Bulletin[2] } },
+                { "bulletin/news", News },
 
                 { "shop/query_isCoin", r => new JsonObject { ["isCoin"] = S.IsCoin } },
                 { "shop/spend_isCoin", SpendIsCoin },
@@ -230,6 +230,14 @@ namespace GameServer
             S.Session = null;
             S.Sessions.Clear();
             return new JsonObject { ["result"] = true };
+        }
+
+        // The news is new once for the account: handed out, it is read, and later answers are empty.
+        JsonNode News(Request r)
+        {
+            var news = new JsonObject { ["message"] = S.Bulletin[0], ["pic"] = S.Bulletin[1], ["url"] = S.Bulletin[2] };
+            S.Bulletin = new[] { string.Empty, string.Empty, string.Empty };
+            return news;
         }
 
         // ---- the player ----

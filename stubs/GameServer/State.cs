@@ -153,7 +153,7 @@ namespace GameServer
         public int SignInSteps;
         public int SignInMonth;
         public string Options = "{}";
-        public string[] Bulletin = { string.Empty, string.Empty, string.Empty };   // the news: message, picture URL, link; none when empty
+        public string[] Bulletin = { "Iron Rain, the hard stage of Earth Front, is open: beat the Iron Tyrant!", string.Empty, "http://localhost:8080/news/" };   // the news: message, picture URL, link; none when empty
         public List<Mail> Mails = new List<Mail>();
         public List<OtherPlayer> Others = new List<OtherPlayer>();
         public HashSet<int> Friends = new HashSet<int>();

@@ -35,10 +35,11 @@ namespace Game.Tests
 
         protected static string Type(string line) { return Player.Program.Command(line); }
 
-        // From the start to the main menu, with the windows that open on entering (sign-in gift, announcement) closed.
+        // From the start to the main menu, with the windows that open on entering (news, sign-in gift, announcement) closed.
         protected string EnterMainMenu()
         {
-            return Play("switchweb Local", "wait 200", "sendmessage UISignInGift(Clone) OnClose", "wait 30", "sendmessage UIAnnouncement(Clone) OnClose", "wait 30");
+            return Play("switchweb Local", "wait 200", "sendmessage UIBulltin(Clone) OnClose", "wait 30", "sendmessage UISignInGift(Clone) OnClose", "wait 30",
+                "sendmessage UIAnnouncement(Clone) OnClose", "wait 30");
         }
 
         // Runs the lines as typed at the player, and fails on an exception the game logged on the way.

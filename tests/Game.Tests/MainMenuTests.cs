@@ -15,12 +15,12 @@ namespace Game.Tests
 
         static string Text(int id) { return CDaemon<CommonData>.Instance.UIContent(id); }
 
-        const string CloseNews = "sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose";
+        const string CloseNews = "sendmessage " + Dialog + "UIAnnouncement(Clone) OnClose", CloseBulletin = "sendmessage UIBulltin(Clone) OnClose";
 
-        // Enters the main menu and closes the sign-in window and the announcement that follows it.
+        // Enters the main menu and closes the news, then the sign-in window and the announcement that follows it.
         string Enter(bool close = true)
         {
-            string shown = Play("switchweb Local", "wait 200");
+            string shown = Play("switchweb Local", "wait 200", CloseBulletin, "wait 20");
             if (close) Play("sendmessage " + SignIn + " OnClose", "wait 20", CloseNews, "wait 20");
             return shown;
         }
@@ -53,15 +53,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnteringShowsTheNewsThenTheSignInThenTheAnnouncement()
+        public void EnteringShowsTheNewsOnceThenTheSignInThenTheAnnouncement()
         {
-            m_Server.State.Bulletin = new[] { "Servers rest tonight.", string.Empty, "http://localhost:8080/news" };
-            string screen = Enter(false) + Type("screen");
-            Assert.Contains("0Label \"Servers rest tonight.\"", screen);
+            string screen = Play("switchweb Local", "wait 200", "screen");
+            Assert.Contains("0Label \"Iron Rain, the hard stage of Earth Front, is open: beat the Iron Tyrant!\"\n          1BtnLink\n            Label \"Details\"", screen);
             Assert.DoesNotContain("UISignInGift(Clone)", screen);
             Play("sendmessage UIBulltin(Clone) OnUrl");
-            Assert.Contains("OpenURL: http://localhost:8080/news", m_Log.ToString());
-            Play("sendmessage UIBulltin(Clone) OnClose", "wait 20");
+            Assert.Contains("OpenURL: http://localhost:8080/news/", m_Log.ToString());
+            Play(CloseBulletin, "wait 20");
             Assert.Contains("UISignInGift(Clone)", Type("screen"));
             Play("sendmessage " + SignIn + " OnClose", "wait 20");
             Assert.Contains("m_Announcement \"Welcome to M2 Legend of Mech Heroes!", Type("screen"));
@@ -69,6 +68,10 @@ namespace Game.Tests
             screen = Type("screen");
             Assert.DoesNotContain("UIBulltin(Clone)", screen);
             Assert.DoesNotContain("UIAnnouncement(Clone)", screen);
+            // the game started again: the server has handed the news out already
+            Runtime.Reset();
+            Player.Program.Start();
+            Assert.DoesNotContain("UIBulltin(Clone)", Play("switchweb Local", "wait 200", "screen"));
         }
 
         [Theory]
@@ -77,7 +80,7 @@ namespace Game.Tests
         public void ANewsPictureShowsOnlyWhenItLoads(string picture, bool shown)
         {
             m_Server.State.Bulletin = new[] { string.Empty, picture, string.Empty };
-            string screen = Enter(false) + Type("screen");
+            string screen = Play("switchweb Local", "wait 200", "screen");
             Assert.Equal(shown, screen.Contains("UIBulltin(Clone)\n        2Texture\n"));
             Assert.Equal(!shown, screen.Contains("UISignInGift(Clone)"));
         }
@@ -140,14 +143,14 @@ namespace Game.Tests
         [Fact]
         public void TheSignInMarqueeScrollsItsText()
         {
-            Play("switchweb Local", "wait 200", "sendmessage " + SignIn + " OnStartTweenEnd", "wait 5");
+            Play("switchweb Local", "wait 200", CloseBulletin, "wait 20", "sendmessage " + SignIn + " OnStartTweenEnd", "wait 5");
             Assert.Contains("UIScrollText(Clone)\n              m_targetText \"Sign in every day for gifts.\"", Type("screen"));
         }
 
         [Fact]
         public void ToolbarWindowsOpenOneAtATimeOnceTheSignInCloses()
         {
-            Play("switchweb Local", "wait 200", "sendmessage UI_Root(2D) OnSetting", "wait 5");
+            Play("switchweb Local", "wait 200", CloseBulletin, "wait 20", "sendmessage UI_Root(2D) OnSetting", "wait 5");
             Assert.DoesNotContain("UIOptionSetting(Clone)", Type("screen"));
             Play("sendmessage " + SignIn + " OnClose", "wait 20", CloseNews, "wait 20");
             Play("sendmessage UI_Root(2D) OnSetting", "wait 5", "sendmessage UI_Root(2D) OnActivity", "wait 5");
