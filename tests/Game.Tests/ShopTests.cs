@@ -163,6 +163,7 @@ namespace Game.Tests
             string shown = Play("switchweb Local", "wait 200", "weblogin 1", "loadscene InitialPage", "wait 100", "screen");
             CAccount.forceWebLogin = false;
             Assert.Contains("forceWebLogin ON", m_Log.ToString());
+            Assert.Contains("[Result] {\"result\":false}\n", m_Log.ToString());
             Assert.False(CDaemon<CAccount>.Instance.m_bLogin);
             Assert.Contains("== scene InitialPage", shown);
             Assert.DoesNotContain("0MainMenu", shown);

@@ -55,7 +55,9 @@ namespace UnityEngine
         }
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
-        void Fetch(byte[] postData, Hashtable headers)
+        // Awaits the reply rather than blocking a pool thread: the server stand-in runs in the same
+        // process and needs pool threads to take the requests.
+        async Task Fetch(byte[] postData, Hashtable headers)
         {
             try
             {
@@ -76,12 +78,12 @@ namespace UnityEngine
                     }
                 if (postData != null && request.Content.Headers.ContentType == null)
                     request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-                using (HttpResponseMessage response = s_Client.Send(request, m_Cancel.Token))
+                using (HttpResponseMessage response = await s_Client.SendAsync(request, m_Cancel.Token))
                 {
                     var heads = new Dictionary<string, string> { { "STATUS", "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase } };
                     foreach (var h in response.Headers.Concat(response.Content.Headers)) heads[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                     responseHeaders = heads;
-                    m_Bytes = response.Content.ReadAsByteArrayAsync().Result;
+                    m_Bytes = await response.Content.ReadAsByteArrayAsync();
                     if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
