@@ -49,6 +49,12 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheConsoleLeavesTheToolsForTheMainMenu()
+        {
+            Assert.Contains("== scene MainMenu", Play("switchweb Local", "wait 200", "loadscene DebugTools", "wait 30", "loadscene MainMenu", "wait 200", "screen"));
+        }
+
+        [Fact]
         public void TheMemoryDetectorPagesThroughObjectsAndGoesBackToTheLogo()
         {
             string screen = Play("switchweb Local", "wait 200", "loadscene Unload", "wait 30", "screen");

@@ -102,6 +102,7 @@ public class CommandLine
 					if (Application.CanStreamedLevelBeLoaded(command[1]))
 					{
 						Debug.Log(string.Format("Trying to load the scene \"{0}\"...", command[1]));
+						CDaemon<CommonData>.Instance.m_bLoadSceneFinished = true;
 						CDaemon<CommonData>.Instance.LoadScene(command[1], true);
 
 					}
