@@ -14,18 +14,25 @@ namespace Game.Tests
         static string Name(int id) { return CDaemon<CommonData>.Instance.m_pCharacterDataNameTable.m_mapEntry[id].m_sCharacterName; }
 
         [Fact]
-        public void AGoldDrawShowsTheCardIn3DThenItsDetailsAndChargesGold()
+        public void GoldDrawsShowEachCardIn3DThenItsOwnDetailsAndChargeGold()
         {
             GameServer.State s = m_Server.State;
             int cards = s.Cards.Count, gold = s.Player.Gold;
-            string shown = Draw("_OnGoldButtonClicked", "_OnDrawButtonClicked", "sendmessage UI_Root(2D)/uiCharacterAttr OnClose", "wait 30", "screen");
+            string[] screens = Draw("_OnGoldButtonClicked", "_OnDrawButtonClicked", "sendmessage UI_Root(2D)/uiCharacterAttr OnClose", "wait 30", "screen",
+                "sendmessage UI_Root(2D) _OnDrawButtonClicked", "wait 150", "tap GachaScene(Clone)/box", "wait 490", "screen").Split("== scene");
 
-            int id = s.Cards.Last().InfoID;
-            Assert.Equal(cards + 1, s.Cards.Count);
-            Assert.Equal(gold - 30, s.Player.Gold);
-            Assert.Contains("Character" + id, shown);
-            Assert.Contains("m_CharacterName \"" + Name(id) + "\"", shown);
-            Assert.Contains("MoneyGoldText \"" + s.Player.Gold + "\"", shown.Substring(shown.LastIndexOf("== scene")));
+            Assert.Equal(cards + 2, s.Cards.Count);
+            Assert.Equal(gold - 60, s.Player.Gold);
+            for (int draw = 0; draw < 2; draw++)
+            {
+                int id = s.Cards[cards + draw].InfoID;
+                string details = screens[2 + 2 * draw];
+                Assert.Contains("m_CharacterName \"" + Name(id) + "\"", details);
+                Assert.Contains("m_Model [texture " + CDaemon<CommonData>.Instance.m_pCharacterDataTable.m_mapEntry[id].CardPic + "]", details);
+                Assert.DoesNotContain("m_DamagePanel", details);
+            }
+            Assert.Contains("Character" + s.Cards[cards].InfoID, screens[1]);
+            Assert.Contains("MoneyGoldText \"" + (gold - 30) + "\"", screens[3]);
         }
 
         [Fact]

@@ -80,6 +80,7 @@ namespace Game.Tests
             Assert.Contains("uiPlayerName \"Aki\"", friends);
             Assert.Contains("uiPilotName \"Ryo\"", friends);
             Assert.Contains("uiInviteCount \"1\"", friends);
+            Assert.Contains("UIScrollText(Clone)\n              m_targetText \"Hire a friend to fight at your side.\"", friends);
 
             string inviters = Play("sendmessage uiFriendButtons1 OnClick", "wait 10", "screen");
             Assert.Contains("uiPlayerName \"Cora\"", inviters);

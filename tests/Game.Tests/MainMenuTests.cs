@@ -140,7 +140,7 @@ namespace Game.Tests
         [Fact]
         public void TheSignInMarqueeScrollsItsText()
         {
-            Play("switchweb Local", "wait 200", "sendmessage " + SignIn + " OnStartTweenEnd", "wait 5");
+            Play("switchweb Local", "wait 205");
             Assert.Contains("UIScrollText(Clone)\n              m_targetText \"Sign in every day for gifts.\"", Type("screen"));
         }
 

@@ -67,7 +67,7 @@ namespace Game.Tests
             Assert.Contains("uiRelation \"Stranger\"", helpers);
             string formation = Play("sendmessage Hire OnClick", "wait 100", "screen");
             Assert.Equal(2001, S.HelperID);
-            Assert.Contains("m_ImageButton [sprite M16_p11_g_Normal]\n          m_MainElementIcon [sprite card_p3]\n          CardItem [sprite R1003_B]", formation);
+            Assert.Contains("m_ImageButton [sprite M16_p11_g_Normal]\n          m_MainElementIcon [texture card_p3]\n          CardItem [sprite R1003_B]", formation);
             Assert.Contains("m_FriendSkillNameTextField \"[00ff18]Raises initiative by 5%.[ffffff]\"", formation);
             string swapped = Play("drag m_FormationCards1 m_FormationCards3", "wait 10", "screen");
             Assert.Contains("m_FormationCards3\n          m_LvTextField \"LV.1\"", swapped);

@@ -13,7 +13,7 @@ namespace UnityEngine
         internal bool m_bActiveSelf = true;
         internal bool m_bKeepOnLoad;
         // A placeholder stands for missing art, a prefab or a scene object: its missing
-        // children and components are made when asked for.
+        // children are made when asked for; it carries the components its prefab says.
         internal bool m_bPlaceholder;
         // An asset (a loaded prefab) is not in the scene: only its clones are.
         internal bool m_bAsset;
@@ -84,6 +84,14 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        // What a prefab or scene says a placeholder holds (a serialized field's type, PrefabList.txt): the
+        // component, made where it has none. Code asking with GetComponent gets only what is there, as in Unity.
+        internal Component Carried(Type type)
+        {
+            Component held = GetComponent(type);
+            if (held != null) return held;
             // A widget's object holds one widget: asked for another kind, it has none.
             if (typeof(UIWidget).IsAssignableFrom(type) && m_Components.Any(c => c is UIWidget)) return null;
             // Below a prefab's root, a behaviour of the game that an owner above carries is not made: code looking upward finds the owner.
@@ -94,19 +102,13 @@ namespace UnityEngine
         public Component[] GetComponents(Type type) { return m_Components.Where(type.IsInstanceOfType).ToArray(); }
         public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
 
-        // On a placeholder that has none, a blank one of the engine's on the object itself (a part the game adds, such as a button, may be absent).
         public Component GetComponentInChildren(Type type)
-        {
-            Component found = FindInChildren(type);
-            return found == null && m_bPlaceholder && activeInHierarchy && Placeholders.CanMake(type) && Placeholders.IsEngineType(type) ? GetComponent(type) : found;
-        }
-        Component FindInChildren(Type type)
         {
             if (!activeInHierarchy) return null;
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
             foreach (Transform child in m_Transform.m_Children)
             {
-                Component found = child.gameObject.FindInChildren(type);
+                Component found = child.gameObject.GetComponentInChildren(type);
                 if (found != null) return found;
             }
             return null;

@@ -1,5 +1,6 @@
-// Stand-in for what Unity's scenes and prefabs would hold: blank objects that make their
-// missing children and components when asked, and serialized fields as deserialization leaves them.
+// Stand-in for what Unity's scenes and prefabs would hold: blank objects that make their missing
+// children when asked, carry the components their fields, the scene list and PrefabList.txt say,
+// and serialized fields as deserialization leaves them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,7 +49,7 @@ namespace UnityEngine
                     {
                         if (!IsSerialized(f) || f.IsInitOnly) continue;
                         if (Content(c, t).TryGetValue(f.Name, out string spec) && spec.StartsWith("carries "))
-                            f.SetValue(c, ObjectAs(Carry(c.transform.Find(f.Name), spec), f.FieldType));
+                            f.SetValue(c, ObjectAs(Carry(f.FieldType == typeof(Object) ? ((GameObject)Blank(c.transform, f.Name, f.FieldType)).transform : c.transform.Find(f.Name), spec), f.FieldType));
                         else if (spec != null)
                         {
                             f.SetValue(c, f.FieldType.IsPrimitive ? Convert.ChangeType(spec, f.FieldType, CultureInfo.InvariantCulture) : Blank(c.transform, f.Name, f.FieldType, spec));
@@ -61,9 +62,9 @@ namespace UnityEngine
                         }
                     }
                 foreach (var entry in Content(c, c.GetType()))
-                    if (entry.Key.EndsWith(".") || c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
+                    if (entry.Key.Length > 1 && entry.Key.EndsWith(".") || c.GetType().GetField(entry.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) continue;
                     else if (entry.Key.Length > 1 && entry.Key.IndexOf('.') > 0) SetComponentField(c, entry.Key, entry.Value);
-                    else if (entry.Value.StartsWith("carries ")) Carry(c.transform.Find(entry.Key), entry.Value);
+                    else if (entry.Value.StartsWith("carries ")) Carry(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
                     else if (entry.Value.StartsWith("button ")) Button(c, entry.Key, entry.Value.Substring(7).Trim());
                     else AddChildren(entry.Key == "." ? c.transform : c.transform.Find(entry.Key), entry.Value);
             }
@@ -81,7 +82,7 @@ namespace UnityEngine
         {
             int slash = key.LastIndexOf('/'), dot = key.IndexOf('.', slash + 1);
             Transform owner = slash < 0 ? c.transform : c.transform.Find(key.Substring(0, slash));
-            Component target = owner.gameObject.GetComponent(Runtime.FindType(key.Substring(slash + 1, dot - slash - 1)));
+            Component target = owner.gameObject.Carried(Runtime.FindType(key.Substring(slash + 1, dot - slash - 1)));
             FieldInfo f = target.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (f.FieldType == typeof(string)) f.SetValue(target, value);
             else if (f.FieldType.IsEnum) f.SetValue(target, Enum.Parse(f.FieldType, value));
@@ -95,11 +96,11 @@ namespace UnityEngine
             button.target = c.gameObject;
             button.functionName = handler;
         }
-        static object ObjectAs(GameObject go, Type type) { return type == typeof(GameObject) ? go : (object)go.GetComponent(type); }
-        // "carries Component": the child carries that component (which kind of widget it is).
+        static object ObjectAs(GameObject go, Type type) { return type == typeof(GameObject) || type == typeof(Object) ? go : (object)go.Carried(type); }
+        // "carries Component, ...": the child carries those components (which kind of widget it is).
         static GameObject Carry(Transform t, string spec)
         {
-            t.gameObject.GetComponent(Runtime.FindType(spec.Substring(8).Trim()));
+            foreach (string typeName in spec.Substring(8).Split(',')) t.gameObject.Carried(Runtime.FindType(typeName.Trim()));
             return t.gameObject;
         }
         static Dictionary<string, string> Content(Component c, Type t)
@@ -170,7 +171,7 @@ namespace UnityEngine
         static object Blank(Transform owner, string name, Type type, string spec)
         {
             if (spec == "none") return null;   // the prefab leaves it empty
-            if (spec == ".") return owner.gameObject.GetComponent(type);
+            if (spec == ".") return owner.gameObject.Carried(type);
             if (spec[0] == '/')   // below another root object of the scene, made before it
             {
                 string[] path = spec.Substring(1).Split(new[] { '/' }, 2);
@@ -223,7 +224,7 @@ namespace UnityEngine
         static void AddCarriers(Transform parent, string[] components)
         {
             if (parent == null) return;
-            for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).GetComponent(Runtime.FindType(components[i]));
+            for (int i = 0; i < components.Length; i++) MakeChild(parent, components[i] + i).Carried(Runtime.FindType(components[i]));
         }
         // The game's behaviour of that type on the object or above it: what a reference to the owner of a part points at.
         internal static Component Owner(Transform from, Type type)
@@ -244,7 +245,7 @@ namespace UnityEngine
             if (type == typeof(Transform)) return owner.Find(name);
             // A field of the base type refers to an asset: a blank prefab.
             if (type == typeof(Object)) { GameObject prefab = Make(name); prefab.m_bAsset = true; return prefab; }
-            if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.GetComponent(type);
+            if (CanMake(type) && IsEngineType(type)) return owner.Find(name).gameObject.Carried(type);
             // The behaviour being filled that holds this one (the prefab's reference back to it), or one
             // that the behaviour's own object or one above it carries already.
             if (CanMake(type) && s_Filling.Contains(type)) return s_Holders.Last(h => h.GetType() == type);
@@ -255,7 +256,7 @@ namespace UnityEngine
                 // closed until the game shows it.
                 GameObject child = owner.Find(name).gameObject;
                 if (!bShown && child.GetComponents(type).Length == 0 && child.m_Components.Count == 1) child.m_bActiveSelf = false;
-                return child.GetComponent(type);
+                return child.Carried(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !type.IsAbstract
                 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

@@ -65,7 +65,7 @@ namespace UnityEngine
                 go.m_bAsset = go.m_bPrefab = true;
                 Placeholders.FillPrefab(go, path);
                 if (carried != null) go.AddComponent(carried);
-                asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
+                asset = type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.Carried(type);
             }
             else
             {
