@@ -803,7 +803,8 @@ namespace GameServer
             return JsonValue.Create(true);
         }
 
-        // The lines after sid (at most 50) that are for everyone or to/from the player.
+        // The lines after sid (at most 50) that are for everyone or to/from the player; a whisper (ctype 3) is only
+        // ever to or from the player, even with no "to".
         JsonNode GetDialogs(Request r)
         {
             int sid = r.Int("sid");
@@ -811,7 +812,7 @@ namespace GameServer
             var list = new JsonArray();
             foreach (ChatLine line in S.Chat.Where(c => c.Sid > sid).Take(50))
             {
-                if (line.To.Length > 0 && line.To != name && line.From != name) continue;
+                if ((line.To.Length > 0 || line.Type == 3) && line.To != name && line.From != name) continue;
                 list.Add(new JsonObject { ["sid"] = line.Sid, ["ctype"] = line.Type, ["cid"] = line.Cid, ["from"] = line.From, ["to"] = line.To, ["word"] = line.Word });
             }
             return new JsonObject { ["dailoglist"] = list };

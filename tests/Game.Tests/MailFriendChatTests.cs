@@ -162,15 +162,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChatIsPolledWithWhispersOnlyForThePlayer()
+        public void AWhisperGoesToTheNamedPlayerOnlyAndNeedsAName()
         {
             Open(null);
-            S.Chat.Add(new ChatLine { Sid = 1, Type = 1, From = "Aki", To = "", Word = "hi" });
-            S.Chat.Add(new ChatLine { Sid = 2, Type = 3, From = "Aki", To = "test", Word = "psst" });
-            S.Chat.Add(new ChatLine { Sid = 3, Type = 3, From = "Aki", To = "Bolt", Word = "secret" });
+            Play("sendmessage UIChatIOS Show", "wait 20", "sendmessage ChannelList WhisperSelected",
+                "sendmessage InputLabel OnInput psst", "sendmessage UIChatIOS ChatEnter", "wait 100");
+            Assert.Empty(S.Chat);   // the name still shows its hint
+            Play("sendmessage NameInput OnInput Aki", "sendmessage UIChatIOS ChatEnter", "wait 100");
+            ChatLine sent = Assert.Single(S.Chat);
+            Assert.Equal((3, "Aki", "psst"), (sent.Type, sent.To, sent.Word));
+
+            S.Chat.Add(new ChatLine { Sid = 2, Type = 1, From = "Aki", To = "", Word = "hi" });
+            S.Chat.Add(new ChatLine { Sid = 3, Type = 3, From = "Aki", To = "test", Word = "back" });
+            S.Chat.Add(new ChatLine { Sid = 4, Type = 3, From = "Aki", To = "Bolt", Word = "secret" });
+            S.Chat.Add(new ChatLine { Sid = 5, Type = 3, From = "Aki", To = "", Word = "nobody" });
             string screen = Play("wait 320", "screen");
-            Assert.Contains("[World][FFFFFF]Aki[FFFFFF]: hi\\n[FFFFFF][Whisper][FFFFFF]Aki[FFFFFF] whispers: psst\"", screen);
+            Assert.Contains("[Whisper][FFFFFF]To [FFFFFF]Aki[FFFFFF]: psst\\n[FFFFFF][World][FFFFFF]Aki[FFFFFF]: hi\\n[FFFFFF][Whisper][FFFFFF]Aki[FFFFFF] whispers: back\"", screen);
             Assert.DoesNotContain("secret", screen);
+            Assert.DoesNotContain("nobody", screen);
         }
 
         [Fact]
