@@ -147,12 +147,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTapjoyOfferShowsNothingAndEarnsNothing()
+        public void TheTapjoyOfferWallClosesEmptyAndTheServerGrantsNothing()
         {
             string shown = Open(Buy(3), "wait 30", "screen");
-            Assert.Contains("TapJoy is not connected!", m_Log.ToString());
+            Assert.DoesNotContain("Warning: TapJoy is not connected!", m_Log.ToString());
+            Assert.Contains("HandleViewClosed of view type OFFERWALL", m_Log.ToString());
+            Assert.Contains("player/gettapjoypoint", m_Log.ToString());
             Assert.DoesNotContain("UIMessageBox(Clone)", shown);
-            Assert.DoesNotContain("player/gettapjoypoint", m_Log.ToString());
+            Assert.DoesNotContain("UIPresent(Clone)", shown);
             Assert.DoesNotContain("googleplay: purchase", m_Log.ToString());
             Assert.Equal(500, m_Server.State.Player.Gold);
         }

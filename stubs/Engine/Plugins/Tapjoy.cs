@@ -5,13 +5,16 @@ using UnityEngine;
 
 public enum TapjoyDisplayAdSize { SIZE_320X50, SIZE_768X90 }
 
-// The kind of ad view opened or closed; no view is ever opened here.
-public enum TapjoyViewType { }
+// The kind of ad view opened or closed: here only the offer wall opens.
+public enum TapjoyViewType { OFFERWALL }
 
-// There is no ad network here: nothing is shown, every request that can fail reports its
-// failure at once, and no currency is ever earned.
+// There is no ad network here: the plug-in's object connects once it runs, the offer wall opens
+// empty and is closed on the next frame as a user with nothing to take would, every other request
+// that can fail reports its failure at once, and no currency is ever earned.
 public class TapjoyPlugin : MonoBehaviour
 {
+    static bool s_bOfferWallOpen;
+
     public static Action connectCallSucceeded;
     public static Action connectCallFailed;
     public static Action<int> getTapPointsSucceeded;
@@ -34,6 +37,15 @@ public class TapjoyPlugin : MonoBehaviour
     public static Action<TapjoyViewType> viewClosed;
     public static Action showOffersFailed;
 
+    void Start() { connectCallSucceeded?.Invoke(); }
+
+    void Update()
+    {
+        if (!s_bOfferWallOpen) return;
+        s_bOfferWallOpen = false;
+        viewClosed?.Invoke(TapjoyViewType.OFFERWALL);
+    }
+
     public static void EnableLogging(bool enable) { }
 
     public static void RequestTapjoyConnect(string appID, string secretKey)
@@ -43,7 +55,7 @@ public class TapjoyPlugin : MonoBehaviour
 
     public static void RequestTapjoyConnect(string appID, string secretKey, Dictionary<string, string> flags)
     {
-        connectCallFailed?.Invoke();
+        connectCallSucceeded?.Invoke();
     }
 
     public static void SetUserID(string userID) { }
@@ -56,7 +68,11 @@ public class TapjoyPlugin : MonoBehaviour
 
     public static void ShowDefaultEarnedCurrencyAlert() { }
 
-    public static void ShowOffers() { showOffersFailed?.Invoke(); }
+    public static void ShowOffers()
+    {
+        s_bOfferWallOpen = true;
+        viewOpened?.Invoke(TapjoyViewType.OFFERWALL);
+    }
 
     public static void GetFullScreenAd() { getFullScreenAdFailed?.Invoke(); }
 
