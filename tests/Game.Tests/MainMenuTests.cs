@@ -143,7 +143,7 @@ namespace Game.Tests
         [Fact]
         public void TheSignInMarqueeScrollsItsText()
         {
-            Play("switchweb Local", "wait 200", CloseBulletin, "wait 20", "sendmessage " + SignIn + " OnStartTweenEnd", "wait 5");
+            Play("switchweb Local", "wait 200", CloseBulletin, "wait 30");
             Assert.Contains("UIScrollText(Clone)\n              m_targetText \"Sign in every day for gifts.\"", Type("screen"));
         }
 
