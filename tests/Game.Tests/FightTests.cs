@@ -33,8 +33,11 @@ namespace Game.Tests
             Assert.Contains("CardItem [sprite R1001_B]", formation);
             Assert.Contains("CardItem [sprite R1003_B]", formation);
             Assert.Contains("CardItem [sprite M9001_B]", formation);
+            Assert.Contains("Bar [sprite m21_p10", formation);
             Continue();
-            Assert.Contains("m_ValueLabel \"3/3\"", Continue());
+            string boss = Continue();
+            Assert.Contains("m_ValueLabel \"3/3\"", boss);
+            Assert.Contains("Label \"Round\"", boss);
             string result = Continue();
 
             Assert.True(S.LevelRecords.ContainsKey(Stage));
@@ -42,6 +45,7 @@ namespace Game.Tests
             Assert.Contains("m_ClearInfoStageLabel \"1-1 First Contact\"", result);
             int money = S.Fight.Coin + S.Fight.Waves.SelectMany(w => w.Values).Where(u => u.DropType == 1).Sum(u => u.DropValue);
             Assert.Contains("m_ClearInfoMoneyLabel \"" + money + "\"", result);
+            Assert.Contains("m_RobotAmountLabel \"" + S.Fight.Waves.SelectMany(w => w.Values).Count(u => u.DropType == 4) + "\"", result);
             Assert.Contains("m_ClearInfoExpLabel \"30\"", result);
             Assert.Contains("m_LevelUpLevelUpgradeOldValueLabel \"1\"", result);
             Assert.Contains("m_LevelUpLevelUpgradeNewValueLabel \"2\"", result);

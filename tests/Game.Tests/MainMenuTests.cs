@@ -226,10 +226,12 @@ namespace Game.Tests
         {
             Enter();
             Transform panel = GameObject.Find("UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar/0DraggablePanel").transform;
-            Play("sendmessage UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar OnStretch", "wait 60");
+            string open = Play("sendmessage UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar OnStretch", "wait 60", "screen");
             Assert.Equal(-305f, panel.localPosition.x, 0);
-            Play("sendmessage UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar OnStretch", "wait 60");
+            Assert.Contains("1StretchControl [sprite m02_button_p13]", open);
+            string closed = Play("sendmessage UI_Root(2D)/4AnchorBottomRight/UIGeneralToolbar OnStretch", "wait 60", "screen");
             Assert.Equal(-36f, panel.localPosition.x, 0);
+            Assert.Contains("1StretchControl [sprite m02_button_p10]", closed);
         }
     }
 }

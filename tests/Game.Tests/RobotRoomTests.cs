@@ -96,6 +96,17 @@ namespace Game.Tests
             Assert.Single(s.Items, i => i.ItemID == 10001);
         }
 
+        // The evolution's confirmation shows the details of a material item clicked in it.
+        [Fact]
+        public void AnEvolutionsMaterialItemShowsItsDetails()
+        {
+            Enter("sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100");
+            string screen = Play("sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpMain + "/10CardList" + Page + "1 OnClick",
+                "sendmessage " + LevelUpMain + " OnLevelUp", "wait 60",
+                "sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone)/6Material/UIMechLevelUpCardItem(Clone)#1 OnClick", "wait 30", "screen");
+            Assert.Contains("2Name \"Alloy Plate\"", screen);
+        }
+
         [Fact]
         public void EvolutionNeedsCoins()
         {

@@ -129,6 +129,8 @@ namespace Game.Tests
 
             Assert.Equal(2, shown.Split("== IMGUI")[0].Split("m_SoldTextField \"Sell\"").Length - 1);
             Assert.Contains("m_CountTextField \"Sell for " + price + " coins?\"", shown);
+            string confirm = shown.Substring(shown.IndexOf("_SaleCardsManager"));
+            Assert.Matches(@"^_SaleCardsManager\n\s+Page0\n\s+0\n(\s+m_\S+.*\n)*\s+CardItem \[sprite R1006_H\]\n\s+1\n(\s+m_\S+.*\n)*\s+CardItem \[sprite R1001_H\]\n", confirm);
             Assert.True(rare);
             Assert.Contains("Cards: " + S.Cards.Count + " / 40", shown);
             Assert.Equal(silver + price, S.Player.Silver);

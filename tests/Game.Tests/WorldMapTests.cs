@@ -77,6 +77,27 @@ namespace Game.Tests
             Assert.Equal(0, S.HelperPosition);
         }
 
+        // A stage's reward item shows its details, at full size also when opened again.
+        [Fact]
+        public void AStagesRewardItemShowsItsDetailsEachTimeItIsClicked()
+        {
+            Map();
+            Play("sendmessage Button1 OnClick", "wait 60", "sendmessage UIStagePanel OnRewardClick0", "wait 30", "sendmessage uiItemDetail OnCloseButtonClick", "wait 30");
+            Assert.Contains("2Name \"Alloy Plate\"", Play("sendmessage UIStagePanel OnRewardClick0", "wait 30", "screen"));
+            Assert.Equal(1f, UnityEngine.GameObject.Find("UISubItemDialog(Clone)").transform.localScale.x, 2);
+        }
+
+        // The globe's arrows turn it to the other group of worlds and back.
+        [Fact]
+        public void TheRotateButtonsTurnTheGlobeToTheOtherGroupOfWorlds()
+        {
+            Assert.Contains("Groups0\n          Button1", Map());
+            string turned = Play("sendmessage RotateButtons0 OnClick", "wait 100", "screen");
+            Assert.Contains("Groups1\n          Button3", turned);
+            Assert.DoesNotContain("Groups0", turned);
+            Assert.Contains("Groups0\n          Button1", Play("sendmessage RotateButtons1 OnClick", "wait 100", "screen"));
+        }
+
         [Fact]
         public void WithNoHelperToHireTheFormationOpensWithoutOne()
         {
@@ -123,7 +144,9 @@ namespace Game.Tests
             string panel = Play("sendmessage UIActivityPanel Show", "wait 60", "screen");
             Assert.Matches("NameText \"Training Grounds\"\n          BonusText\n          RemainTimeText \"\\d+ (hours|minutes|seconds) left\"", panel);
             Assert.DoesNotContain("ActivityEntries1", panel);
+            Assert.Contains("ShowHide", panel);
             string stages = Play("sendmessage ActivityEntries0 OnClick", "wait 60", "screen");
+            Assert.DoesNotContain("ShowHide", stages);
             Assert.Contains("NameText \"Training Drill\"", stages);
             Assert.Contains("StageBG [texture stage_training]", stages);
         }
