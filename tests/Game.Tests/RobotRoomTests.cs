@@ -18,12 +18,18 @@ namespace Game.Tests
         }
 
         // The evolution list's card at the given place (0 the team's robot, card 1; 1 the seed's max-level Vanguard, card 7)
-        // chosen and its evolution confirmed.
+        // chosen, its evolution's confirmation open.
+        void Choose(int place)
+        {
+            Play("sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpMain + "/10CardList" + Page + place + " OnClick",
+                "sendmessage " + LevelUpMain + " OnLevelUp", "wait 60");
+        }
+
+        // ... and its evolution confirmed.
         string Evolve(int place)
         {
-            return Play("sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpMain + "/10CardList" + Page + place + " OnClick",
-                "sendmessage " + LevelUpMain + " OnLevelUp", "wait 60",
-                "sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone) OnOK", "wait 400", "screen");
+            Choose(place);
+            return Play("sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone) OnOK", "wait 400", "screen");
         }
 
         // Card 1 (the team's robot) as main, the page's cards at the given places as materials, then OK.
@@ -101,9 +107,8 @@ namespace Game.Tests
         public void AnEvolutionsMaterialItemShowsItsDetails()
         {
             Enter("sendmessage UI_Root(2D) OnButtonEvolutionClick", "wait 100");
-            string screen = Play("sendmessage " + LevelUpMain + "/11Selector/2CardItem OnClick", "sendmessage " + LevelUpMain + "/10CardList" + Page + "1 OnClick",
-                "sendmessage " + LevelUpMain + " OnLevelUp", "wait 60",
-                "sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone)/6Material/UIMechLevelUpCardItem(Clone)#1 OnClick", "wait 30", "screen");
+            Choose(1);
+            string screen = Play("sendmessage " + Evolution + "UIMechLevelUpConfirm(Clone)/6Material/UIMechLevelUpCardItem(Clone)#1 OnClick", "wait 30", "screen");
             Assert.Contains("2Name \"Alloy Plate\"", screen);
         }
 
