@@ -21,7 +21,7 @@ namespace WebProtocol
                 if( typeof jQuery === 'undefined' ) {
                     var script = document.createElement( 'script' );
                     script.setAttribute( 'type', 'text/javascript' );
-                    script.setAttribute( 'src', 'http://ajax.googleapis.com/ajax/libs/jquery/1.9.1/jquery.min.js' );
+                    script.setAttribute( 'src', 'https://ajax.googleapis.com/ajax/libs/jquery/1.9.1/jquery.min.js' );
                     document.getElementsByTagName('head')[0].appendChild(script);
                 }
             ");
@@ -272,12 +272,16 @@ namespace WebProtocol
                     if (postMethod)
                     {
                         request.BeginGetRequestStream((strmResult) => {
-                                using (Stream reqStrm = request.EndGetRequestStream(strmResult)) {
-                                    reqStrm.Write(byteArray, 0, byteArray.Length);
+                                try {
+                                    using (Stream reqStrm = request.EndGetRequestStream(strmResult)) {
+                                        reqStrm.Write(byteArray, 0, byteArray.Length);
+                                    }
+                                    request.BeginGetResponse(result => {
+                                            DoRespond(request, result);
+                                        }, null);
+                                } catch (Exception e) {
+                                    DoRespond(e.Message);
                                 }
-                                request.BeginGetResponse(result => {
-                                        DoRespond(request, result);
-                                    }, null);
                             }, null);
                     }
                     else
@@ -391,8 +395,20 @@ namespace WebProtocol
                 }
             }
 
+            if (form == null && data != null)
+            {
+                var query = new List<string>();
+                foreach (var pair in data)
+                {
+                    if (pair.Value is string)
+                        query.Add(string.Format("{0}={1}", pair.Key, WWW.EscapeURL(pair.Value as string)));
+                }
+                if (query.Count > 0)
+                    url += (url.IndexOf("?") == -1 ? "?" : "&") + string.Join("&", query.ToArray());
+            }
+
             WWW www = form == null ? 
-                new WWW(url) : 
+                new WWW(url, null, new Hashtable(headers)) : 
                 new WWW(url, form.data, new Hashtable(headers));
 
             StartTimer(() => {
