@@ -101,6 +101,7 @@ public class UICardPageManager : MonoBehaviour
             Destroy(m_CurrentPage.gameObject);
             m_CurrentPage = null;
         }
+        m_bTweening = false;
 
         PageCardCount.Clear();
 
@@ -130,6 +131,7 @@ public class UICardPageManager : MonoBehaviour
             Destroy(m_CurrentPage.gameObject);
             m_CurrentPage = null;
         }
+        m_bTweening = false;
         PageCardCount.Clear();
 
         if (itemCount <= 0)
