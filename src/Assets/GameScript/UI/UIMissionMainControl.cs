@@ -260,6 +260,13 @@ public class UIMissionMainControl : NGUIVisibleControlExBase, INewGuideListener
 					controlObject = NGUITools.AddChild(m_UIProperty.UIWindow, m_PresentPrefab.gameObject);
 				}
 				
+				if (controlObject == null)
+				{
+					Debug.LogWarning("UIPresent asset is not available");
+					_EnableUI(true);
+					yield break;
+				}
+				
 				Vector3 v3 = controlObject.transform.localPosition;
 				v3.z = (float)order.MaximumZ - 15.0f;
 				controlObject.transform.localPosition = v3;
