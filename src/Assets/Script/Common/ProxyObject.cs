@@ -19,6 +19,7 @@ public class ProxyObject : MonoBehaviour
 	private Queue<message> _m_messageQueue = new Queue<message>();
 	private GameObject _m_InstanceObj;
 	private AssetBundleRequest m_AssetBundleRequest;
+	private bool m_BundleRequested = false;
 
 	private void _RunAsyncMethod()
 	{
@@ -44,7 +45,7 @@ public class ProxyObject : MonoBehaviour
 		{
 			return AssetPath;
 		}
-		return AssetBundleManager.ServerPath + AssetPath + AssetBundleName;
+		return AssetBundleManager.ServerPath + AssetPath;
 	}
 
 	public void AsyncMethod(AsyncMethodDel del)
@@ -72,8 +73,12 @@ public class ProxyObject : MonoBehaviour
 	{
 		if(m_AssetBundleRequest == null)
 		{
-			AssetBundleManager.Instance.GetAssetBundle(
-				AssetBundleName,GetURL()).AsyncMethod(LoadAsync);
+			if(!m_BundleRequested)
+			{
+				m_BundleRequested = true;
+				AssetBundleManager.Instance.GetAssetBundle(
+					AssetBundleName,GetURL()).AsyncMethod(LoadAsync);
+			}
 
 			return null;
 		}
