@@ -212,9 +212,10 @@ namespace Game.AVGDialogDefines
         {
             CDialogTableLoader TableLoader = new CDialogTableLoader();
             TableLoader.EntryParseFunction = function;
-            Assets.LoadAsync<TextAsset>("Table/" + sFileName, asset => {
-                if (asset) TableLoader.LoadFromAsset(asset);
-            });
+            var asset = Assets.Load<TextAsset>("Table/" + sFileName);
+            if (!asset)
+                return false;
+            TableLoader.LoadFromAsset(asset);
             return true;
         }
 
