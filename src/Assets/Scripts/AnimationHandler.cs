@@ -64,7 +64,7 @@ public class AnimationHandler : MonoBehaviour
 	/// <param name="bAP">是否绑定在Info骨骼节点上</param>
 	public GameObject PlayMySFX(string name, float time, bool bAP)
 	{
-		return PlayMySFX( name, time, false, true, true );
+		return PlayMySFX( name, time, bAP, true, true );
 	}
 
 	/// <summary>
@@ -122,7 +122,7 @@ public class AnimationHandler : MonoBehaviour
 			_SetLayerToObject( sfx, LayerMask.NameToLayer("CutIn") );
 		}
 
-		if( time >= 0 )
+		if( time > 0 )
 		{
 			Destroy(sfx, time);
 		}
