@@ -17,6 +17,7 @@ public class GameSound : MonoBehaviour
             _pAudioSource.volume -= Time.deltaTime;
             if (_pAudioSource.volume <= 0)
             {
+                m_bFadeOut = false;
                 Stop();
                 return;
             }
