@@ -248,11 +248,11 @@ public class CharAnimation : AnimationHandler
 	{
 		foreach (FlySFX s in m_FlySFX)
 		{
-			if (s.m_bActive && s.m_SFX != null)
+			if (s.m_bActive)
 			{
-				Vector3 newPos = s.m_SFX.transform.position;
-				newPos += (s.m_Char.m_CharObj.transform.position - s.m_SFX.transform.position).normalized * s.m_fSpeed * Time.timeScale;
-				if ((s.m_Char.m_CharObj.transform.position - newPos).magnitude < s.m_fSpeed * Time.timeScale)
+				Vector3 newPos = s.m_SFX != null ? s.m_SFX.transform.position : s.m_Char.m_CharObj.transform.position;
+				newPos += (s.m_Char.m_CharObj.transform.position - newPos).normalized * s.m_fSpeed * Time.timeScale;
+				if (s.m_SFX == null || (s.m_Char.m_CharObj.transform.position - newPos).magnitude < s.m_fSpeed * Time.timeScale)
 				{
 					newPos = s.m_Char.m_CharObj.transform.position;
 					s.m_bActive = false;
@@ -267,7 +267,7 @@ public class CharAnimation : AnimationHandler
 						s.m_Char.m_CharCon.OnDamage(s.m_Damage);		
 						s.m_Char.m_CharAnim.OnHurtWithEvent();
 					}
-					MonoBehaviour.Destroy(s.m_SFX);
+					if (s.m_SFX != null) MonoBehaviour.Destroy(s.m_SFX);
 					s.m_SFX = null;
 				}
 				else
