@@ -71,6 +71,7 @@ public class CharController : MonoBehaviour
 		m_bCallMoveEnd = false;
 		m_eStep = EStep.eTarget;
 		m_sAttackPose = string.Empty;
+		m_fnOnAttackEnd = null;
 	}
 
 	private void _SkillHitCount( int skillID, ref Dictionary<CCharacter, Damage> targets )
@@ -370,6 +371,7 @@ public class CharController : MonoBehaviour
 				if( m_fCutInTimeCon > m_fMaxCutInTime && m_fnOnCutInSkillEnd != null )
 				{
 					m_fnOnCutInSkillEnd( true );
+					m_fnOnCutInSkillEnd = null;
 				}
 
 				if( m_pCharAnim. m_curAnimation == null )
