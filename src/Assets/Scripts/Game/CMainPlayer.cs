@@ -788,11 +788,6 @@ public class CMainPlayer : CPlayer
     {
         CWebService.RequestWithConnectUI("player/getassistant", "{}", false, callback != null, delegate(CWebServiceResult result)
         {
-            if (callback != null)
-            {
-                callback(this);
-            }
-
             var info = result.jsonValue.GetMap();
             if (info.Count > 0)
             {
@@ -817,6 +812,11 @@ public class CMainPlayer : CPlayer
                 m_Assistant.m_PairInfo.robotCard = "0";
                 m_Assistant.m_PairInfo.pilotCard = "1";
             }
+
+            if (callback != null)
+            {
+                callback(this);
+            }
         });
     }
 
@@ -828,7 +828,7 @@ public class CMainPlayer : CPlayer
 
             foreach (KeyValuePair<string, object> pair in js)
             {
-                m_AVGRecord.Add(int.Parse(pair.Key), Convert.ToInt32(pair.Value));
+                m_AVGRecord[int.Parse(pair.Key)] = Convert.ToInt32(pair.Value);
             }
 
             if (callback != null)
