@@ -73,6 +73,10 @@ public class UIIconTextureLoader : MonoBehaviour
             Material material = null;
 
             UITexture widget = UIIconTexture;
+            if (widget == null)
+            {
+                return;
+            }
             if (null == widget.material || widget.material.shader.name != shaderName)
             {
                 material = new Material(Shader.Find(shaderName));
