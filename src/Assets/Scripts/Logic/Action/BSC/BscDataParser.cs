@@ -608,7 +608,7 @@ public class BscDataParser
             bool bIsDataLine = false;
             for (int i = nStartIndex; i < dataEdIndex; ++i)
             {
-                if (text[i] != '\n' && text[i] != '}' && text[i] != '\r' && text[i] != ' ')
+                if (text[i] != '\n' && text[i] != '}' && text[i] != '\r' && text[i] != ' ' && text[i] != '\t')
                 {
                     bIsDataLine = true;
                     break;
