@@ -232,7 +232,7 @@ public class NGUIDynamicMenuWindowControl : NGUIVisibleControlExBase
             }        
             
             m_UIProperty.VerticalScrollBar.barSize = 1.0f / pageCount;
-            m_UIProperty.VerticalScrollBar.scrollValue = ItemCount > 0 ? (float)ItemIndex / ItemCount : 0.0f;
+            m_UIProperty.VerticalScrollBar.scrollValue = ItemCount > 0 ? (float)ItemIndex / pageCount : 0.0f;
         }
     }
 
