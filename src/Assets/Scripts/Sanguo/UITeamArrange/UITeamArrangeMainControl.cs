@@ -1145,7 +1145,8 @@ public class UITeamArrangeMainControl : NGUIControlExBase, INewGuideListener
 		
 		
         if (!m_TeamArrangeCardPairGroup.ContainsKey(0)
-            || (m_TeamArrangeCardPairGroup.ContainsKey(0) && m_TeamArrangeCardPairGroup[0] == null))
+            || (m_TeamArrangeCardPairGroup.ContainsKey(0) && (m_TeamArrangeCardPairGroup[0] == null
+                || (string.IsNullOrEmpty(m_TeamArrangeCardPairGroup[0].robotCard) && string.IsNullOrEmpty(m_TeamArrangeCardPairGroup[0].pilotCard)))))
 
         {
             _ShowErrorMessage(ErrorMessageEnum.eTeamLeaderNull);
