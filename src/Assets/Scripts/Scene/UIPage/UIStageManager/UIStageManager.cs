@@ -466,12 +466,14 @@ public class UIStageManager : MonoBehaviour, INewGuideListener
             }
 
             int offset = Mathf.Min(new int[] { RewardIcons.Length, rewardEntry.RewardTypes.Length, rewardEntry.ItemOrCardIDs.Length });
-            for (int i = 0; i < offset; i++)
+            for (int i = 0; i < RewardIcons.Length; i++)
             {
                 RewardIcons[i].gameObject.SetActive(false);
                 UIImageButton button = RewardIcons[i].transform.parent.GetComponent<UIImageButton>();
                 if (button)
                     button.isEnabled = false;
+                if (i >= offset)
+                    continue;
 
                 int id = rewardEntry.ItemOrCardIDs[i]; 
                 if (id <= 0)
@@ -701,7 +703,8 @@ public class UIStageManager : MonoBehaviour, INewGuideListener
             UIImageButton button = item.transform.parent.GetComponent<UIImageButton>();
             if (button && rewardEntry != null)
             {
-                button.isEnabled = !locked && rewardEntry.ItemOrCardIDs[i++] > 0;
+                int index = i++;
+                button.isEnabled = !locked && index < rewardEntry.ItemOrCardIDs.Length && rewardEntry.ItemOrCardIDs[index] > 0;
             }
         }
 	}
