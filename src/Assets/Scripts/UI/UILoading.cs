@@ -181,8 +181,11 @@ public class UILoading : MonoBehaviour
                                                       LoadingBar.transform.localScale.y,
                                                       LoadingBar.transform.localScale.z);
 
-        Bling.transform.localPosition = new Vector3(BarSize * fProgress - BarSize * 0.5f,
-                                                    Bling.transform.localPosition.y,
-                                                    Bling.transform.localPosition.z);
+        if (Bling != null)
+        {
+            Bling.transform.localPosition = new Vector3(BarSize * fProgress - BarSize * 0.5f,
+                                                        Bling.transform.localPosition.y,
+                                                        Bling.transform.localPosition.z);
+        }
     }
 }
