@@ -243,11 +243,15 @@ public class CUIMechLevelUpController : MonoBehaviour
                     sb.AppendFormat(@"[{0},{1}]", 2, m_materialList[i].m_itemData.m_ulSerialID);
                 }
 
-                if (i < m_materialList.Count - 1)
+                if (sb[sb.Length - 1] == ']')
                 {
                     sb.Append(@",");
                 }
             }
+        }
+        if (sb[sb.Length - 1] == ',')
+        {
+            sb.Length--;
         }
         sb.Append(@"] }");
 
