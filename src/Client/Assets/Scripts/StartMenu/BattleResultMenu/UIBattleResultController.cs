@@ -257,7 +257,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
                     if (this.m_AniNextLevelEntry != null)
                     {
                         this.m_AniPreLevelExp += this.m_AniTotalExp;
-                        this.m_AniTotalExp = lastLevelExp;
+                        this.m_AniTotalExp = 0;
                         this.m_AniCurExp = lastLevelExp;
                         this.m_AniCurLevelEntry = CDaemon<CommonData>.Instance.m_pPlayerLevelDataTable.m_mapEntry[this.m_AniNextLevelEntry.m_iLv];
                         this.m_LevelUpLevelUpgradeOldValueLabel.text = iLv.ToString();
