@@ -67,12 +67,16 @@ public class UIAVGDialogTypewriterEffect : MonoBehaviour
 
                 if (mLabel.supportEncoding)
                 {
-                    while (ch == '[')
+                    if (ch == '[')
                     {
                         while (ch != ']')
                         {
                             mOffset += 1;
-                            if (mOffset >= mText.Length) break;
+                            if (mOffset >= mText.Length)
+                            {
+                                mOffset = mText.Length - 1;
+                                break;
+                            }
                             ch = mText[mOffset];
                         }
                     }
