@@ -618,6 +618,13 @@ namespace Game.MissionDefines
                     _UpdateAutoAcceptMissionRecordList();
                 }
             }
+            else
+            {
+                m_AutoAcceptMissions.Clear();
+                m_bAcceptSync = false;
+                m_bIsSyncing = false;
+                _EnableMissionUI(true);
+            }
         }
 
         private CMissionRecord.EMissionState _GetMissionState(CMissionRecord sender)
@@ -928,6 +935,16 @@ namespace Game.MissionDefines
                         _AVGAfterFinishMission(missionInfo);
 
                     }
+                    else
+                    {
+                        m_bIsSyncing = false;
+                        this._EnableMissionUI(true);
+                    }
+                }
+                else
+                {
+                    m_bIsSyncing = false;
+                    this._EnableMissionUI(true);
                 }
             }
             else
