@@ -8,6 +8,7 @@ namespace Game.Tests
         [Fact]
         public void TheConsoleRunsATypedCommandAndRecallsItFromHistory()
         {
+            Assert.Contains("[AsyncMode] True", Play("wait 100", "screen"));   // the start's log, shown before any command
             Play("switchweb Local", "wait 200", "type 2 accountid", "press Execute", "type 2 nosuchcommand", "press Execute", "press <", "wait 1");
 
             Assert.Contains("your account id: 1001", m_Log.ToString());

@@ -136,6 +136,7 @@ public class CommandLine
 
 	public static void OnGUI_Default()
 	{
+		CommandLine.Initialize();
 		GUILayout.BeginVertical(GUI.skin.box, GUILayout.MaxWidth(Screen.width), GUILayout.MaxHeight(Screen.height / 2));
 		GUI.depth = int.MinValue + 1;
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.MaxHeight(Screen.height));
