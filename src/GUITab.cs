@@ -62,8 +62,11 @@ public class GUITab : MonoBehaviour
         if (GUILayout.Button("+", GUILayout.Width(30)))
         {
             MonoBehaviour newTab = gameObject.AddComponent(defaultType) as MonoBehaviour;
-            tabs.Add(newTab);
-            activeTab = newTab;
+            if (newTab != null)
+            {
+                tabs.Add(newTab);
+                activeTab = newTab;
+            }
         }
 
         GUILayout.EndHorizontal();
