@@ -995,9 +995,10 @@ public class FightingUIController : MonoBehaviour, INewGuideListener
         { return; }
 
         GameObject childObj = null;
-        childObj = this.gameObject.transform.Find(lstUIComponentName[0]).gameObject;
-        if (childObj == null)
+        Transform firstTransform = this.gameObject.transform.Find(lstUIComponentName[0]);
+        if (firstTransform == null)
         { return; }
+        childObj = firstTransform.gameObject;
 
         GameObject sfxObj = Assets.Load<GameObject>("SFX/arrow_UI");
         if (sfxObj)
