@@ -44,6 +44,7 @@ public class CameraController : MonoBehaviour {
 	private float m_fShakeTimeCount;
 	private float m_fShakeTimeFadeInCountDown;
 	private float m_fShakeTimeFadeOutCountDown;
+	private Vector3 m_vShakeOffset;
 
 	// pre-defined shake disturbance unit which is used to influence shaking result dynamically (while each component range is from -1.0 to 1.0)
 	private float [,] m_fShakeDisturbance = new float[,] {{1.0f,0.0f,0.5f},{-0.35f,0.105f,0.7f},{0.378f,0.908f,-0.7f},{0.951f,-0.309f,0.4f}
@@ -84,7 +85,7 @@ public class CameraController : MonoBehaviour {
 
 		if (m_bEnableShake == true)
 		{
-			m_vOriginalPos = this.transform.position;
+			m_vOriginalPos = this.transform.position - m_vShakeOffset;
 
 			if (m_fTimePerShake >= -1.0f) 
 			{
@@ -175,6 +176,7 @@ public class CameraController : MonoBehaviour {
 				ShakePos = m_vOriginalPos;
 			}
 
+			m_vShakeOffset = ShakePos - m_vOriginalPos;
 			transform.position = ShakePos;
 		}
 	}
