@@ -28,7 +28,7 @@ public class TimerManager : MonoBehaviour {
 
     void Update() {
         var dead = new List<int>();
-        foreach (var timer in timers.Values) {
+        foreach (var timer in new List<Timer>(timers.Values)) {
             // 如果Timer周期为NaN（已结束或被销毁），则将其移除
             if (float.IsNaN(timer.timeout))
                 dead.Add(timer.id);
