@@ -113,7 +113,11 @@ public class UIBattleFormationControl : NGUIControlExBase, INewGuideListener {
         m_StoredDeadList = new List<int>();
 
         foreach(KeyValuePair<int, CPairRobotInfo> kpair in m_MainPlayerRef.m_CardPairGroup) {
-            m_FormationCardGroup.Add(kpair.Key, kpair.Value);
+            CPairRobotInfo pairCopy = new CPairRobotInfo();
+            pairCopy.pilotCard = kpair.Value.pilotCard;
+            pairCopy.robotCard = kpair.Value.robotCard;
+            pairCopy.position = kpair.Value.position;
+            m_FormationCardGroup.Add(kpair.Key, pairCopy);
         }
 
         m_StoredAssistant = m_MainPlayerRef.m_Assistant;
