@@ -389,6 +389,7 @@ public class ITapjoyAD : MonoBehaviour {
                         );
                         if (objPresent == null)
                         {
+                            DestroyModalCollider();
                             return;
                         }
 
