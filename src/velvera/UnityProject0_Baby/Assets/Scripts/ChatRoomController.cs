@@ -178,7 +178,8 @@ public class ChatRoomController : MonoBehaviour, INewGuideListener
 
         }
 
-        goComponent = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+        Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+        goComponent = firstTransform != null ? firstTransform.gameObject : null;
 
         if (goComponent == null)
         {
