@@ -434,7 +434,8 @@ public class UIFriendSlot : MonoBehaviour, INewGuideListener
 			}
 		}
 		
-		firstGameObject = gameObject.transform.parent.Find(lstUIComponentName[0]).gameObject;
+		Transform firstTransform = gameObject.transform.parent.Find(lstUIComponentName[0]);
+		firstGameObject = firstTransform != null ? firstTransform.gameObject : null;
 
 		if(firstGameObject == null)
 		{

@@ -453,7 +453,8 @@ public class CMainMenuController : MonoBehaviour, INewGuideListener
             }
         }
 
-        uiComponentGameObject = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+        Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+        uiComponentGameObject = firstTransform != null ? firstTransform.gameObject : null;
         if (uiComponentGameObject == null) return;
 
         GameObject arrowGameObject = Assets.Load<GameObject>("SFX/arrow_UI");

@@ -307,7 +307,8 @@ public class CUIMessageBox : MonoBehaviour, INewGuideListener
 			}
 		}			
 		
-		goTemp = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+		Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+		goTemp = firstTransform != null ? firstTransform.gameObject : null;
 		
 		if(goTemp == null)
 			return;	

@@ -846,7 +846,8 @@ public class CUIMechLevelUpConfirm : MonoBehaviour, INewGuideListener
             }
         }
 
-        obj = this.gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+        Transform firstTransform = this.gameObject.transform.Find(lstUIComponentName[0]);
+        obj = firstTransform != null ? firstTransform.gameObject : null;
         if (obj == null)
         {
             return;

@@ -1378,7 +1378,8 @@ public class UITeamArrangeMainControl : NGUIControlExBase, INewGuideListener
 		
 		if (idxDropGrid != -1)
 		{
-			go = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+			Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+			go = firstTransform != null ? firstTransform.gameObject : null;
 			if (go == null)
 				return;
 			GameObject goArrowAsset = Assets.Load<GameObject>("SFX/arrow_UI");

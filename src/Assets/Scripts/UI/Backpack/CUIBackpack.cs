@@ -1189,7 +1189,8 @@ public class CUIBackpack : MonoBehaviour, INewGuideListener
             }
         }
 
-        uiComponentObj = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+        Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+        uiComponentObj = firstTransform != null ? firstTransform.gameObject : null;
         if ( uiComponentObj == null )
         {
             return;

@@ -530,7 +530,8 @@ public class UICharacterAttr : MonoBehaviour, INewGuideListener
 		
 		GameObject obj = null;
 		
-		obj = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+		Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+		obj = firstTransform != null ? firstTransform.gameObject : null;
 		if( obj == null ) return;
 
 		GameObject res = Assets.Load<GameObject>("SFX/arrow_UI");

@@ -481,7 +481,8 @@ public class CUIMechMergeLVUp : MonoBehaviour, INewGuideListener {
 		}
 		
 		//create particle
-		goClickedComponent = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+		Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+		goClickedComponent = firstTransform != null ? firstTransform.gameObject : null;
 		if(goClickedComponent == null) {
 			return;
 		}

@@ -982,7 +982,8 @@ public class UIStageManager : MonoBehaviour, INewGuideListener
             }
         }
 
-        uiComponent = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+        Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+        uiComponent = firstTransform != null ? firstTransform.gameObject : null;
 
         if (uiComponent == null)
         {

@@ -542,7 +542,8 @@ public class CUIMechMergeConfirm : MonoBehaviour, INewGuideListener
               }
 
               // Arrow
-              solidify = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+              Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+              solidify = firstTransform != null ? firstTransform.gameObject : null;
               if (solidify == null)
               {
                      return;

@@ -335,7 +335,8 @@ public class CUIBackpackDetailItem : MonoBehaviour, INewGuideListener
             }
         }
 
-        goComponent = this.gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+        Transform firstTransform = this.gameObject.transform.Find(lstUIComponentName[0]);
+        goComponent = firstTransform != null ? firstTransform.gameObject : null;
         if (goComponent == null)
         {
             return;

@@ -786,7 +786,8 @@ public class UISignInGift : MonoBehaviour, INewGuideListener
       }
     }
     
-    temObj = this.gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+    Transform firstTransform = this.gameObject.transform.Find(lstUIComponentName[0]);
+    temObj = firstTransform != null ? firstTransform.gameObject : null;
     if (temObj == null)
     {
       return;

@@ -362,7 +362,8 @@ public class UIPresent: MonoBehaviour, INewGuideListener
         }
         
         // 获取UI元素
-        go = gameObject.transform.Find(lstUIComponentName[0]).gameObject;
+        Transform firstTransform = gameObject.transform.Find(lstUIComponentName[0]);
+        go = firstTransform != null ? firstTransform.gameObject : null;
         if (go == null)
         {
             return;
