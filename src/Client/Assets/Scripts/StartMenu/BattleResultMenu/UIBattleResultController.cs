@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class UIBattleResultController : MonoBehaviour, INewGuideListener
 {
-    public UIBattleResultController.DelegateBeforeEndEvent onUIBeforeEnd = (UIBattleResultController.DelegateBeforeEndEvent) null;
-    public UIBattleResultController.DelegateEndEvent onUIEnd = (UIBattleResultController.DelegateEndEvent) null;
+    public UIBattleResultController.DelegateBeforeEndEvent onUIBeforeEnd = null;
+    public UIBattleResultController.DelegateEndEvent onUIEnd = null;
     private const int ModalColliderZOrder = -12;
     public string m_StageName = string.Empty;
     private float m_AniTime = 2f;
@@ -73,7 +73,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private void _UIStartTweenScale()
     {
-        if ((UnityEngine.Object) this.m_UITweenScale != (UnityEngine.Object) null)
+        if (this.m_UITweenScale != null)
         {
             this.m_UITweenScale.enabled = true;
             this.m_UITweenScale.Reset();
@@ -87,7 +87,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private void _UIEndTweenScale()
     {
-        if ((UnityEngine.Object) this.m_UITweenScale != (UnityEngine.Object) null)
+        if (this.m_UITweenScale != null)
         {
             this.m_UITweenScale.enabled = true;
             this.m_UITweenScale.Reset();
@@ -155,12 +155,12 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
         this.m_LevelUpInfo.SetActive(false);
         this.m_RewardInformation.SetActive(false);
         this._UIStartTweenScale();
-        if ((Object) CDaemon<GameApp>.Instance.GetNewGuide() != (Object) null)
+        if (CDaemon<GameApp>.Instance.GetNewGuide() != null)
         {
             CDaemon<GameApp>.Instance.GetNewGuide().AddListener((INewGuideListener) this);
             GameObject gameObject = this.gameObject.transform.Find("UIWindow/BackWindow/CloseButton").gameObject;
             BoxCollider component = gameObject.GetComponent<BoxCollider>();
-            Object.Destroy((Object) component);
+            Object.Destroy(component);
         }
     }
 
@@ -180,7 +180,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
         else
         {
             this._InitLevelUpInformation(this.m_iPlayerLevel, 1f);
-            this.m_AniNextLevelEntry = (CPlayerLevelDataEntry) null;
+            this.m_AniNextLevelEntry = null;
         }
         this.m_AniCurExp = this.m_iPlayerExp;
         this.m_AniPreLevelExp = 0;
@@ -199,7 +199,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private CPlayerLevelDataEntry _FindLevelEntry(int exp, int startLevel, ref int lastLevelExp)
     {
-        CPlayerLevelDataEntry playerLevelDataEntry = (CPlayerLevelDataEntry) null;
+        CPlayerLevelDataEntry playerLevelDataEntry = null;
         int level = startLevel;
         int remainExp = exp;
         while (CDaemon<CommonData>.Instance.m_pPlayerLevelDataTable.m_mapEntry.ContainsKey(level))
@@ -226,7 +226,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
             this.m_AniTimeCon = this.m_AniTimeCon + Time.deltaTime * (1f / this.m_AniTime);
             int addMoney = 0;
             int addExp = 0;
-            if ((double) this.m_AniTimeCon > 1.0)
+            if (this.m_AniTimeCon > 1.0)
             {
                 this.m_AniTimeCon = 1f;
                 addMoney = this.m_iGetMoney - this.m_AniTotalMoney;
@@ -261,19 +261,19 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
                         this.m_AniCurExp = lastLevelExp;
                         this.m_AniCurLevelEntry = CDaemon<CommonData>.Instance.m_pPlayerLevelDataTable.m_mapEntry[this.m_AniNextLevelEntry.m_iLv];
                         this.m_LevelUpLevelUpgradeOldValueLabel.text = iLv.ToString();
-                        this.m_LevelUpLevelUpgradeNewValueLabel.text = ((object) this.m_AniCurLevelEntry.m_iLv).ToString();
+                        this.m_LevelUpLevelUpgradeNewValueLabel.text = this.m_AniCurLevelEntry.m_iLv.ToString();
                         this.m_LevelUpLevelUpgradeNewValueLabel.color = this.m_AniCurLevelEntry.m_iLv == iLv ? new Color(1f, 1f, 1f, 1f) : new Color(0.0f, 1f, 0.0f, 1f);
                         this.m_LevelUpMaxHpUpgradeOldValueLabel.text = maxStamina.ToString();
-                        this.m_LevelUpMaxHpUpgradeNewValueLabel.text = ((object) this.m_AniCurLevelEntry.m_iMaxStamina).ToString();
+                        this.m_LevelUpMaxHpUpgradeNewValueLabel.text = this.m_AniCurLevelEntry.m_iMaxStamina.ToString();
                         this.m_LevelUpMaxHpUpgradeNewValueLabel.color = this.m_AniCurLevelEntry.m_iMaxStamina == maxStamina ? new Color(1f, 1f, 1f, 1f) : new Color(0.0f, 1f, 0.0f, 1f);
                         this.m_LevelUpLeadValueUpgradeOldValueLabel.text = leadingCapacity.ToString();
-                        this.m_LevelUpLeadValueUpgradeNewValueLabel.text = ((object) this.m_AniCurLevelEntry.m_iLeadingCapacity).ToString();
+                        this.m_LevelUpLeadValueUpgradeNewValueLabel.text = this.m_AniCurLevelEntry.m_iLeadingCapacity.ToString();
                         this.m_LevelUpLeadValueUpgradeNewValueLabel.color = this.m_AniCurLevelEntry.m_iLeadingCapacity == leadingCapacity ? new Color(1f, 1f, 1f, 1f) : new Color(0.0f, 1f, 0.0f, 1f);
                         this.m_LevelUpMaxFriendUpgradeOldValueLabel.text = (maxFriend + extendFriend).ToString();
                         this.m_LevelUpMaxFriendUpgradeNewValueLabel.text = (this.m_AniCurLevelEntry.m_iMaxFriend + extendFriend).ToString();
                         this.m_LevelUpMaxFriendUpgradeNewValueLabel.color = this.m_AniCurLevelEntry.m_iMaxFriend == maxFriend ? new Color(1f, 1f, 1f, 1f) : new Color(0.0f, 1f, 0.0f, 1f);
                         GameObject gameObject = Assets.Load<GameObject>("SFX/lvup_text");
-                        if ((bool) (Object) gameObject)
+                        if (gameObject)
                             NGUITools.AddChild(this.m_LevelUpSFX.gameObject, gameObject);
                         this.m_LevelUpInfo.SetActive(true);
                         CDaemon<GameSoundManager>.Instance.PlaySound("Sound_LevelUp");
@@ -288,30 +288,30 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
                     this.m_LevelUpExpBar.fillAmount = (float) curExp / (float) maxExp;
                 }
             }
-            if ((double) this.m_AniTimeCon == 1.0)
+            if (this.m_AniTimeCon == 1.0)
             {
                 this.m_IsPlayAnimation = false;
                 if (this.m_IsLevelUpWhenAnimation)
                 {
                     this.m_LevelUpContinueButton.SetActive(true);
-                    if ((Object) CDaemon<GameApp>.Instance.GetNewGuide() != (Object) null)
-                        CDaemon<GameApp>.Instance.GetNewGuide().SendMessage("OnEvent", (object) NewGuideMessage.NGM_BATTLE_LEVEL_UP, SendMessageOptions.DontRequireReceiver);
+                    if (CDaemon<GameApp>.Instance.GetNewGuide() != null)
+                        CDaemon<GameApp>.Instance.GetNewGuide().SendMessage("OnEvent", NewGuideMessage.NGM_BATTLE_LEVEL_UP, SendMessageOptions.DontRequireReceiver);
                 }
                 else
                 {
                     this.m_IsWaitToChangeRewardInformation = true;
                     this.m_WaitTimeCon = 0.0f;
-                    if ((Object) CDaemon<GameApp>.Instance.GetNewGuide() != (Object) null)
-                        CDaemon<GameApp>.Instance.GetNewGuide().SendMessage("OnEvent", (object) NewGuideMessage.NGM_BATTLE_LEVEL_NOTHING, SendMessageOptions.DontRequireReceiver);
+                    if (CDaemon<GameApp>.Instance.GetNewGuide() != null)
+                        CDaemon<GameApp>.Instance.GetNewGuide().SendMessage("OnEvent", NewGuideMessage.NGM_BATTLE_LEVEL_NOTHING, SendMessageOptions.DontRequireReceiver);
                 }
             }
         }
         if (!this.m_IsWaitToChangeRewardInformation)
             return;
         this.m_WaitTimeCon = this.m_WaitTimeCon + Time.deltaTime * (1f / this.m_WaitTime);
-        if ((double) this.m_WaitTimeCon >= 1.0)
+        if (this.m_WaitTimeCon >= 1.0)
             this.m_WaitTimeCon = 1f;
-        if ((double) this.m_WaitTimeCon != 1.0)
+        if (this.m_WaitTimeCon != 1.0)
             return;
         this.m_IsWaitToChangeRewardInformation = false;
         this.m_LevelUpInformation.SetActive(false);
@@ -335,7 +335,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private void _SelfDestory()
     {
-        Object.Destroy((Object) this.gameObject);
+        Object.Destroy(this.gameObject);
     }
 
     private void _EndUI()
@@ -365,10 +365,10 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private void OnLevelUpContinueButtonClick()
     {
-        if ((Object) CDaemon<GameApp>.Instance.GetNewGuide() != (Object) null)
+        if (CDaemon<GameApp>.Instance.GetNewGuide() != null)
         {
-            Object.Destroy((Object) this.m_goArrowSFX);
-            this.m_goArrowSFX = (GameObject) null;
+            Object.Destroy(this.m_goArrowSFX);
+            this.m_goArrowSFX = null;
             this.DestroyModalCollider();
         }
         this.m_LevelUpInformation.SetActive(false);
@@ -379,10 +379,10 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private void OnRewardEndButtonClick()
     {
-        if ((Object) CDaemon<GameApp>.Instance.GetNewGuide() != (Object) null)
+        if (CDaemon<GameApp>.Instance.GetNewGuide() != null)
         {
-            Object.Destroy((Object) this.m_goArrowSFX);
-            this.m_goArrowSFX = (GameObject) null;
+            Object.Destroy(this.m_goArrowSFX);
+            this.m_goArrowSFX = null;
             this.DestroyModalCollider();
         }
         this._UIEndTweenScale();
@@ -404,13 +404,13 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
     {
         try
         {
-            if ((Object) CDaemon<GameApp>.Instance.GetNewGuide() != (Object) null)
+            if (CDaemon<GameApp>.Instance.GetNewGuide() != null)
                 CDaemon<GameApp>.Instance.GetNewGuide().RemoveListener((INewGuideListener) this);
         }
         catch
         {
         }
-        MRelease.ClearAllObjectPoint((object) this);
+        MRelease.ClearAllObjectPoint(this);
     }
 
     public string GetInterfaceName()
@@ -439,19 +439,19 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
     {
         if (lstUIComponentName.Count == 0)
             return;
-        GameObject go = (GameObject) null;
+        GameObject go = null;
         this.CreateModalCollider(this.gameObject);
         Transform firstTransform = this.gameObject.transform.Find(lstUIComponentName[0]);
-        if ((Object) firstTransform == (Object) null)
+        if (firstTransform == null)
             return;
         go = firstTransform.gameObject;
-        if ((Object) go == (Object) null)
+        if (go == null)
             return;
         GameObject gameObject = Assets.Load<GameObject>("SFX/arrow_UI");
-        if ((bool) (Object) gameObject)
+        if (gameObject)
         {
-            this.m_goArrowSFX = Object.Instantiate((Object) gameObject) as GameObject;
-            if ((Object) this.m_goArrowSFX != (Object) null)
+            this.m_goArrowSFX = Object.Instantiate(gameObject) as GameObject;
+            if (this.m_goArrowSFX != null)
             {
                 this.m_goArrowSFX.transform.parent = go.transform.parent.transform;
                 this.m_goArrowSFX.transform.localPosition = arrowPosition;
@@ -462,7 +462,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
         for (int index = 0; index < lstUIComponentName.Count; ++index)
         {
             Transform transform = this.gameObject.transform.Find(lstUIComponentName[index]);
-            if ((Object) transform != (Object) null)
+            if (transform != null)
             {
                 go = transform.gameObject;
                 foreach (UIButtonMessage uiButtonMessage in go.GetComponents<UIButtonMessage>())
@@ -484,7 +484,7 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private void CreateModalCollider(GameObject parent)
     {
-        if (!((Object) this.m_modalCollider == (Object) null))
+        if (!(this.m_modalCollider == null))
             return;
         this.m_modalCollider = parent.AddComponent<BoxCollider>();
         this.m_modalCollider.size = new Vector3(1366f, 768f, 0.0f);
@@ -493,10 +493,10 @@ public class UIBattleResultController : MonoBehaviour, INewGuideListener
 
     private void DestroyModalCollider()
     {
-        if (!((Object) this.m_modalCollider != (Object) null))
+        if (!(this.m_modalCollider != null))
             return;
-        Object.DestroyImmediate((Object) this.m_modalCollider);
-        this.m_modalCollider = (BoxCollider) null;
+        Object.DestroyImmediate(this.m_modalCollider);
+        this.m_modalCollider = null;
     }
 
     public class CRewardInfo

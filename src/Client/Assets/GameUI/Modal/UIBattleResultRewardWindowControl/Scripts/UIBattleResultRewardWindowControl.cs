@@ -5,7 +5,7 @@ public class UIBattleResultRewardWindowControl : MonoBehaviour
 {
     private List<UIBattleResultRewardWindowControl.CCardInfoTileSetting> m_CardInfoTileSettingList = new List<UIBattleResultRewardWindowControl.CCardInfoTileSetting>();
     public Vector3 m_UIPosition = Vector3.zero;
-    public UIBattleResultRewardWindowControl.DelegateEvent onPageRefresh = (UIBattleResultRewardWindowControl.DelegateEvent) null;
+    public UIBattleResultRewardWindowControl.DelegateEvent onPageRefresh = null;
     public GameObject m_UIRoot;
     public UICardPageManager m_CardPageManager;
     public GameObject m_CardPrefab;
@@ -31,19 +31,19 @@ public class UIBattleResultRewardWindowControl : MonoBehaviour
 
     private void Awake()
     {
-        if (!((Object) this.m_UIRoot == (Object) null))
+        if (!(this.m_UIRoot == null))
             return;
         this.m_UIRoot = this.gameObject;
     }
 
     private void OnDestroy()
     {
-        this.onPageRefresh = (UIBattleResultRewardWindowControl.DelegateEvent) null;
-        this.m_UIRoot = (GameObject) null;
-        this.m_CardPageManager = (UICardPageManager) null;
-        this.m_CardPrefab = (GameObject) null;
-        this.m_AlignmentGrid = (UIGrid) null;
-        MRelease.ClearAllObjectPoint((object) this);
+        this.onPageRefresh = null;
+        this.m_UIRoot = null;
+        this.m_CardPageManager = null;
+        this.m_CardPrefab = null;
+        this.m_AlignmentGrid = null;
+        MRelease.ClearAllObjectPoint(this);
     }
 
     public void AddCardInfoTile(int infoID, string iconID, int activeSkillLevel, int mainElements, string jobType, int quality, int level, CardInfoTileController.DelegateTileClickEvent tileClickEvent)
@@ -62,8 +62,8 @@ public class UIBattleResultRewardWindowControl : MonoBehaviour
 
     public void CreateManager()
     {
-        if ((bool) ((Object) this.m_CardPageManager))
-            Object.Destroy((Object) this.m_CardPageManager.gameObject);
+        if (this.m_CardPageManager)
+            Object.Destroy(this.m_CardPageManager.gameObject);
         this.m_CardPageManager = NGUITools.AddChild(this.m_UIRoot).AddComponent<UICardPageManager>();
         this._InitManager();
         this._InitPages();
@@ -90,7 +90,7 @@ public class UIBattleResultRewardWindowControl : MonoBehaviour
 
     private void _PrePageShow(int index, UICardPage page, UICardPageManager manager)
     {
-        if ((Object) page == (Object) null || page.Items == null || (Object) manager == (Object) null)
+        if (page == null || page.Items == null || manager == null)
             return;
         int cardPerPage = manager.CardPerPage;
         int startIndex = index * cardPerPage;
@@ -102,7 +102,7 @@ public class UIBattleResultRewardWindowControl : MonoBehaviour
             GameObject gameObject = page.Items[itemIndex];
             NGUIEventUnit.AccquireComponent(gameObject).onDrag = new NGUIEventUnit.DelegateEvent(this._OnItemDrag);
             CardInfoTileController component = gameObject.GetComponent<CardInfoTileController>();
-            if (!((Object) component == (Object) null))
+            if (!(component == null))
             {
                 UIBattleResultRewardWindowControl.CCardInfoTileSetting cardInfoTileSetting = this.m_CardInfoTileSettingList[startIndex + itemIndex];
                 component.m_iInfoID = cardInfoTileSetting.m_InfoID;
