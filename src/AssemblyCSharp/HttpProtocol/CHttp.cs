@@ -154,6 +154,22 @@ namespace WebProtocol
             timer = new Timer(timeout / 1000f, float.NaN, onTimer);
         }
 
+        // The string values of data, URL-encoded as "key=value&..."
+        protected string EncodeData()
+        {
+            var formData = new List<string>();
+
+            foreach (var pair in data)
+            {
+                if (pair.Value is string)
+                {
+                    formData.Add(string.Format("{0}={1}", pair.Key, UnityEngine.WWW.EscapeURL(pair.Value as string)));
+                }
+            }
+
+            return string.Join("&", formData.ToArray());
+        }
+
         protected void OnComplete()
         {
             if (timer != null)
@@ -218,17 +234,7 @@ namespace WebProtocol
 
             bool postMethod = method.ToUpper() == "POST";
 
-            var formData = new List<string>();
-
-            foreach (var pair in data)
-            {
-                if (pair.Value is string)
-                {
-                    formData.Add(string.Format("{0}={1}", pair.Key, UnityEngine.WWW.EscapeURL(pair.Value as string)));
-                }
-            }
-
-            var postData = string.Join("&", formData.ToArray());
+            var postData = EncodeData();
             byte[] byteArray = Encoding.UTF8.GetBytes(postData);
             // Build RequestURL
             string urlConnector = url.IndexOf("?") == -1 ? "?" : "&";
@@ -397,14 +403,9 @@ namespace WebProtocol
 
             if (form == null && data != null)
             {
-                var query = new List<string>();
-                foreach (var pair in data)
-                {
-                    if (pair.Value is string)
-                        query.Add(string.Format("{0}={1}", pair.Key, WWW.EscapeURL(pair.Value as string)));
-                }
-                if (query.Count > 0)
-                    url += (url.IndexOf("?") == -1 ? "?" : "&") + string.Join("&", query.ToArray());
+                string query = EncodeData();
+                if (query != string.Empty)
+                    url += (url.IndexOf("?") == -1 ? "?" : "&") + query;
             }
 
             WWW www = form == null ? 
