@@ -427,27 +427,27 @@ public class UISignInGift : MonoBehaviour, INewGuideListener
                   m_Gift[tempIndex].transform.localScale = new Vector3(1f, 1f, 1f);
                 };
                 tempLoader.UIIconID = CDaemon<CommonData>.Instance.ItemTable.Entries[item.Value.m_iID].Icon;
-              }
-              switch (CDaemon<CommonData>.Instance.ItemTable.Entries[item.Value.m_iID].Quality)
-              {
-                case EItemQuality.WHITE:
-                  Frame.spriteName = WHITE;
-                  break;
-                case EItemQuality.GREEN:
-                  Frame.spriteName = GREEN;
-                  break;
-                case EItemQuality.BLUE:
-                  Frame.spriteName = BLUE;
-                  break;
-                case EItemQuality.PURPLE:
-                  Frame.spriteName = PURPLE;
-                  break;
-                case EItemQuality.ORANGE:
-                  Frame.spriteName = GOLD;
-                  break;
-                default:
-                  Frame.enabled = false;
-                  break;
+                switch (CDaemon<CommonData>.Instance.ItemTable.Entries[item.Value.m_iID].Quality)
+                {
+                  case EItemQuality.WHITE:
+                    Frame.spriteName = WHITE;
+                    break;
+                  case EItemQuality.GREEN:
+                    Frame.spriteName = GREEN;
+                    break;
+                  case EItemQuality.BLUE:
+                    Frame.spriteName = BLUE;
+                    break;
+                  case EItemQuality.PURPLE:
+                    Frame.spriteName = PURPLE;
+                    break;
+                  case EItemQuality.ORANGE:
+                    Frame.spriteName = GOLD;
+                    break;
+                  default:
+                    Frame.enabled = false;
+                    break;
+                }
               }
               Frame.enabled = true;
               break;
